@@ -1,0 +1,108 @@
+using MibeFen.GiosApi.Model;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace MibeFen.GiosApi
+{
+    public class GiosAirQuality
+    {
+        public GiosAirQuality()
+        {
+        }
+
+        public async Task<IEnumerable<Station>> GetStations()
+        {
+            try
+            {
+                string url = "http://api.gios.gov.pl/pjp-api/rest/station/findAll";
+                HttpClient httpClient = new HttpClient()
+                {
+                    BaseAddress = new Uri(url)
+                };
+                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                if (res.IsSuccessStatusCode)
+                {
+                    var json = await res.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<IEnumerable<Station>>(json);
+                    return data;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return null;
+        }
+
+        public async Task<IEnumerable<Sensor>> GetSensors(int stationId)
+        {
+            try
+            {
+                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/station/sensors/{0}", stationId);
+                HttpClient httpClient = new HttpClient()
+                {
+                    BaseAddress = new Uri(url)
+                };
+                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                if (res.IsSuccessStatusCode)
+                {
+                    var json = await res.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<IEnumerable<Sensor>>(json);
+                    return data;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return null;
+        }
+
+        public async Task<SensorData> GetData(int sensorId)
+        {
+            try
+            {
+                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/data/getData/{0}", sensorId);
+                HttpClient httpClient = new HttpClient()
+                {
+                    BaseAddress = new Uri(url)
+                };
+                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                if (res.IsSuccessStatusCode)
+                {
+                    var json = await res.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<SensorData>(json);
+                    return data;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return null;
+        }
+
+        public async Task<StIndex> GetIndex(int stationId)
+        {
+            try
+            {
+                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/aqindex/getIndex/{0}", stationId);           
+                HttpClient httpClient = new HttpClient()
+                {
+                    BaseAddress = new Uri(url)
+                };
+                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                if (res.IsSuccessStatusCode)
+                {
+                    var json = await res.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<StIndex>(json);
+                    return data;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return null;
+        }
+    }
+}
