@@ -33,7 +33,7 @@ namespace IxriTo.Utils
             }
 
             string passPhrase = "---";
-            byte[] clearBytes = encryptString.GetBuffer();
+            byte[] clearBytes = encryptString.ToArray();
 
             using (Aes aes = Aes.Create())
             {
@@ -55,7 +55,7 @@ namespace IxriTo.Utils
                 return new MemoryStream();
             }
 
-            return Decrypt(cipherText.GetBuffer());
+            return Decrypt(cipherText.ToArray());
         }
 
         public static MemoryStream Decrypt(byte[] cipherBytes)
@@ -71,6 +71,7 @@ namespace IxriTo.Utils
                 aes.IV = pdb.GetBytes(16);
                 var cs = new CryptoStream(filePath, aes.CreateDecryptor(), CryptoStreamMode.Write);
                 cs.Write(cipherBytes, 0, cipherBytes.Length);
+                cs.FlushFinalBlock();
             }
 
             return filePath;

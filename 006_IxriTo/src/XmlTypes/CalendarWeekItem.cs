@@ -37,12 +37,12 @@ namespace IxriTo.XmlTypes
             DateTime start = GetStartDateTime();
             DateTime end = GetEndDateTime();
 
-            return ((now >= start && now <= end) || (CalendarType == CalendarType.WeekCalendar && now >= start.AddDays(-7) && now <= end.AddDays(-7)));
+            return ((now >= start && now <= end) || (CalendarType == CalendarType.WEEKLY && now >= start.AddDays(-7) && now <= end.AddDays(-7)));
         }
 
         public DateTime GetStartDateTime()
         {
-            if (CalendarType == CalendarType.WeekCalendar)
+            if (CalendarType == CalendarType.WEEKLY)
             {
                 // Moves back to this week's Monday. On Sunday, DayOfWeek is 0, so this gives
                 // tomorrow's Monday; the -7 day check in IsNowActive covers that case.
@@ -55,7 +55,7 @@ namespace IxriTo.XmlTypes
 
         public DateTime GetEndDateTime()
         {
-            if (CalendarType == CalendarType.WeekCalendar)
+            if (CalendarType == CalendarType.WEEKLY)
             {
                 DateTime startDate = (DateTime.Today).AddDays(-(int)DateTime.Today.DayOfWeek + 1); 
                 return startDate.AddMinutes(StartMinuteOfWeek + TimeSpanMinute);
@@ -122,7 +122,7 @@ namespace IxriTo.XmlTypes
         {
             this.Disabled = XmlUtils.GetBool(node, nameof(Disabled), false);
             this.Playlist = XmlUtils.GetInt(node, nameof(Playlist), 1);
-            this.CalendarType = (CalendarType)XmlUtils.GetInt(node, nameof(CalendarType), (int)CalendarType.WeekCalendar);
+            this.CalendarType = (CalendarType)XmlUtils.GetInt(node, nameof(CalendarType), (int)CalendarType.WEEKLY);
             this.StartMinuteOfWeek = XmlUtils.GetInt(node, nameof(StartMinuteOfWeek), 0);
             this.TimeSpanMinute = XmlUtils.GetInt(node, nameof(TimeSpanMinute), 0);
             // If a stored date cannot be read, both dates are reset together, so the range stays

@@ -184,14 +184,14 @@ namespace IxriTo.XmlTypes
 
         /// <summary>
         /// Walks backwards so that removing an item does not shift the indexes still to be checked.
-        /// Only Image and Vitamio items are checked against the disk.
+        /// Only Image and Video items are checked against the disk.
         /// </summary>
         public void RemoveNotExistedFilesFromPlaylist()
         {
             for (int i = Items.Count - 1; i >= 0; i--)
             {
                 PlaylistItem item = Items[i];
-                if (item.PlaylistItemType == PlaylistItemType.Image || item.PlaylistItemType == PlaylistItemType.Vitamio)
+                if (item.PlaylistItemType == PlaylistItemType.Image || item.PlaylistItemType == PlaylistItemType.Video)
                 {
                     if (!File.Exists(FileNameWithPath(i)))
                     {
