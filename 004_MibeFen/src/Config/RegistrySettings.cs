@@ -34,6 +34,9 @@ namespace MibeFen.Config
         private const string KEY_ORGANIZATION = "Organization";
         private const string KEY_USER_EMAIL = "UserEmail";
         private const string KEY_GROUP_PLAYLIST_ITEMS = "GroupPlaylistItems";
+        private const string KEY_GIOS_ADDRESS = "GiosAddress";
+        private const string KEY_RADIO_BROWSER_ADDRESS = "RadioBrowserAddress";
+        private const string KEY_EDU_CHANNELS_ADDRESS = "EduChannelsAddress";
 
 		public static bool GroupPlaylistItems
 		{
@@ -205,6 +208,33 @@ namespace MibeFen.Config
             set { Write(KEY_USER_EMAIL, value); }
         }
 
+        /// <summary>
+        /// Base address of the GIOS air-quality web service
+        /// </summary>
+        public static string GiosAddress
+        {
+            get { return Read(KEY_GIOS_ADDRESS) ?? "http://api.gios.gov.pl/pjp-api/rest/"; }
+            set { Write(KEY_GIOS_ADDRESS, value); }
+        }
+
+        /// <summary>
+        /// Base address of the radio station directory
+        /// </summary>
+        public static string RadioBrowserAddress
+        {
+            get { return Read(KEY_RADIO_BROWSER_ADDRESS) ?? "http://all.api.radio-browser.info/json/"; }
+            set { Write(KEY_RADIO_BROWSER_ADDRESS, value); }
+        }
+
+        /// <summary>
+        /// Base address of the educational channel list (channels.xml)
+        /// </summary>
+        public static string EduChannelsAddress
+        {
+            get { return Read(KEY_EDU_CHANNELS_ADDRESS) ?? "https://signage-media.example/rss/"; }
+            set { Write(KEY_EDU_CHANNELS_ADDRESS, value); }
+        }
+
         public static string KEY_CONTENTPATH1
         {
             get { return KEY_CONTENTPATH; }
@@ -230,9 +260,7 @@ namespace MibeFen.Config
             // its own default.
             RegistryKey rk = Registry.CurrentUser.OpenSubKey(SubKey());
             if (rk == null) return null;
-            // Names are upper-cased on read and on string/int writes. WriteDate keeps the name as
-            // given; registry value names are not case-sensitive, so both forms resolve to the
-            // same value.
+            // Value names are upper-cased on every read and write.
             object data = rk.GetValue(keyName.ToUpper());
             return data?.ToString();
         }
@@ -309,7 +337,7 @@ namespace MibeFen.Config
         {
             // CreateSubKey opens the key or creates it, so the first write on a new machine
             // creates the whole path.
-            Registry.CurrentUser.CreateSubKey(SubKey()).SetValue(valueName, dateTime.ToBinary());
+            Registry.CurrentUser.CreateSubKey(SubKey()).SetValue(valueName.ToUpper(), dateTime.ToBinary());
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Runtime.Serialization.Json;
 using IxriTo.Utils;
 using IxriTo.Enums;
 using System.Xml;
+using MibeFen.Config;
 
 namespace MibeFen.EduChannel
 {
@@ -24,7 +25,7 @@ namespace MibeFen.EduChannel
     {
         public async Task<IEnumerable<EduChannel>> GetChannels()
         {
-            String url = "https://signage-media.example/rss/channels.xml";       
+            String url = RegistrySettings.EduChannelsAddress + "channels.xml";       
             try
             {
                 // try catch w tym miejscu dlatego, że w 90% połączenie z zewnątrz jest zakazane i trzeba sprawdzić czy się udało, czy nie                        

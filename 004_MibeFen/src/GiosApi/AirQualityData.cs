@@ -69,9 +69,9 @@ namespace MibeFen.GiosApi
         }
 
 
-        public void GetStationDataAsync(int id, Action<LocalStation> callback)
+        public Task GetStationDataAsync(int id, Action<LocalStation> callback)
         {
-            Task.Run(() =>
+            return Task.Run(() =>
                 {
                     GetStationData(id, callback);
                 });

@@ -1,3 +1,4 @@
+using MibeFen.Config;
 using MibeFen.GiosApi.Model;
 using Newtonsoft.Json;
 using System;
@@ -17,7 +18,7 @@ namespace MibeFen.GiosApi
         {
             try
             {
-                string url = "http://api.gios.gov.pl/pjp-api/rest/station/findAll";
+                string url = RegistrySettings.GiosAddress + "station/findAll";
                 HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
@@ -40,7 +41,7 @@ namespace MibeFen.GiosApi
         {
             try
             {
-                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/station/sensors/{0}", stationId);
+                string url = RegistrySettings.GiosAddress + String.Format("station/sensors/{0}", stationId);
                 HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
@@ -63,7 +64,7 @@ namespace MibeFen.GiosApi
         {
             try
             {
-                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/data/getData/{0}", sensorId);
+                string url = RegistrySettings.GiosAddress + String.Format("data/getData/{0}", sensorId);
                 HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
@@ -86,7 +87,7 @@ namespace MibeFen.GiosApi
         {
             try
             {
-                string url = String.Format("http://api.gios.gov.pl/pjp-api/rest/aqindex/getIndex/{0}", stationId);           
+                string url = RegistrySettings.GiosAddress + String.Format("aqindex/getIndex/{0}", stationId);           
                 HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)

@@ -75,22 +75,12 @@ namespace MibeFen.Logging
             }
         }
 
-        public void Msg(int region, Control control, string msg, bool isException = false)
-        {
-            Msg(region, control.Name, msg, isException);
-        }
-
         public void Msg(int region, string controlName, string msg, bool isException = false)
         {
             string s = controlName;
             if (region >= 0)
                 s = $"Region {region} - {s}";
             Msg(s + ": " + msg, isException);
-        }
-
-        public void ExceptionLog(int region, Control control, Exception e)
-        {
-            ExceptionLog(region, control.Name, e);
         }
 
         public void ExceptionLog(int region, string controlName, Exception e)
@@ -150,6 +140,23 @@ namespace MibeFen.Logging
             {
             }
             return sList;
+        }
+    }
+
+    /// <summary>
+    /// The overloads that take a WPF control. Kept out of LogWriter because Mono, which has no WPF,
+    /// reads every overload's parameter types when another assembly calls a LogWriter method.
+    /// </summary>
+    public static class LogWriterControlExtensions
+    {
+        public static void Msg(this LogWriter logWriter, int region, Control control, string msg, bool isException = false)
+        {
+            logWriter.Msg(region, control.Name, msg, isException);
+        }
+
+        public static void ExceptionLog(this LogWriter logWriter, int region, Control control, Exception e)
+        {
+            logWriter.ExceptionLog(region, control.Name, e);
         }
     }
 }

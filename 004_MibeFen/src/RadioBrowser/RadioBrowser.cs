@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
+using MibeFen.Config;
 
 namespace MibeFen.RadioBrowser {
     public class RadioBrowser {
@@ -15,7 +16,7 @@ namespace MibeFen.RadioBrowser {
         /// well as for an empty list.
         /// </summary>
         public async Task<IEnumerable<RBCountry>> GetCountries() {
-            string url = "http://all.api.radio-browser.info/json/countries";
+            string url = RegistrySettings.RadioBrowserAddress + "countries";
 
             try {
 
@@ -36,7 +37,7 @@ namespace MibeFen.RadioBrowser {
         }
 
         public async Task<IEnumerable<RBStation>> SearchByCountry(string countrycode) {
-            string url = "http://all.api.radio-browser.info/json/stations/bycountrycodeexact/" + Uri.EscapeDataString(countrycode);
+            string url = RegistrySettings.RadioBrowserAddress + "stations/bycountrycodeexact/" + Uri.EscapeDataString(countrycode);
 
             try {
                 HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
@@ -58,7 +59,7 @@ namespace MibeFen.RadioBrowser {
         /// empty, the query string is empty.
         /// </summary>
         public async Task<IEnumerable<RBStation>> Search(string countrycode, string name, string tag) {
-            string url = "http://all.api.radio-browser.info/json/stations/search?";
+            string url = RegistrySettings.RadioBrowserAddress + "stations/search?";
 
             StringBuilder andStr = new StringBuilder();
 
@@ -102,5 +103,19 @@ namespace MibeFen.RadioBrowser {
         public string name { get; set; }
         public string iso_3166_1 { get; set; }
         public int stationcount { get; set; }
+    }
+
+    public class RBStation {
+        public string stationuuid { get; set; }
+        public string name { get; set; }
+        public string url { get; set; }
+        public string url_resolved { get; set; }
+        public string homepage { get; set; }
+        public string favicon { get; set; }
+        public string tags { get; set; }
+        public string countrycode { get; set; }
+        public string language { get; set; }
+        public string codec { get; set; }
+        public int bitrate { get; set; }
     }
 }

@@ -407,15 +407,20 @@ namespace MibeFen.SQLite {
                 string fromStr = Convert.ToDateTime(from).ToString("yyyy-MM-dd HH:mm:ss.fff");
                 string toStr = Convert.ToDateTime(to).ToString("yyyy-MM-dd HH:mm:ss.fff");
 
-                // NumberOfLikes and NumberOfDislikes do not exist in ItemsHistory; they come
-                // through Read as 0 if the query runs at all.
+                // ItemsHistory has no NumberOfLikes or NumberOfDislikes (GeItemsGroupedReport reads
+                // them from Items), so this runs on a connection of its own where a temporary view
+                // named ItemsHistory, seen by that connection only, gives them as 0 like
+                // GetItemHistory does.
                 string sql = "SELECT COUNT(*) NumberOfPlays, NumberOfLikes, NumberOfDislikes, Sum(PlayTimeSec) TotalPlayTimeSec, strftime('%Y-%m-%d', LogDate) GroupedDate FROM ItemsHistory " +
                     string.Format("WHERE ItemOid = {0} ", itemOid) +
                     string.Format("AND date(GroupedDate) >= date('{0}') ", fromStr) +
                     string.Format("AND date(GroupedDate) <= date('{0}') ", toStr) +
                     "GROUP BY GroupedDate ORDER BY GroupedDate ASC ";
 
-                SQLiteCommand cmd = new SQLiteCommand(sql, connection);
+                using var reportConnection = new SQLiteConnection(connection.ConnectionString);
+                reportConnection.Open();
+                new SQLiteCommand("CREATE TEMP VIEW ItemsHistory AS SELECT *, 0 NumberOfLikes, 0 NumberOfDislikes FROM main.ItemsHistory", reportConnection).ExecuteNonQuery();
+                SQLiteCommand cmd = new SQLiteCommand(sql, reportConnection);
                 SQLiteDataReader rdr = cmd.ExecuteReader();
 
                 while (rdr.Read()) {
