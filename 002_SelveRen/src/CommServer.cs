@@ -82,7 +82,7 @@ namespace SelveRen
         {
             listenerPort = RegistrySettings.TcpPort;
             listenerIpAddress = IPAddress.Any;
-            serverPort = 6004;
+            serverPort = RegistrySettings.ServerPort;
             serverAddress = (string.IsNullOrEmpty(RegistrySettings.ServerAddress)) ? "server.signage-player.example" : RegistrySettings.ServerAddress;
         }
 
@@ -682,24 +682,24 @@ namespace SelveRen
             {
                 switch (request.CommandType)
                 {
-                    case PlayerCommandType.CommandReboot:
+                    case PlayerCommandType.RestartComputer:
                         {
                             SysUtils.Restart(false);
                             break;
                         }
-                    case PlayerCommandType.CommandRestartApplication:
+                    case PlayerCommandType.RestartComputerImmediately:
                         {
                             SysUtils.Restart(true);
                             break;
                         }
 
-                    case PlayerCommandType.CommandShutDown:
+                    case PlayerCommandType.ShutDownComputer:
                         {
                             SysUtils.ShutDown();
                             break;
                         }
 
-                    case PlayerCommandType.CommandGetIpAddress:
+                    case PlayerCommandType.GetSysInfo:
                         {
                             string str = "IP address: " + SysUtils.GetLocalIPAddress() + Environment.NewLine+ Environment.NewLine +SysUtils.GetRamUsage() + SysUtils.GetDiscUsage()
                                 + SysUtils.GetScreenResolution() +Environment.NewLine + Environment.NewLine
@@ -732,24 +732,24 @@ namespace SelveRen
 
             switch (request.ReportType)
             {
-                case ReportType.AllHistory:
+                case ReportType.ItemDetailedReport:
                     {
                         response.dbItem = SqlLite.Instance.GetDBItem(request.GuidId);
                         response.dbItemHistory = SqlLite.Instance.GetItemHistory(response.dbItem.Oid, request.From, request.To);
                         break;
                     }
-                case ReportType.GroupByDays:
+                case ReportType.ItemGroupedByDayReport:
                     {
                         response.dbItem = SqlLite.Instance.GetDBItem(request.GuidId);
                         response.dbItemHistory = SqlLite.Instance.GeItemHistoryGroupedByDay(response.dbItem.Oid, request.From, request.To);
                         break;
                     }
-                case ReportType.Items:
+                case ReportType.ItemsPlaylistGroupedReport:
                     {
                         response.dbItemHistory = SqlLite.Instance.GeItemsGroupedReport(request.Region, request.Playlist, request.From, request.To);
                         break;
                     }
-                case ReportType.Playlist:
+                case ReportType.ItemsRegionGroupedReport:
                     {
                         response.dbItemHistory = SqlLite.Instance.GeItemsGroupedReport(request.Region, request.From, request.To);
                         break;
@@ -810,20 +810,30 @@ namespace SelveRen
 
             try
             {
-                System.Speech.Synthesis.SpeechSynthesizer speechSynthesizer = new System.Speech.Synthesis.SpeechSynthesizer();
-                response.Voices = new string[speechSynthesizer.GetInstalledVoices().Count];
-                int i = 0;
-                foreach (System.Speech.Synthesis.InstalledVoice installedVoice in speechSynthesizer.GetInstalledVoices())
-                {
-                    response.Voices[i] = installedVoice.VoiceInfo.Name;
-                    i++;
-                }
+                SetVoices(response);
             }
             catch (Exception)
             {
                 response.Voices = null;
             }
             SendMessage(tcpClient, response);
+        }
+
+        /// <summary>
+        /// Kept apart from OnStatusRequest: where System.Speech is missing, this method fails as it
+        /// is compiled, which happens inside the caller's try.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void SetVoices(StatusResponse response)
+        {
+            System.Speech.Synthesis.SpeechSynthesizer speechSynthesizer = new System.Speech.Synthesis.SpeechSynthesizer();
+            response.Voices = new string[speechSynthesizer.GetInstalledVoices().Count];
+            int i = 0;
+            foreach (System.Speech.Synthesis.InstalledVoice installedVoice in speechSynthesizer.GetInstalledVoices())
+            {
+                response.Voices[i] = installedVoice.VoiceInfo.Name;
+                i++;
+            }
         }
 
         private void OnGeneralConfigSetRequest(TcpClient tcpClient, MessageBase msg)
@@ -844,6 +854,49 @@ namespace SelveRen
             LicenseSetResponse response = new LicenseSetResponse(request);
 
             ConfigManager.Instance.SetLicenseKey(request.LicenseKey);
+
+            SendMessage(tcpClient, response);
+        }
+
+        private void OnUsersRequest(TcpClient tcpClient, MessageBase msg)
+        {
+            UsersRequest request = (UsersRequest)msg;
+
+            UsersResponse response = new UsersResponse(request);
+
+            response.UsersData = UserManager.Instance.usersData;
+
+            SendMessage(tcpClient, response);
+        }
+
+        /// <summary>
+        /// Sends the latest of the screenshots the player writes per region (screenshot{region}.png
+        /// in the content folder) with the status of the first four regions.
+        /// </summary>
+        private void OnFilePrintScreenRequest(TcpClient tcpClient, MessageBase msg)
+        {
+            FilePrintScreenRequest request = (FilePrintScreenRequest)msg;
+
+            FilePrintScreenResponse response = new FilePrintScreenResponse(request);
+
+            string fileName = Enumerable.Range(1, Consts.MAX_REGION_COUNT)
+                .Select(region => Path.Combine(ConfigManager.Instance.GetContentPath(), "screenshot" + region + ".png"))
+                .Where(File.Exists).OrderByDescending(File.GetLastWriteTimeUtc).FirstOrDefault();
+
+            if (fileName != null)
+            {
+                response.buffer = File.ReadAllBytes(fileName);
+            }
+            else
+            {
+                response.HasError = true;
+                response.Exception = new FileNotFoundException("DataDownloadFailed");
+            }
+
+            response.region1PlayerStatus = HistoryManager.Instance.GetRegionPlayerStatus(1);
+            response.region2PlayerStatus = HistoryManager.Instance.GetRegionPlayerStatus(2);
+            response.region3PlayerStatus = HistoryManager.Instance.GetRegionPlayerStatus(3);
+            response.region4PlayerStatus = HistoryManager.Instance.GetRegionPlayerStatus(4);
 
             SendMessage(tcpClient, response);
         }

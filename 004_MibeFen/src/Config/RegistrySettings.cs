@@ -37,6 +37,7 @@ namespace MibeFen.Config
         private const string KEY_GIOS_ADDRESS = "GiosAddress";
         private const string KEY_RADIO_BROWSER_ADDRESS = "RadioBrowserAddress";
         private const string KEY_EDU_CHANNELS_ADDRESS = "EduChannelsAddress";
+        private const string KEY_SERVER_PORT = "ServerPort";
 
 		public static bool GroupPlaylistItems
 		{
@@ -107,6 +108,15 @@ namespace MibeFen.Config
             // An unset, zero, negative or unparsable value falls back to port 6003.
             get{ var port = ReadInt(KEY_TCP_PORT);  return port > 0 ? port : 6003;}
             set { Write(KEY_TCP_PORT, value); }
+        }
+
+        /// <summary>
+        /// TCP port of the central server at ServerAddress (6004 when unset)
+        /// </summary>
+        public static int ServerPort
+        {
+            get { var port = ReadInt(KEY_SERVER_PORT); return port > 0 ? port : 6004; }
+            set { Write(KEY_SERVER_PORT, value); }
         }
 
         /// <summary>
