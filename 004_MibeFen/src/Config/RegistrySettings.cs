@@ -37,6 +37,8 @@ namespace MibeFen.Config
         private const string KEY_GIOS_ADDRESS = "GiosAddress";
         private const string KEY_RADIO_BROWSER_ADDRESS = "RadioBrowserAddress";
         private const string KEY_EDU_CHANNELS_ADDRESS = "EduChannelsAddress";
+        private const string KEY_OPENWEATHERMAP_ADDRESS = "OpenWeatherMapAddress";
+        private const string KEY_OPENWEATHERMAP_API_KEY = "OpenWeatherMapApiKey";
         private const string KEY_SERVER_PORT = "ServerPort";
 
 		public static bool GroupPlaylistItems
@@ -243,6 +245,24 @@ namespace MibeFen.Config
         {
             get { return Read(KEY_EDU_CHANNELS_ADDRESS) ?? "https://signage-media.example/rss/"; }
             set { Write(KEY_EDU_CHANNELS_ADDRESS, value); }
+        }
+
+        /// <summary>
+        /// Base address of the OpenWeatherMap web API (forecast, air pollution)
+        /// </summary>
+        public static string OpenWeatherMapAddress
+        {
+            get { return Read(KEY_OPENWEATHERMAP_ADDRESS) ?? "https://api.openweathermap.org/data/2.5/"; }
+            set { Write(KEY_OPENWEATHERMAP_ADDRESS, value); }
+        }
+
+        /// <summary>
+        /// Key of the OpenWeatherMap web API; empty until one is entered
+        /// </summary>
+        public static string OpenWeatherMapApiKey
+        {
+            get { return Read(KEY_OPENWEATHERMAP_API_KEY) ?? ""; }
+            set { Write(KEY_OPENWEATHERMAP_API_KEY, value); }
         }
 
         public static string KEY_CONTENTPATH1
