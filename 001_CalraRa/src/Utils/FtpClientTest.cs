@@ -44,7 +44,7 @@ namespace CalraRa.Utils
             streamReader.Close();
             response.Close();
 
-            List<string> directories = names.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            files = names.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
     }

@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Reflection;
+using CalraRa;
+using CalraRa.Utils;
+using IxriTo.Enums;
+using IxriTo.XmlTypes;
+using Microsoft.Win32;
+using Xunit;
+
+namespace CalraRa.Tests
+{
+    /// <summary>
+    /// A private registry in a temp folder: Mono keeps HKEY_LOCAL_MACHINE under MONO_REGISTRY_PATH
+    /// and HKEY_CURRENT_USER under the home folder read at start-up, so the user store is moved too.
+    /// </summary>
+    public sealed class TempRegistry : IDisposable
+    {
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "calrara-" + Guid.NewGuid().ToString("N"));
+
+        public TempRegistry()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "machine"));
+            FieldInfo userStore = typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler")?.GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static);
+            if (userStore == null)
+                throw new InvalidOperationException("The registry can't be kept apart from the user's own.");
+            userStore.SetValue(null, Path.Combine(Root, "user"));
+            Directory.CreateDirectory(Root);
+        }
+
+        public void Dispose()
+        {
+            // Mono writes changed keys later on; they are written now, while the folder is there.
+            Flush(Registry.CurrentUser);
+            try { Directory.Delete(Root, true); } catch (IOException) { }
+        }
+
+        private static void Flush(RegistryKey key)
+        {
+            foreach (string name in key.GetSubKeyNames())
+                using (RegistryKey subKey = key.OpenSubKey(name))
+                    Flush(subKey);
+            key.Flush();
+        }
+    }
+
+    /// <summary>Mono opens the user store once per process, so every class shares one registry.</summary>
+    [CollectionDefinition("registry")]
+    public class RegistryCollection : ICollectionFixture<TempRegistry> { }
+
+    [Collection("registry")]
+    public class PlayerTextTests
+    {
+        private readonly string Root;
+
+        public PlayerTextTests(TempRegistry registry)
+        {
+            Root = registry.Root;
+        }
+
+        [Fact]
+        public void TranslatorGivesTheResourceValueOrTheKey()
+        {
+            Assert.Equal("Tak", Translator.Instance.Translate("Yes"));
+            Assert.Equal("Dzień po jutrze", Translator.Instance.Translate("AfterTommorow"));
+            // A lower-case prefix is dropped before the look-up.
+            Assert.Equal("Tak", Translator.Instance.Translate("lblYes"));
+            Assert.Equal("NoSuchKey", Translator.Instance.Translate("NoSuchKey"));
+            Assert.Equal("fallback", Translator.Instance.Translate("NoSuchKey", "fallback"));
+        }
+
+        [Fact]
+        public void CsvReaderGivesTodaysText()
+        {
+            string file = Path.Combine(Root, "days.csv");
+            DateTime today = DateTime.Today, other = today.AddDays(1);
+            File.WriteAllLines(file, new[] {
+                "day;month;text",
+                today.Day + ";" + today.Month,
+                other.Day + ";" + other.Month + ";Jutro",
+                today.Day + ";" + today.Month + ";Dzisiaj;extra",
+            });
+            Assert.Equal("Dzisiaj", CsvReader.GetTextForToday(file));
+
+            File.WriteAllLines(file, new[] { other.Day + ";" + other.Month + ";Jutro" });
+            Assert.Equal("", CsvReader.GetTextForToday(file));
+        }
+
+        [Fact]
+        public void AddressFolderCombineAddsOneSlashOnlyWhenNoneIsThere()
+        {
+            Assert.Equal("ftp://127.0.0.1/media", FtpClientTest.AddressFolderCombine(" ftp://127.0.0.1 ", " media "));
+            Assert.Equal("ftp://127.0.0.1/media", FtpClientTest.AddressFolderCombine("ftp://127.0.0.1/", "media"));
+            Assert.Equal("ftp://127.0.0.1/media", FtpClientTest.AddressFolderCombine("ftp://127.0.0.1", "/media"));
+            Assert.Equal("ftp://127.0.0.1//media", FtpClientTest.AddressFolderCombine("ftp://127.0.0.1/", "/media"));
+        }
+
+        [Fact]
+        public void LangUtilsNames()
+        {
+            Assert.Equal("Bardzo dobry", LangUtils.GetAirQualityIndexName(0));
+            Assert.Equal("Bardzo zły", LangUtils.GetAirQualityIndexName(5));
+            Assert.Equal("Indeks jakości powietrza", LangUtils.GetAirQualityIndexName(6));
+
+            Assert.Equal("Pył zawieszony PM2.5" + Environment.NewLine + "(µg/m3)", LangUtils.GetAirQualityParamName(" pm2.5", true));
+            Assert.Equal("Tlenek węgla (mg/m3)", LangUtils.GetAirQualityParamName("co", false));
+            Assert.Equal("", LangUtils.GetAirQualityParamName("XX", false));
+
+            Assert.Equal("FadeInOutDelayed", LangUtils.GetEnumDescription(AnimationType.FADE_IN_OUT_WAIT));
+
+            RegionData region = new RegionData(1);
+            region.GetPlaylistsByNo(2).Name = "Rano";
+            Assert.Equal("Playlist 1 (Domyślny)", LangUtils.GetPlaylistName(region, 1));
+            Assert.Equal("Rano", LangUtils.GetPlaylistName(region, 2));
+        }
+    }
+}
