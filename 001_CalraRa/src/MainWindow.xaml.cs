@@ -1,7 +1,10 @@
+using CalraRa.Layout;
 using CalraRa.Utils;
 using MibeFen.Config;
 using System;
+using System.ComponentModel;
 using System.Windows;
+using System.Windows.Input;
 
 namespace CalraRa {
     /// <summary>
@@ -11,6 +14,7 @@ namespace CalraRa {
     public partial class MainWindow : Window {
 
         private bool fullScreenMode;
+        private bool layoutBuilt;
 
         public MainWindow() {
             InitializeComponent();
@@ -30,6 +34,31 @@ namespace CalraRa {
                 ResizeMode = ResizeMode.NoResize;
                 WindowState = WindowState.Maximized;
             }
+
+            LayoutManager.Instance.Set(canvas, clock, logo);
+        }
+
+        /// <summary>
+        /// The layout is built once the window has its size, so the regions start from the real
+        /// canvas size; the first resize also places the clock and the logo.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e) {
+            LayoutManager.Instance.BuildLayout();
+            LayoutManager.Instance.Start();
+            LayoutManager.Instance.ResizeLayout();
+            layoutBuilt = true;
+        }
+
+        private void Window_KeyDown(object sender, KeyEventArgs e) {
+            LayoutManager.Instance.KeyDown(sender, e);
+        }
+
+        private void Window_KeyUp(object sender, KeyEventArgs e) {
+            LayoutManager.Instance.KeyUp(sender, e);
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e) {
+            LayoutManager.Instance.Stop(true);
         }
 
         public bool IsFullScreenMode() {
@@ -39,6 +68,9 @@ namespace CalraRa {
         private void root_SizeChanged(object sender, SizeChangedEventArgs e) {
             canvas.Width = root.ActualWidth;
             canvas.Height = root.ActualHeight;
+            if (layoutBuilt) {
+                LayoutManager.Instance.ResizeLayout();
+            }
         }
     }
 }

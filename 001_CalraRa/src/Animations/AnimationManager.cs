@@ -19,7 +19,7 @@ namespace CalraRa.Animations
         private int region;
         ArrayList animations = new ArrayList();
 
-        private AnimationType defAnimation = AnimationType.FadeInOut;
+        private AnimationType defAnimation = AnimationType.FADE_IN_OUT;
         private double animDurationMSec = 2500;
         private double animSpeedRatio = 2.5;
 
@@ -53,7 +53,7 @@ namespace CalraRa.Animations
 
             AnimationType type = defAnimation;
 
-            if (defAnimation == AnimationType.Random)
+            if (defAnimation == AnimationType.RANDOM)
             {
                 Random rnd = new Random();
                 // Next excludes its upper bound, so the draw covers 2 up to one below the largest

@@ -50,10 +50,10 @@ namespace CalraRa.Animations
                     image.Visibility = Visibility.Visible;
                     switch (aspectRatioType)
                     {
-                        case AspectRatioType.DontChange:
+                        case AspectRatioType.PROPORTIONAL:
                             image.Stretch = Stretch.Uniform;
                             break;
-                        case AspectRatioType.UniformToFill:
+                        case AspectRatioType.UNIFORM_TO_FILL:
                             image.Stretch = Stretch.UniformToFill;
                             break;
                         default:
@@ -99,13 +99,13 @@ namespace CalraRa.Animations
         {
             switch (animationType)
             {
-                case ImageAnimationType.ZoomInOut:
+                case ImageAnimationType.RANDOM:
                     ZoomInOrOut();
                     break;
-                case ImageAnimationType.ZoomOut:
+                case ImageAnimationType.ZOOM_OUT:
                     ZoomOut();
                     break;
-                case ImageAnimationType.ZoomIn:
+                case ImageAnimationType.ZOOM_IN:
                     ZoomIn();
                     break;
             }
@@ -171,13 +171,13 @@ namespace CalraRa.Animations
         {
             switch (animationType)
             {
-                case ImageAnimationType.ZoomInOut:
+                case ImageAnimationType.RANDOM:
                     ZoomImage(RandomReal.Instance.RandomD(0.0, 1.0) < 0.5);
                     break;
-                case ImageAnimationType.ZoomOut:
+                case ImageAnimationType.ZOOM_OUT:
                     ZoomImage(true);
                     break;
-                case ImageAnimationType.ZoomIn:
+                case ImageAnimationType.ZOOM_IN:
                     ZoomImage(false);
                     break;
             }

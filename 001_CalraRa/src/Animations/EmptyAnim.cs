@@ -24,7 +24,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.Empty;
+            return AnimationType.NO_ANIMATION;
         }
     }
 }

@@ -41,7 +41,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FadeIn;
+            return AnimationType.FADE_IN;
         }
 
         private void animationCompleted(object sender, EventArgs e)

@@ -49,7 +49,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FadeInOut;
+            return AnimationType.FADE_IN_OUT;
         }
 
         private void FadeIn(UserControl uc, double duration, double speedRatio, double beginTime)

@@ -51,7 +51,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FadeInOutWait;
+            return AnimationType.FADE_IN_OUT_WAIT;
         }
 
         private void FadeIn(UserControl uc, double duration, double speedRatio, double beginTime)

@@ -58,7 +58,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FromBottom;
+            return AnimationType.FROM_BOTTOM;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FromLeft;
+            return AnimationType.FROM_LEFT;
         }
 
         private void animationCompleted(object sender, EventArgs e)

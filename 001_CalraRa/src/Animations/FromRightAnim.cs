@@ -43,7 +43,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FromRight;
+            return AnimationType.FROM_RIGHT;
         }
 
         private void animationCompleted(object sender, EventArgs e)

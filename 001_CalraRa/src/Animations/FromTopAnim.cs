@@ -59,7 +59,7 @@ namespace CalraRa.Animations
 
         public AnimationType getAnimationType()
         {
-            return AnimationType.FromTop;
+            return AnimationType.FROM_TOP;
         }
     }
 }

@@ -144,7 +144,7 @@ namespace CalraRa.Layout
         /// </summary>
         private void RefreshLayoutInterface(LayoutData layoutData)
         {
-            if (layoutData.layoutType == LayoutType.MULTIPLE_REGION_LAYOUT)
+            if (layoutData.layoutType == LayoutType.MULTIPLE_REGION)
             {
                 MakeSurfaceCount(layoutData.RegionLayoutDataItems.Count);
             }
@@ -161,55 +161,55 @@ namespace CalraRa.Layout
             LayoutType layoutTypeToApply = layoutData.layoutType;
 
             // A layout the licence plan does not allow falls back to one region; with no licence
-            // key the TRIAL plan is assumed.
-            if (!LicensePlanUtils.IsLayoutAvaliable(ConfigManager.Instance.LicenseKeyData != null ? ConfigManager.Instance.LicenseKeyData.Plan : LicensePlan.TRIAL, layoutData.layoutType))
+            // key the BASIC plan is assumed.
+            if (!LicensePlanUtils.IsLayoutAvaliable(ConfigManager.Instance.LicenseKeyData != null ? ConfigManager.Instance.LicenseKeyData.Plan : LicensePlan.BASIC, layoutData.layoutType))
             {
-                layoutTypeToApply = LayoutType.ONE_REGION_LAYOUT;
+                layoutTypeToApply = LayoutType.ONE_REGION;
             }
 
             switch (layoutTypeToApply)
             {
-                case LayoutType.ONE_REGION_LAYOUT:
+                case LayoutType.ONE_REGION:
                     layoutInterface = new OneRegionLayout();
                     break;
-                case LayoutType.LEFT_AND_CENTER_REGION_LAYOUT:
+                case LayoutType.LEFT_AND_CENTER_REGION:
                     layoutInterface = new LeftAndCenterRegionLayout();
                     break;
-                case LayoutType.RIGHT_AND_CENTER_REGION_LAYOUT:
+                case LayoutType.RIGHT_AND_CENTER_REGION:
                     layoutInterface = new RightAndCenterRegionLayout();
                     break;
 
-                case LayoutType.TOP_AND_CENTER_REGION_LAYOUT:
+                case LayoutType.TOP_AND_CENTER_REGION:
                     layoutInterface = new TopAndCenterRegionLayout();
                     break;
-                case LayoutType.BOTTOM_AND_CENTER_REGION_LAYOUT:
+                case LayoutType.BOTTOM_AND_CENTER_REGION:
                     layoutInterface = new BottomAndCenterRegionLayout();
                     break;
-                case LayoutType.BOTTOM_LEFT_LEFT_CENTER_REGION_LAYOUT:
+                case LayoutType.BOTTOM_LEFT_LEFT_CENTER_REGION:
                     layoutInterface = new BottomLeftLeftCenterRegionLayout(false);
                     break;
-                case LayoutType.LEFT_LEFT_CENTER_REGION_LAYOUT:
+                case LayoutType.LEFT_LEFT_CENTER_REGION:
                     layoutInterface = new LeftLeftCenterRegionLayout();
                     break;
-                case LayoutType.LEFT_BOTTOM_CENTER_REGION_LAYOUT:
+                case LayoutType.LEFT_BOTTOM_CENTER_REGION:
                     layoutInterface = new LeftBottomCenterRegionLayout();
                     break;
-                case LayoutType.TOP_BOTTOM_CENTER_REGION_LAYOUT:
+                case LayoutType.TOP_BOTTOM_CENTER_REGION:
                     layoutInterface = new TopBottomCenterRegionLayout();
                     break;
-                case LayoutType.BOTTOM_LEFT_LEFT_CENTER_REGION_LAYOUT2:
+                case LayoutType.LEFT_LEFT_BOTTOM_CENTER_REGION:
                     layoutInterface = new BottomLeftLeftCenterRegionLayout(true);
                     break;
 
-                case LayoutType.RIGHT_BOTTOM_CENTER_REGION_LAYOUT:
+                case LayoutType.BOTTOM_RIGHT_CENTER_REGION:
                     layoutInterface = new RightBottomCenterRegionLayout();
                     break;
 
-                case LayoutType.CENTER_AND_RIGHT_RIGHT_REGION_LAYOUT:
+                case LayoutType.CENTER_RIGHT_RIGHT_REGION:
                     layoutInterface = new CenterAndRightRightRegionLayout();
                     break;
 
-                case LayoutType.MULTIPLE_REGION_LAYOUT:
+                case LayoutType.MULTIPLE_REGION:
                     layoutInterface = new MultipleRegionLayout();
                     break;
                 default:
@@ -417,7 +417,7 @@ namespace CalraRa.Layout
                 ResizeLayout();
             }
 
-            if (ConfigManager.Instance.GetGeneralConfigData().FtpSyncType == FtpSyncType.MEDIA_PLAYER)
+            if (ConfigManager.Instance.GetGeneralConfigData().FtpSyncType == FtpSyncType.UPLOAD_SCREENSHOT)
             {
                 Screenshot();
             }

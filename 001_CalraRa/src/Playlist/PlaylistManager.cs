@@ -167,8 +167,8 @@ namespace CalraRa.Playlist
         }
 
         /// <summary>
-        /// Returns the next OnCommand item whose universe matches and whose channel value is above
-        /// 100. Channels are 1-based, so channel 1 reads DmxData[0], and channels outside 1..Length
+        /// Returns the next StartWhenReceivingPackage item whose universe matches and whose channel
+        /// value is above 100. Channels are 1-based, so channel 1 reads DmxData[0], and channels outside 1..Length
         /// are ignored.
         /// </summary>
         public PlaylistItem GetByArtnet(MibeFen.ArtNet.DmxInPacket dmxin)
@@ -195,7 +195,7 @@ namespace CalraRa.Playlist
                     return null;
 
                 PlaylistItem item = this.playlistData.Items[this.position];
-                if (item.ArtnetSynchronizationType == ItemSynchronizationType.OnCommand)
+                if (item.ArtnetSynchronizationType == ItemSynchronizationType.StartWhenReceivingPackage)
                 {
                     if (item.ArtnetChannel > 0 && item.ArtnetChannel <= dmxin.DmxData.Length)
                     {

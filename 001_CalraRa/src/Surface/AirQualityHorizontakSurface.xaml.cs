@@ -1,10 +1,8 @@
 using IxriTo.Enums;
-using MibeFen.Geometry;
 using MibeFen.Logging;
 using MibeFen.Utils;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
-using IxriTo.XmlTypes.Playlists;
 using CalraRa.Surface.Helpers;
 using System;
 using System.Collections.Generic;
@@ -28,7 +26,7 @@ namespace CalraRa.Surface
 
     private int region;
 	private static string[] supExtensions = { };
-	private AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.Five);
+	private AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.HorizontalLayout);
 
     private TextSurfaceLayoutData layoutData;
 
@@ -62,7 +60,7 @@ namespace CalraRa.Surface
     {
 		// Only the variant with PlaylistItemTypeParam 1 belongs to this horizontal layout, for
 		// either data source.
-		if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || playlistItem.PlaylistItemType == PlaylistItemType.AirQualityOpenWeather) && playlistItem.PlaylistItemTypeParam == 1)
+		if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) && playlistItem.PlaylistItemTypeParam == 1)
         return true;
 		
 

@@ -21,7 +21,7 @@ namespace CalraRa.Surface
 	/// </summary>
 	public partial class AirQualitySurface : UserControl, ISurface
 	{
-		private AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.Other);
+		private AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.TableLayout);
 		private SurfaceWithTextHelper surfaceHelper;
 		private BackImageAnimator backImageAnimator;
 		private bool isFinished = false;
@@ -62,7 +62,7 @@ namespace CalraRa.Surface
 			// Only type parameter 0 of the two air quality types is handled by this surface. Other
 			// parameter values are left for other surfaces.
 			if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || 
-				playlistItem.PlaylistItemType == PlaylistItemType.AirQualityOpenWeather) &&
+				playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) &&
 				playlistItem.PlaylistItemTypeParam == 0)
 			{
 				return true;
@@ -184,7 +184,7 @@ namespace CalraRa.Surface
 				if (!String.IsNullOrEmpty(photoName))
 				{
 					String photoPath = ConfigManager.Instance.FindFilePathOrRepo(photoName, region, filesPath);
-					if (backImageAnimator.OpenImage(photoPath, AspectRatioType.Free, layoutData.AutoBackground, mainCanv,
+					if (backImageAnimator.OpenImage(photoPath, AspectRatioType.FILL, layoutData.AutoBackground, mainCanv,
 						layoutData.BackgroundOpacity, Stretch.UniformToFill))
 					{
 						if (layoutData.ImageAnimations) backImageAnimator.ZoomIn();
@@ -234,7 +234,7 @@ namespace CalraRa.Surface
 				if (!String.IsNullOrEmpty(photoName))
 				{
 					String photoPath = ConfigManager.Instance.FindFilePathOrRepo(photoName, region, filesPath);
-					if (backImageAnimator.OpenImage(photoPath, AspectRatioType.Free, layoutData.AutoBackground, mainCanv, 
+					if (backImageAnimator.OpenImage(photoPath, AspectRatioType.FILL, layoutData.AutoBackground, mainCanv, 
 						layoutData.BackgroundOpacity, Stretch.UniformToFill))
 					{
 						if (layoutData.ImageAnimations) backImageAnimator.ZoomIn();

@@ -23,7 +23,7 @@ namespace CalraRa.Surface
         private SurfaceWithTextHelper surfaceHelper;
         bool isFinished = false;
         int region;
-        readonly AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.Dwupunktowa);
+        readonly AirSensorHelper sensorHelper = new AirSensorHelper(ParamAirQuality.VerticalLayout);
         private TextSurfaceLayoutData layoutData;
 
         public AirQualityVerticalSurface(int region)
@@ -49,7 +49,7 @@ namespace CalraRa.Surface
         {
             // Both data sources are accepted, but only when the item's type parameter matches the
             // variant passed to the sensor helper.
-            return (playlistItem.PlaylistItemType == PlaylistItemType.GiosApi || playlistItem.PlaylistItemType == PlaylistItemType.OpenWeatherMap) && playlistItem.PlaylistItemTypeParam == (int)ParamAirQuality.Dwupunktowa;
+            return (playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) && playlistItem.PlaylistItemTypeParam == (int)ParamAirQuality.VerticalLayout;
         }
 
         public string[] SupportedExtensions()
@@ -91,7 +91,7 @@ namespace CalraRa.Surface
                 // Hides borders whose text is still empty, so the cleared parameter rows stay out
                 // of sight until data arrives.
                 surfaceHelper.HideEmptyBorders();
-                if (playlistItem.PlaylistItemType == PlaylistItemType.GiosApi)
+                if (playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios)
                 {
                     // ExtraDataString is expected to end with "-<stationId>"; only the text after
                     // the last dash is parsed. No dash makes LastIndexOf return -1 and the whole

@@ -6,7 +6,6 @@ using IxriTo.XmlTypes.Layout;
 using MibeFen;
 using IxriTo.Utils;
 using MibeFen.Logging;
-using IxriTo.ProjectConstants;
 using MibeFen.Config;
 using IxriTo.Enums;
 using CalraRa.Animations;
@@ -52,7 +51,7 @@ namespace CalraRa.Surface
             switch (playlistItem.PlaylistItemType)
             {
                 case PlaylistItemType.DateAndTime:
-                case PlaylistItemType.CountDownTime:
+                case PlaylistItemType.Countdown:
                 case PlaylistItemType.RandomNumber:
                     return true;
                 default:
@@ -89,7 +88,7 @@ namespace CalraRa.Surface
             switch (playlistItem.PlaylistItemType)
             {
                 case PlaylistItemType.RandomNumber:
-                case PlaylistItemType.CountDownTime:
+                case PlaylistItemType.Countdown:
                 case PlaylistItemType.DateAndTime:
                     // All three accepted item types read the background from FileName2; any other
                     // type leaves the name empty.
@@ -101,7 +100,7 @@ namespace CalraRa.Surface
                 string backgroundFileNamePath = ConfigManager.Instance.FindFilePathOrRepo(backgroundFileName, this.region, filesPath);
                 // The animation runs only if the image opened; a failed open still counts as
                 // having a background for the border styling below.
-                if (backImageAnimator.OpenImage(backgroundFileNamePath, AspectRatioType.Ignore, textSurfaceLayoutData.AutoBackground, this.mainCanv, textSurfaceLayoutData.BackgroundOpacity, System.Windows.Media.Stretch.UniformToFill))
+                if (backImageAnimator.OpenImage(backgroundFileNamePath, AspectRatioType.FILL, textSurfaceLayoutData.AutoBackground, this.mainCanv, textSurfaceLayoutData.BackgroundOpacity, System.Windows.Media.Stretch.UniformToFill))
                 {
                     this.backImageAnimator.RunAnimation(textSurfaceLayoutData.ImageAnimationsV2);
                 }
@@ -125,7 +124,7 @@ namespace CalraRa.Surface
                         this.origTime = "<time>";
                         this.origDesc = "<dateformat(dddd, dd MMMM yyyy)>";
                         break;
-                    case PlaylistItemType.CountDownTime:
+                    case PlaylistItemType.Countdown:
                         // ExtraDataString is embedded unchanged as the markup argument, so its
                         // format is whatever TextMarkupUtil expects.
                         this.origTime = "<countdowntime(" + playlistItem.ExtraDataString + ")>";

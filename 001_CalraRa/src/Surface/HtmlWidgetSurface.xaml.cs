@@ -10,8 +10,6 @@ using IxriTo.XmlTypes;
 using IxriTo.Enums;
 using System.Threading.Tasks;
 using System.Threading;
-using XamControl;
-using EltenoBasicPlayerMaked.Surface;
 using System.Runtime.InteropServices;
 using System.Windows.Threading;
 using System.IO;
@@ -29,7 +27,7 @@ namespace CalraRa.Surface
         {
             get
             {
-                if (currentPlaylistItem == null || currentPlaylistItem.PlaylistItemType != PlaylistItemType.Browser)
+                if (currentPlaylistItem == null || currentPlaylistItem.PlaylistItemType != PlaylistItemType.YoutubeFilm)
                 {
                     return false;
                 }
@@ -49,7 +47,7 @@ namespace CalraRa.Surface
         {
             get
             {
-                if ((currentPlaylistItem.PlaylistItemType == PlaylistItemType.Webpage || currentPlaylistItem.PlaylistItemType == PlaylistItemType.WebTextPage)
+                if ((currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlUrl || currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlWidget)
                     && param2WithDuration.Contains(currentPlaylistItem.PlaylistItemTypeParam2))
                 {
                     return true;
@@ -115,9 +113,9 @@ namespace CalraRa.Surface
 
         public bool IsSupported(PlaylistItem playlistItem)
         {
-            if (playlistItem.PlaylistItemType == PlaylistItemType.WebTextPage ||
-                playlistItem.PlaylistItemType == PlaylistItemType.Webpage ||
-                playlistItem.PlaylistItemType == PlaylistItemType.Browser)
+            if (playlistItem.PlaylistItemType == PlaylistItemType.HtmlWidget ||
+                playlistItem.PlaylistItemType == PlaylistItemType.HtmlUrl ||
+                playlistItem.PlaylistItemType == PlaylistItemType.YoutubeFilm)
             {
                 return true;
             }
@@ -144,7 +142,7 @@ namespace CalraRa.Surface
                 // The page is reloaded only for a different item or when the last load is more
                 // than 3 minutes old. Otherwise the loaded page and its scroll state are kept, and
                 // Open only logs.
-                if (currentPlaylistItem == null || currentPlaylistItem.IsDifferent(playlistItem) ||
+                if (currentPlaylistItem == null || currentPlaylistItem.IsDifferent(playlistItem, false) ||
                     currentUriTime.AddMinutes(3) < DateTime.Now)
                 {
                     // The readiness flags are cleared before Load, so the FrameLoadEnd of the new
@@ -163,7 +161,7 @@ namespace CalraRa.Surface
 
                     switch (playlistItem.PlaylistItemType)
                     {
-                        case PlaylistItemType.WebTextPage:
+                        case PlaylistItemType.HtmlWidget:
                             // The file name comes from the control's Name, so two surfaces with
                             // the same Name write the same temp file.
                             string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), this.Name + ".html");
@@ -204,7 +202,7 @@ namespace CalraRa.Surface
 
                             break;
 
-                        case PlaylistItemType.Browser:
+                        case PlaylistItemType.YoutubeFilm:
 
                             // The video id is read from the "v" query parameter. For example,
                             // ".../watch?v=abc" gives ".../embed/abc?autoplay=1". Without a "v"
@@ -218,7 +216,7 @@ namespace CalraRa.Surface
 
                             break;
 
-                        case PlaylistItemType.Webpage:
+                        case PlaylistItemType.HtmlUrl:
 
                             ChromiumWebBrowser1.Load(playlistItem.ExtraDataString);
 
@@ -244,7 +242,7 @@ namespace CalraRa.Surface
                 }
                 else
                 {
-                    LogWriter.Instance.Msg(LogWriter.LOG_LEVELS.DEBUG, this, "Is open / no action: " + playlistItem.ExtraDataString, false);
+                    LogWriter.Instance.Msg(-1, this, "Is open / no action: " + playlistItem.ExtraDataString, false);
                 }
 
                 return true;
@@ -260,7 +258,7 @@ namespace CalraRa.Surface
         public void Start()
         {
 
-            LogWriter.Instance.Msg(LogWriter.LOG_LEVELS.DEBUG, this, "Start", false);
+            LogWriter.Instance.Msg(-1, this, "Start", false);
 
             ChromiumWebBrowser1.Visibility = System.Windows.Visibility.Visible;
 
@@ -275,7 +273,7 @@ namespace CalraRa.Surface
             if (ChromiumWebBrowser1.IsLoaded && currentPlaylistItem != null && currentPlaylistItem.PlaylistItemTypeParam2 > 0)
             {
                 // scroll
-                if (currentPlaylistItem.PlaylistItemType == PlaylistItemType.Webpage || currentPlaylistItem.PlaylistItemType == PlaylistItemType.WebTextPage)
+                if (currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlUrl || currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlWidget)
                 {
                     // ha már betöltötte a HtmlWidgetSurface, indítsuk a scroll-t
                     currentUriTime = DateTime.Now;
@@ -285,7 +283,7 @@ namespace CalraRa.Surface
 
             if (currentPlaylistItem != null)
             {
-                if (currentPlaylistItem.PlaylistItemType == PlaylistItemType.Webpage || currentPlaylistItem.PlaylistItemType == PlaylistItemType.WebTextPage)
+                if (currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlUrl || currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlWidget)
                 {
                     // PlaylistItemTypeParam 1 opens the on-screen keyboard. The flag remembers
                     // this so Stop closes only a keyboard that was opened here.
@@ -305,7 +303,7 @@ namespace CalraRa.Surface
             if (ChromiumWebBrowser1.IsBrowserInitialized)
             {
 
-                if (currentPlaylistItem != null && currentPlaylistItem.PlaylistItemType == PlaylistItemType.Browser)
+                if (currentPlaylistItem != null && currentPlaylistItem.PlaylistItemType == PlaylistItemType.YoutubeFilm)
                 {
                     // Reloads the Browser item with "watch?v=" turned into "embed/", without
                     // autoplay. This happens before currentPlaylistItem is cleared.
@@ -557,7 +555,7 @@ namespace CalraRa.Surface
         {
             // A resize during the scroll of a Webpage ends the item, because the scroll distance
             // was based on the old size.
-            if (ChromiumWebBrowser1.IsLoaded && currentPlaylistItem != null && currentPlaylistItem.PlaylistItemType == PlaylistItemType.Webpage
+            if (ChromiumWebBrowser1.IsLoaded && currentPlaylistItem != null && currentPlaylistItem.PlaylistItemType == PlaylistItemType.HtmlUrl
                     && _scrollStarted)
             {
                 isFinished = true;
@@ -584,7 +582,7 @@ namespace CalraRa.Surface
             catch (InvalidOperationException) { return null; }
             catch (Exception ex)
             {
-                LogWriter.Instance.Msg(LogWriter.LOG_LEVELS.DEBUG, this, "SafeEvalAsync error: " + ex, false);
+                LogWriter.Instance.Msg(-1, this, "SafeEvalAsync error: " + ex, false);
                 return null;
             }
         }

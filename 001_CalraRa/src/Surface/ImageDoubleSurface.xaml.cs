@@ -3,7 +3,6 @@ using System.Windows;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
 using MibeFen.Logging;
-using IxriTo.ProjectConstants;
 using MibeFen.Config;
 using IxriTo.Enums;
 
@@ -71,22 +70,22 @@ namespace CalraRa.Surface
             // thirds and the second one third.
             switch (paramImgDouble)
             {
-                case ParamImageDouble.Img1Third_Img2TwoThird:
+                case ParamImageDouble.Proportions25To75:
                     this.col1.Width = new GridLength(1, GridUnitType.Star);
                     this.col2.Width = new GridLength(3, GridUnitType.Star);
                     break;
 
-                case ParamImageDouble.Img1Third_Img2Third:
+                case ParamImageDouble.Proportions33To66:
                     this.col1.Width = new GridLength(1, GridUnitType.Star);
                     this.col2.Width = new GridLength(2, GridUnitType.Star);
                     break;
 
-                case ParamImageDouble.Img1TwoThird_Img2Third:
+                case ParamImageDouble.Proportions66To33:
                     this.col1.Width = new GridLength(2, GridUnitType.Star);
                     this.col2.Width = new GridLength(1, GridUnitType.Star);
                     break;
 
-                case ParamImageDouble.Img1ThreeThird_Img2Third:
+                case ParamImageDouble.Proportions75To25:
                     this.col1.Width = new GridLength(3, GridUnitType.Star);
                     this.col2.Width = new GridLength(1, GridUnitType.Star);
                     break;
@@ -104,15 +103,15 @@ namespace CalraRa.Surface
             surfaceHelper.Prepare(textSurfaceLayoutData, System.Windows.TextAlignment.Left, null);
             try
             {
-                // Keep letterboxes each image inside its column, KeepFill crops it to cover the
+                // PROPORTIONAL letterboxes each image inside its column, UNIFORM_TO_FILL crops it to cover the
                 // column, and anything else stretches it and distorts the aspect ratio.
                 switch (textSurfaceLayoutData.AspectRatioType)
                 {
-                    case AspectRatioType.Keep:
+                    case AspectRatioType.PROPORTIONAL:
                         this.image.Stretch = System.Windows.Media.Stretch.Uniform;
                         this.image2.Stretch = System.Windows.Media.Stretch.Uniform;
                         break;
-                    case AspectRatioType.KeepFill:
+                    case AspectRatioType.UNIFORM_TO_FILL:
                         this.image.Stretch = System.Windows.Media.Stretch.UniformToFill;
                         this.image2.Stretch = System.Windows.Media.Stretch.UniformToFill;
                         break;

@@ -5,16 +5,10 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 
 using MibeFen;
-using MibeFen.Common;
 using MibeFen.Config;
-using MibeFen.Helpers;
 using MibeFen.Logging;
-using MibeFen.Modals;
 using IxriTo.Enums;
-using IxriTo.Surface;
 using IxriTo.XmlTypes;
-using CalraRaCommunication;
-using CalraRa.ServiceControl;
 using CalraRa.Animations;
 using CalraRa.Surface.Helpers;
 using IxriTo;

@@ -11,11 +11,8 @@ using IxriTo.XmlTypes.Layout;
 using MibeFen.Config;
 using MibeFen.Utils;
 using MibeFen.ArtNet;
-using MibeFen.TelnetCmd;
 using CalraRa.Surface.Helpers;
 using CalraRa.Utils;
-using CalraRa.WindowSteps;
-using CalraRa.Effects;
 using CalraRa.Animations;
 
 namespace CalraRa.Surface
@@ -78,8 +75,8 @@ namespace CalraRa.Surface
                     layout = playlistItem.textSurfaceLayoutData;
                 }
             }
-            // Only SimpleButton entries become carousel items.
-            var interactiveButtonsFlow = playlistItem.interactiveButtons.FindAll(n => n.ButtonType == InteractiveButtonType.SimpleButton);
+            // Only MENU_BUTTON entries become carousel items.
+            var interactiveButtonsFlow = playlistItem.interactiveButtons.FindAll(n => n.ButtonType == InteractiveButtonType.MENU_BUTTON);
             this.interactiveHelper.PrepareMenuSurfaceCarousel (interactiveButtonsFlow, (ParamInteractiveMenu)playlistItem.PlaylistItemTypeParam, layout, this.region, this.carousel);
             // A stored selection that is out of range, or -1, falls back to the first item.
             if (playlistItem.selectedIndex > -1 && playlistItem.selectedIndex < this.carousel.Items.Count)
@@ -95,7 +92,7 @@ namespace CalraRa.Surface
             if (!string.IsNullOrEmpty(backFile))
             {
                 string backFilePath = ConfigManager.Instance.FindFilePathOrRepo(backFile, this.region, filesPath);
-                if (this.backImageAnimator.OpenImage(backFilePath, AspectRatioType.IgnoreRatio, layout.AutoBackground, this.mainCanv, layout.BackgroundOpacity, Stretch.UniformToFill))
+                if (this.backImageAnimator.OpenImage(backFilePath, AspectRatioType.FILL, layout.AutoBackground, this.mainCanv, layout.BackgroundOpacity, Stretch.UniformToFill))
                 {
                     if (layout.ImageAnimations)
                     {
@@ -122,7 +119,7 @@ namespace CalraRa.Surface
                 this.carousel.VisualMode = Syncfusion.Windows.Shared.VisualMode.CustomPath;
 
                 var playParam = (ParamInteractiveMenu)playlistItem.PlaylistItemTypeParam;
-                if (playParam == ParamInteractiveMenu.CarouselRepeat)
+                if (playParam == ParamInteractiveMenu.CarouselLoop)
                 {
                     this.carousel.EnableLooping = true;
                 }
@@ -135,27 +132,6 @@ namespace CalraRa.Surface
 
                 switch ((ParamInteractiveMenu)playlistItem.PlaylistItemTypeParam)
                 {
-                    case ParamInteractiveMenu.CarouselTitleDescLeft:
-                        {
-                            Grid.SetColumn(this.viewDesc, 1);
-                            Grid.SetRow(this.viewDesc, 3);
-
-                            // With 4 rows, Count - 3 = 1, so the description spans only the menu
-                            // row, beside the carousel. Its own row is collapsed to 0.
-                            Grid.SetRowSpan(this.viewDesc, this.grid.RowDefinitions.Count - 3);
-                            Grid.SetColumnSpan(this.viewDesc, 1);
-                            descrow.Height = new GridLength(0, GridUnitType.Pixel);
-                            break;
-                        }
-                    case ParamInteractiveMenu.CarouselTitleDescRight:
-                        {
-                            Grid.SetColumn(this.viewDesc, 0);
-                            Grid.SetRow(this.viewDesc, 3);
-                            Grid.SetRowSpan(this.viewDesc, this.grid.RowDefinitions.Count - 3);
-                            Grid.SetColumnSpan(this.viewDesc, 1);
-                            descrow.Height = new GridLength(0, GridUnitType.Pixel);
-                            break;
-                        }
                     default:
                         {
                             Grid.SetColumn(this.viewDesc, 0);

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CalraRa.Surface.Helpers;
 using IxriTo.XmlTypes;
-using MibeFen.DataTypes;
 using MibeFen.Config;
 using MibeFen.Logging;
 using IxriTo.XmlTypes.Layout;
@@ -92,7 +91,7 @@ namespace CalraRa.Surface
 
                 // Only buttons of type InteractiveMenu are placed on this page; other button types
                 // are ignored.
-                List<InteractiveButtonData> intMenu = playlistItem.interactiveButtons.FindAll(n => n.ButtonType == InteractiveButtonType.InteractiveMenu);
+                List<InteractiveButtonData> intMenu = playlistItem.interactiveButtons.FindAll(n => n.ButtonType == InteractiveButtonType.MENU_BUTTON);
                 interactiveHelper.PrepareMenuSurfaceGrid(intMenu, (ParamInteractiveMenu)playlistItem.PlaylistItemTypeParam, textLayout, region);
 
                 surfaceHelper.Prepare(textLayout, System.Windows.TextAlignment.Center, mainCanv);
@@ -105,7 +104,7 @@ namespace CalraRa.Surface
 
                     // The zoom animation only runs when the image opened and animations are
                     // enabled.
-                    if (backImageAnimator.OpenImage(path, AspectRatioType.Keep, textLayout.AutoBackground, mainCanv, textLayout.BackgroundOpacity, System.Windows.Media.Stretch.UniformToFill))                      
+                    if (backImageAnimator.OpenImage(path, AspectRatioType.FILL, textLayout.AutoBackground, mainCanv, textLayout.BackgroundOpacity, System.Windows.Media.Stretch.UniformToFill))                      
                         if (textLayout.ImageAnimations) backImageAnimator.ZoomIn();
                     // Borders behind the text become semi-transparent over a background image, and
                     // fully transparent when there is none.
@@ -125,7 +124,7 @@ namespace CalraRa.Surface
                 surfaceHelper.DataIsSet(0);
                 switch((ParamInteractiveMenu)(playlistItem.PlaylistItemTypeParam))
                 {
-                    case ParamInteractiveMenu.Description_AND_OneColumn:
+                    case ParamInteractiveMenu.Left1Col:
                         Grid.SetColumn(viewDesc, 1);
                         Grid.SetRow(viewDesc, 3);
                         // With four rows and the description starting at row 3, the span is 4 - 3
@@ -136,7 +135,7 @@ namespace CalraRa.Surface
                         // row collapses.
                         descrow.Height = new GridLength(0, GridUnitType.Pixel);
                         break;
-                    case ParamInteractiveMenu.OneColumn_AND_Description:
+                    case ParamInteractiveMenu.Right1Col:
                         Grid.SetColumn(viewDesc, 0);
                         Grid.SetRow(viewDesc, 3);
                         Grid.SetRowSpan(viewDesc, grid.RowDefinitions.Count - 3);

@@ -82,7 +82,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             PlaylistItemType type = playlistItem.PlaylistItemType;
-            if (type == PlaylistItemType.PdfDocFormsSequence)
+            if (type == PlaylistItemType.PdfFile)
             {
                 return true;
             }

@@ -61,6 +61,7 @@ namespace CalraRa.Surface
             pdfViewer.PageOrganizerSettings.IsIconVisible = false;
             pdfViewer.EnableRedactionTool = false;
             pdfViewer.FormSettings.IsIconVisible = false;
+            pdfViewer.DocumentLoaded += PdfViewer_DocumentLoaded;
 
         }
 
@@ -116,9 +117,9 @@ namespace CalraRa.Surface
 
         public bool IsSupported(PlaylistItem playlistItem)
         {
-            if (playlistItem.PlaylistItemType == PlaylistItemType.PDF ||
-                playlistItem.PlaylistItemType == PlaylistItemType.Document ||
-                playlistItem.PlaylistItemType == PlaylistItemType.Presentation)
+            if (playlistItem.PlaylistItemType == PlaylistItemType.PdfFile ||
+                playlistItem.PlaylistItemType == PlaylistItemType.Documents ||
+                playlistItem.PlaylistItemType == PlaylistItemType.PowerPointFile)
             {
                 return true;
             }
@@ -152,10 +153,10 @@ namespace CalraRa.Surface
 
                 // Conversion returns the .pdf path beside the source even if conversion failed, so
                 // the existence check below covers that case too.
-                if(playlistItem.PlaylistItemType == PlaylistItemType.Presentation)
+                if(playlistItem.PlaylistItemType == PlaylistItemType.PowerPointFile)
                     filename = PptxToPdf(filename);
 
-                if (playlistItem.PlaylistItemType == PlaylistItemType.Document)
+                if (playlistItem.PlaylistItemType == PlaylistItemType.Documents)
                     filename = DocumentToPdf(filename);
 
                 if (!File.Exists(filename))
@@ -167,10 +168,8 @@ namespace CalraRa.Surface
                 // the next Open after a Stop always reloads.
                 if (!currentFilename.Equals(filename))
                 {
+                    // DocumentLoaded (wired once in the constructor) goes to the first page of the range.
                     pdfViewer.Load(filename);
-                    // A new handler is added on every load and none is removed, so after several
-                    // files each DocumentLoaded event runs GoToPage more than once.
-                    pdfViewer.DocumentLoaded += (s,e) => GoToPage(fromPageNumber > 0 ? fromPageNumber - 1 : 0,false);
                     currentFilename = filename;
                 }
 

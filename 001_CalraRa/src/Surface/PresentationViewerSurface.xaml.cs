@@ -1,5 +1,4 @@
 using MibeFen.Config;
-using MibeFen.Geometry;
 using MibeFen.Logging;
 using MibeFen.Utils;
 using IxriTo.XmlTypes;
@@ -84,7 +83,7 @@ namespace CalraRa.Surface
     {
       switch (playlistItem.PlaylistItemType)
       {
-		case IxriTo.Enums.PlaylistItemType.PresentationPps:
+		case IxriTo.Enums.PlaylistItemType.XpsFile:
           return true;
       }
 	  

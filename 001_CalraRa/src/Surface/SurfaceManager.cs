@@ -126,7 +126,7 @@ namespace CalraRa.Surface
 			menuIsShowed = false;
 			switch (regionData.RegionType)
 			{
-				case RegionType.TEXT:
+				case RegionType.INTERACTIVE_SCREEN:
 					{
 						RowDefinition rowDefinition = playerSurfaceUC.menuRowTop;
 						if (regionData.InteractiveMenuBottom)
@@ -183,7 +183,7 @@ namespace CalraRa.Surface
 		private bool CheckPlaylistChanged(bool currItemFinished)
 		{
 			regionData = ConfigManager.Instance.GetRegionData(region);
-			bool flag = playlistManager != null && playlistManager.IsLastItem(currentPlaylistItem, regionData.RegionType == RegionType.TEXT);
+			bool flag = playlistManager != null && playlistManager.IsLastItem(currentPlaylistItem, regionData.RegionType == RegionType.INTERACTIVE_SCREEN);
 			int currPlaylistNo = ((playlistManager != null) ? playlistManager.Playlist : (-1));
 			int num = GetActivePlaylist(currItemFinished, flag, currPlaylistNo);
 			// The manager is rebuilt when either the source region or the playlist number changes.
@@ -239,7 +239,7 @@ namespace CalraRa.Surface
 						num2 = 0;
 					}
 					int num3 = list[num2];
-					if (ConfigManager.Instance.GetPlaylistData(GetRegionForPlaylist(), num3, true).HasActiveItems(regionData.RegionType == RegionType.TEXT))
+					if (ConfigManager.Instance.GetPlaylistData(GetRegionForPlaylist(), num3, true).HasActiveItems(regionData.RegionType == RegionType.INTERACTIVE_SCREEN))
 					{
 						return num3;
 					}
@@ -269,8 +269,17 @@ namespace CalraRa.Surface
 			}
 		}
 
+		/// <summary>
+		/// Applies the region's part of the current layout (colour, margins, menu); an item with its
+		/// own layout keeps it.
+		/// </summary>
 		public void RefreshSurfaceLayout()
 		{
+			playerSurfaceUC.RefreshRegionLayout();
+			if (currentPlaylistItem != null && currentPlaylistItem.textSurfaceLayoutData.UseThisInsteadDefaults)
+			{
+				playerSurfaceUC.RefreshRegionLayout(currentPlaylistItem.textSurfaceLayoutData);
+			}
 		}
 
 		public void Start()
@@ -295,7 +304,7 @@ namespace CalraRa.Surface
 			{
 				dispatcherTimer.Stop();
 			}
-			// A null current item makes the next text-region tick start again from the home
+			// A null current item makes the next interactive-region tick start again from the home
 			// screen.
 			currentPlaylistItem = null;
 		}
@@ -344,7 +353,7 @@ namespace CalraRa.Surface
 					// copy of it differs, or when it is no longer active. It also waits until
 					// speech for its GuidId has completed, and LoopPause holds it on screen.
 					// Example: num = 8 ends it once the tick is more than 8000 ms past lastPlayTC.
-					if (!LoopPause && ((lastPlayTC + Convert.ToUInt64(num * 1000) < currentTC) || currentPlaylistItem.IsDifferent(playlistManager.GetItemByGuid(currentPlaylistItem.GuidId)) || !playlistManager.IsNowActive(currentPlaylistItem.GuidId)) && SpeechSynthesis.Instance.Completed(textToRead))
+					if (!LoopPause && ((lastPlayTC + Convert.ToUInt64(num * 1000) < currentTC) || currentPlaylistItem.IsDifferent(playlistManager.GetItemByGuid(currentPlaylistItem.GuidId), false) || !playlistManager.IsNowActive(currentPlaylistItem.GuidId)) && SpeechSynthesis.Instance.Completed(textToRead))
 					{
 						flag = true;
 					}
@@ -378,7 +387,7 @@ namespace CalraRa.Surface
 			}
 			switch (regionData.RegionType)
 			{
-				case RegionType.TEXT:
+				case RegionType.INTERACTIVE_SCREEN:
 					{
 						if (currentPlaylistItem == null)
 						{
@@ -388,7 +397,7 @@ namespace CalraRa.Surface
 						{
 							break;
 						}
-						// In text regions an ended item first follows an auto-go-to next button,
+						// In interactive regions an ended item first follows an auto-go-to next button,
 						// then a carousel or back step. It loops only after
 						// InteractiveScreensaverSec of inactivity, which enters screensaver mode.
 						if (!screenSaverMode)
@@ -456,7 +465,7 @@ namespace CalraRa.Surface
 				return false;
 			}
 			string currentItemGuid = ((currentPlaylistItem != null) ? currentPlaylistItem.GuidId : "");
-			PlaylistItem nextItem = playlistManager.GetNextItem(currentItemGuid, regionData.RegionType == RegionType.TEXT);
+			PlaylistItem nextItem = playlistManager.GetNextItem(currentItemGuid, regionData.RegionType == RegionType.INTERACTIVE_SCREEN);
 			if (nextItem != null && PlayItem(nextItem))
 			{
 				return true;
@@ -470,7 +479,7 @@ namespace CalraRa.Surface
 			{
 				return false;
 			}
-			PlaylistItem priorItem = playlistManager.GetPriorItem(regionData.RegionType == RegionType.TEXT);
+			PlaylistItem priorItem = playlistManager.GetPriorItem(regionData.RegionType == RegionType.INTERACTIVE_SCREEN);
 			return PlayItem(priorItem);
 		}
 
@@ -517,17 +526,18 @@ namespace CalraRa.Surface
 		private bool PlayItem(PlaylistItem playlistItem)
 		{
 			// Replaying the same unchanged static item does not reload it. Only the timer and the
-			// watchdog are refreshed, and false tells the caller nothing new started.
-			if (playlistItem != null && currentPlaylistItem != null && playlistItem.GuidId == currentPlaylistItem.GuidId && !playlistItem.IsDifferent(currentPlaylistItem, ignoreShowParams: true) && !playerSurfaceUC.HasDuration() && !playerSurfaceUC.HasError() && playerSurfaceUC.IsStatic())
+			// watchdog are refreshed, and false tells the caller nothing new started. RSS and
+			// edu items count as changed once their time is up, so they show their next entry.
+			if (playlistItem != null && currentPlaylistItem != null && playlistItem.GuidId == currentPlaylistItem.GuidId && !playlistItem.IsDifferent(currentPlaylistItem, isTimeEnd: true) && !playerSurfaceUC.HasDuration() && !playerSurfaceUC.HasError() && playerSurfaceUC.IsStatic())
 			{
 				lastPlayTC = GetTickCount64();
 				Watchdog.Instance.Heartbeat();
 				return false;
 			}
 			bool result = false;
-			if (regionData.RegionType == RegionType.TEXT)
+			if (regionData.RegionType == RegionType.INTERACTIVE_SCREEN)
 			{
-				// In text regions, an item reached by looping starts a fresh navigation, so the
+				// In interactive regions, an item reached by looping starts a fresh navigation, so the
 				// back stack is cleared.
 				if (ShowPlaylistItem(playlistItem, prepareAfterItem: true, addToBackItems: false))
 				{
@@ -570,9 +580,9 @@ namespace CalraRa.Surface
 				screenSaverMode = false;
 				if (currentPlaylistItem != null)
 				{
-					// selectedIndex is the position, among BUTTON-type buttons only, of the button
+					// selectedIndex is the position, among MENU_BUTTON buttons only, of the button
 					// leading back to the previous item. It is -1 when no button does.
-					playlistItem.selectedIndex = playlistItem.interactiveButtons.Where((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.BUTTON).ToList().FindIndex((InteractiveButtonData n) => n.PlaylistItemGuid == currentPlaylistItem.GuidId);
+					playlistItem.selectedIndex = playlistItem.interactiveButtons.Where((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.MENU_BUTTON).ToList().FindIndex((InteractiveButtonData n) => n.PlaylistItemGuid == currentPlaylistItem.GuidId);
 				}
 				SpeechSynthesis.Instance.CancelSpeak();
 				// Back-stack rules: reaching the main item empties it; returning to the last
@@ -589,7 +599,7 @@ namespace CalraRa.Surface
 				{
 					backPlaylistItems.Add(currentPlaylistItem);
 				}
-				if (playlistItem.ArtnetSynchronizationType == ItemSynchronizationType.START)
+				if (playlistItem.ArtnetSynchronizationType == ItemSynchronizationType.SendSyncOnItemLaunch)
 				{
 					ArtNetEngine.Instance.SendDMX((short)playlistItem.ArtnetUniverse, (short)playlistItem.ArtnetChannel, byte.MaxValue);
 				}
@@ -704,7 +714,7 @@ namespace CalraRa.Surface
 				{
 					layoutSettings = currentPlaylistItem.textSurfaceLayoutData;
 				}
-				List<InteractiveButtonData> source = currentPlaylistItem.interactiveButtons.FindAll((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.POSITION);
+				List<InteractiveButtonData> source = currentPlaylistItem.interactiveButtons.FindAll((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.POSITION_BUTTON);
 				interactiveHelper.PreparePositionButtons(playerSurfaceUC.canvas, source, layoutSettings, region);
 			}
 		}
@@ -729,7 +739,7 @@ namespace CalraRa.Surface
 				}
 				if (flag)
 				{
-					InteractiveButtonData buttonData = interactiveHelper.GetButtonData(InteractiveButtonType.GO_HOME, null, regionData, textSurfaceLayoutData);
+					InteractiveButtonData buttonData = interactiveHelper.GetButtonData(InteractiveButtonType.HOME_BUTTON, null, regionData, textSurfaceLayoutData);
 					buttonData.MarginX = 0;
 					buttonData.MarginY = 0;
 					buttonData.PlaylistItemGuid = playlistManager.GetMainItem().GuidId;
@@ -739,13 +749,13 @@ namespace CalraRa.Surface
 				{
 					if (backPlaylistItems.HasItems())
 					{
-						list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.GO_BACK, null, regionData, textSurfaceLayoutData, backPlaylistItems.GetLast().GuidId, 1));
+						list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.PREV_BUTTON, null, regionData, textSurfaceLayoutData, backPlaylistItems.GetLast().GuidId, 1));
 					}
 					if (currentPlaylistItem != null)
 					{
 						if (currentPlaylistItem.GetNextButtonData() != null && !string.IsNullOrEmpty(currentPlaylistItem.GetNextButtonData().PlaylistItemGuid))
 						{
-							list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.GO_NEXT, currentPlaylistItem.GetNextButtonData(), regionData, textSurfaceLayoutData, currentPlaylistItem.GetNextButtonData().PlaylistItemGuid, 2));
+							list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.NEXT_BUTTON, currentPlaylistItem.GetNextButtonData(), regionData, textSurfaceLayoutData, currentPlaylistItem.GetNextButtonData().PlaylistItemGuid, 2));
 						}
 						else
 						{
@@ -755,16 +765,16 @@ namespace CalraRa.Surface
 								InteractiveButtonData obj = new InteractiveButtonData();
 								obj.Copy(nextIfCarousel);
 								obj.Image = "";
-								obj.ButtonType = InteractiveButtonType.GO_NEXT;
-								list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.GO_NEXT, obj, regionData, textSurfaceLayoutData, obj.PlaylistItemGuid, 2));
+								obj.ButtonType = InteractiveButtonType.NEXT_BUTTON;
+								list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.NEXT_BUTTON, obj, regionData, textSurfaceLayoutData, obj.PlaylistItemGuid, 2));
 							}
 						}
-						InteractiveButtonData buttonData2 = interactiveHelper.GetButtonData(InteractiveButtonType.LIKE, null, regionData, textSurfaceLayoutData, "", 4);
+						InteractiveButtonData buttonData2 = interactiveHelper.GetButtonData(InteractiveButtonType.LIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 4);
 						if (buttonData2 != null)
 						{
 							list.Add(buttonData2);
 						}
-						InteractiveButtonData buttonData3 = interactiveHelper.GetButtonData(InteractiveButtonType.DISLIKE, null, regionData, textSurfaceLayoutData, "", 5);
+						InteractiveButtonData buttonData3 = interactiveHelper.GetButtonData(InteractiveButtonType.DISLIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 5);
 						if (buttonData3 != null)
 						{
 							list.Add(buttonData3);
@@ -830,21 +840,21 @@ namespace CalraRa.Surface
 			}
 			InteractiveButtonType buttonType = buttonData.ButtonType;
 			// Like and dislike only log a vote. The screen stays as it is.
-			if (buttonType == InteractiveButtonType.LIKE || buttonType == InteractiveButtonType.DISLIKE)
+			if (buttonType == InteractiveButtonType.LIKE_BUTTON || buttonType == InteractiveButtonType.DISLIKE_BUTTON)
 			{
 				int playlist = playlistManager?.Playlist ?? (-1);
-				SqlLite.Instance.LogItemLike(region, playlist, currentPlaylistItem.GuidId, buttonData.ButtonType == InteractiveButtonType.LIKE);
+				SqlLite.Instance.LogItemLike(region, playlist, currentPlaylistItem.GuidId, buttonData.ButtonType == InteractiveButtonType.LIKE_BUTTON);
 				return;
 			}
 			PlaylistItem itemByGuid = playlistManager.GetItemByGuid(buttonData.PlaylistItemGuid);
-			// Items reached through GO_BACK are not read aloud again.
-			ShowPlaylistItem(itemByGuid, prepareAfterItem: false, addToBack, buttonData.ButtonType != InteractiveButtonType.GO_BACK);
+			// Items reached through PREV_BUTTON are not read aloud again.
+			ShowPlaylistItem(itemByGuid, prepareAfterItem: false, addToBack, buttonData.ButtonType != InteractiveButtonType.PREV_BUTTON);
 		}
 
 		private void MouseMove(object sender, MouseEventArgs e)
 		{
 			// Mouse movement postpones the screensaver, but does not leave it.
-			if (regionData.RegionType == RegionType.TEXT && !screenSaverMode)
+			if (regionData.RegionType == RegionType.INTERACTIVE_SCREEN && !screenSaverMode)
 			{
 				lastPlayTC = GetTickCount64();
 			}
@@ -853,7 +863,7 @@ namespace CalraRa.Surface
 		private void MouseDown(object sender, MouseEventArgs e)
 		{
 			// A click during screensaver mode returns to the home screen.
-			if (regionData.RegionType == RegionType.TEXT && screenSaverMode)
+			if (regionData.RegionType == RegionType.INTERACTIVE_SCREEN && screenSaverMode)
 			{
 				ShowHomeScreen(null, null);
 			}

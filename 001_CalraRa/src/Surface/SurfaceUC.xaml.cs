@@ -204,12 +204,12 @@ namespace CalraRa.Surface
         {
             // Only types that are slow to load are prepared in advance. VLC streams count only
             // when the region plays them without the image surface.
-            if ((playlistItem.PlaylistItemType == PlaylistItemType.StreamUrlVlc && regionLayout.UseVideoVlcWithoutImage) ||
+            if ((playlistItem.PlaylistItemType == PlaylistItemType.IP_Camer && regionLayout.UseVideoVlcWithoutImage) ||
                 playlistItem.PlaylistItemType == PlaylistItemType.AirQuality ||
                 playlistItem.PlaylistItemType == PlaylistItemType.WorkSchedule ||
                 playlistItem.PlaylistItemType == PlaylistItemType.WeatherForecast ||
-                playlistItem.PlaylistItemType == PlaylistItemType.Presentation ||
-                playlistItem.PlaylistItemType == PlaylistItemType.CameraImage ||
+                playlistItem.PlaylistItemType == PlaylistItemType.PowerPointFile ||
+                playlistItem.PlaylistItemType == PlaylistItemType.CaptureDevice ||
                 playlistItem.PlaylistItemType == PlaylistItemType.PdfFile)
             {
                 DoubleControl doubleControl = GetDoubleControlToType(playlistItem);
@@ -233,7 +233,7 @@ namespace CalraRa.Surface
 
         public bool Play(PlaylistItem playlistItem, string filesPath, int defaultStaticDisplayTimeSec)
         {
-            return Play(playlistItem, filesPath, false, AnimationType.None, defaultStaticDisplayTimeSec);
+            return Play(playlistItem, filesPath, false, AnimationType.NO_ANIMATION, defaultStaticDisplayTimeSec);
         }
 
         public bool Play(PlaylistItem playlistItem, string filesPath, AnimationType animationType, int defaultStaticDisplayTimeSec)
@@ -272,7 +272,7 @@ namespace CalraRa.Surface
                 // control appears directly, and then the requested animation runs.
                 if (!playerSurfaceInUse.AnimationSupported)
                 {
-                    animationManager.ExecuteAnimation(playerSurfaceInUse as UserControl, AnimationType.None); // preto ze pred tym bol automaticky spraveny prechod kontrolky, ale nic sa na nej nezobrazilo. Teraz zobrazi po dalsej animacii.
+                    animationManager.ExecuteAnimation(playerSurfaceInUse as UserControl, AnimationType.NO_ANIMATION); // preto ze pred tym bol automaticky spraveny prechod kontrolky, ale nic sa na nej nezobrazilo. Teraz zobrazi po dalsej animacii.
                 }
 
                 if(setAnimation)
@@ -292,7 +292,7 @@ namespace CalraRa.Surface
         {
             // Items not in the license plan find no surface, and Play returns false. When no
             // license data is loaded, the Basic plan applies.
-            if(IxriTo.License.LicensePlanUtils.IsItemAvaliable(ConfigManager.Instance.LicenseKeyData?.Plan  ?? IxriTo.License.LicensePlan.BasicPlan, playlistItem.PlaylistItemType))
+            if(IxriTo.License.LicensePlanUtils.IsItemAvaliable(ConfigManager.Instance.LicenseKeyData?.Plan  ?? IxriTo.License.LicensePlan.BASIC, playlistItem.PlaylistItemType))
             { 
                 foreach (DoubleControl doubleControl in doubleControls)
                 {

@@ -65,14 +65,13 @@ namespace CalraRa.Surface
         {
             switch(playlistItem.PlaylistItemType)
             {
-                case PlaylistItemType.PlainText: return true;
-                case PlaylistItemType.RssVerb: return true;
-                case PlaylistItemType.RssNoun: return true;
+                case PlaylistItemType.Text: return true;
+                case PlaylistItemType.RssChannel: return true;
                 case PlaylistItemType.TextForDayOfYear:
                     // Extension is compared lower-cased and without the dot against the configured
                     // list.
                     return supExtensions.Contains(Path.GetExtension(playlistItem.FileName).ToLower().Replace(".",""));
-                case PlaylistItemType.EducationText:
+                case PlaylistItemType.EducationalChannels:
                     // Education items are handled here only for type parameter 3.
                     if (playlistItem.PlaylistItemTypeParam == 3)
                         return true;
@@ -110,13 +109,12 @@ namespace CalraRa.Surface
                 string imageFileName = "";
                 switch (playlistItem.PlaylistItemType)
                 {
-                    case PlaylistItemType.PlainText:
-                    case PlaylistItemType.EducationText:
+                    case PlaylistItemType.Text:
+                    case PlaylistItemType.EducationalChannels:
                         imageFileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName, region, filesPath, true);
                         break;
                     case PlaylistItemType.TextForDayOfYear:
-                    case PlaylistItemType.RssVerb:
-                    case PlaylistItemType.RssNoun:
+                    case PlaylistItemType.RssChannel:
                         // Background image comes from FileName2 for these types, because FileName
                         // holds the data file or RSS source.
                         imageFileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName2, region, filesPath, true);
@@ -127,7 +125,7 @@ namespace CalraRa.Surface
                 {
                     
                     string imagePath = ConfigManager.Instance.FindFilePathOrRepo(imageFileName,  region, filesPath);
-                    if (backImageAnimator.OpenImage(imagePath, AspectRatioType.Default, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity, Stretch.UniformToFill))
+                    if (backImageAnimator.OpenImage(imagePath, AspectRatioType.FILL, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity, Stretch.UniformToFill))
                     {
                         if (textSurfaceLayoutData.ImageAnimations)
                         {
@@ -161,8 +159,8 @@ namespace CalraRa.Surface
 
                
 
-                    case PlaylistItemType.RssVerb:
-                    case PlaylistItemType.RssNoun:
+                    case PlaylistItemType.RssChannel:
+                    case PlaylistItemType.EducationalChannels:
                         // A placeholder is shown until the RSS callback fills in the real title,
                         // description and footer.
                         this.origTitle = Translator.Instance.Translate("Downloading");
@@ -219,7 +217,7 @@ namespace CalraRa.Surface
 
                     // Display type is taken from the second parameter only for education items;
                     // the RSS types used here always get 0.
-                    EduChannelDisplayType eduChannelDisplayType = (EduChannelDisplayType)(curPlaylistItem.PlaylistItemType == PlaylistItemType.EducationText ? curPlaylistItem.PlaylistItemTypeParam2 : 0);
+                    EduChannelDisplayType eduChannelDisplayType = (EduChannelDisplayType)(curPlaylistItem.PlaylistItemType == PlaylistItemType.EducationalChannels ? curPlaylistItem.PlaylistItemTypeParam2 : 0);
 
                     RssChannelItem rssChannelItem = rssData.GetNextItem(eduChannelDisplayType);
 

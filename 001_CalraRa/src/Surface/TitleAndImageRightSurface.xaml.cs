@@ -60,7 +60,7 @@ namespace CalraRa.Surface
         /// </summary>
         public bool IsSupported(PlaylistItem playlistItem)
         {
-            return (playlistItem.PlaylistItemType == PlaylistItemType.TitleAndImage &&
+            return (playlistItem.PlaylistItemType == PlaylistItemType.ImageAndTitle &&
                 (playlistItem.PlaylistItemTypeParam == 2 || playlistItem.PlaylistItemTypeParam == 1));
             
         }
@@ -118,7 +118,7 @@ namespace CalraRa.Surface
                     string backgroundImgAbsoluteFileName = ConfigManager.Instance.FindFilePathOrRepo(backgroundImgFileName, region, filesPath);
                     // Zooming starts only when the image opened and the layout allows image
                     // animations.
-                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.Stretch, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
+                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
                     {
                         this.backImageAnimator.ZoomIn();
                     }

@@ -54,7 +54,7 @@ namespace CalraRa.Surface
         /// </summary>
         public bool IsSupported(PlaylistItem playlistItem)
         {
-            return (playlistItem.PlaylistItemType == PlaylistItemType.TitleAndImage &&
+            return (playlistItem.PlaylistItemType == PlaylistItemType.ImageAndTitle &&
                 playlistItem.PlaylistItemTypeParam == 0);
         }
 
@@ -87,7 +87,7 @@ namespace CalraRa.Surface
                     string backgroundImgAbsoluteFileName = ConfigManager.Instance.FindFilePathOrRepo(backgroundImgFileName, region, filesPath);
                     // Animation runs only if the background opened and ImageAnimations is set in
                     // the chosen layout.
-                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.Stretch, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
+                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
                     {
                         this.backImageAnimator.ZoomIn();
                     }

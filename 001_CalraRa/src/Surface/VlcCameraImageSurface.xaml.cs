@@ -55,6 +55,11 @@ namespace CalraRa.Surface
 
             sourceProvider = new VlcVideoSourceProvider(this.Dispatcher);
             sourceProvider.CreatePlayer(libDirectory, initializationOptions);
+            // libvlc raises its events on its own thread; the handler runs on the UI thread.
+            RoutedEventHandler playerEvent = (s, e) => { if (Dispatcher.CheckAccess()) HandlePlayerEvent(s, e); else Dispatcher.BeginInvoke(new Action(() => HandlePlayerEvent(s, e))); };
+            sourceProvider.MediaPlayer.StreamStarted += playerEvent;
+            sourceProvider.MediaPlayer.StreamStopped += playerEvent;
+            sourceProvider.MediaPlayer.StreamFailed += playerEvent;
             
             var b = new Binding("VideoSource");
             b.Source = sourceProvider;
@@ -88,13 +93,13 @@ namespace CalraRa.Surface
 
             switch (playlistItem.PlaylistItemType)
             {
-                case PlaylistItemType.IPCam:
-                case PlaylistItemType.WebCam:
+                case PlaylistItemType.InternetRadio:
+                case PlaylistItemType.CaptureDevice:
                     return true;
 
-                case PlaylistItemType.RTSP:
-                    // A region set to play video without the image surface leaves RTSP and video
-                    // files to another surface; cameras stay here.
+                case PlaylistItemType.IP_Camer:
+                    // A region set to play video without the image surface leaves IP cameras and
+                    // video files to another surface; radio streams and capture devices stay here.
                     return !currentRegionLayoutData.UseVideoVlcWithoutImage;
 
                 case PlaylistItemType.Video:
@@ -104,7 +109,7 @@ namespace CalraRa.Surface
                         return !currentRegionLayoutData.UseVideoVlcWithoutImage && supExtensions.Contains(System.IO.Path.GetExtension(playlistItem.FileName).ToLower().Replace(".", ""));
                     }
 
-                case PlaylistItemType.Audio:
+                case PlaylistItemType.Music:
                     {
                         return supExtensionsMusic.Contains(System.IO.Path.GetExtension(playlistItem.FileName).ToLower().Replace(".", ""));
                     }
@@ -117,9 +122,9 @@ namespace CalraRa.Surface
         {
             maxDisplayTimeSec = playlistItem.StaticDisplayTimeSec;
 
-            // Side playlist regions never get a derived limit and rely on their own item times or
+            // Interactive screen regions never get a derived limit and rely on their own item times or
             // the stall check.
-            if (maxDisplayTimeSec == 0 && ConfigManager.Instance.GetRegionData(region).RegionType != RegionType.SidePlaylist)
+            if (maxDisplayTimeSec == 0 && ConfigManager.Instance.GetRegionData(region).RegionType != RegionType.INTERACTIVE_SCREEN)
             {
                 int playTime = MibeFen.SQLite.SqlLite.Instance.GetPlayTimeSingle(playlistItem.GuidId);
                 if (playTime > 0)
@@ -179,10 +184,10 @@ namespace CalraRa.Surface
 
                 switch (textSurfaceLayoutData.AspectRatioType)
                 {
-                    case AspectRatioType.Letter:
+                    case AspectRatioType.PROPORTIONAL:
                         image.Stretch = Stretch.Uniform;
                         break;
-                    case AspectRatioType.Fill:
+                    case AspectRatioType.UNIFORM_TO_FILL:
                         image.Stretch = Stretch.UniformToFill;
                         break;
                     default:
@@ -193,9 +198,9 @@ namespace CalraRa.Surface
                 // Open
                 switch (playlistItem.PlaylistItemType)
                 {
-                    case PlaylistItemType.IPCam:
-                    case PlaylistItemType.WebCam:
-                    case PlaylistItemType.RTSP:
+                    case PlaylistItemType.InternetRadio:
+                    case PlaylistItemType.CaptureDevice:
+                    case PlaylistItemType.IP_Camer:
                         {
                             // An item with no extra data is taken to carry its stream address in
                             // FileName; it is moved so later opens compare the same field.
@@ -217,7 +222,7 @@ namespace CalraRa.Surface
                                 }
 
                                 LogWriter.Instance.Msg(region, this, "Open: " + playlistItem.ExtraDataString);
-                                if (playlistItem.PlaylistItemType == PlaylistItemType.WebCam)
+                                if (playlistItem.PlaylistItemType == PlaylistItemType.CaptureDevice)
                                 {
                                     // A webcam opens through DirectShow, with the device name
                                     // passed as the video device option.
@@ -257,14 +262,14 @@ namespace CalraRa.Surface
 
                             return true;
                         }
-                    case PlaylistItemType.Audio:
+                    case PlaylistItemType.Music:
                         {
                             string fileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName2, region, filesPath, true);
 
                             if (!string.IsNullOrEmpty(fileName))
                             {
                                 var fullFileName = ConfigManager.Instance.FindFilePathOrRepo(fileName, region, filesPath);
-                                if (backImageAnimator.OpenImage(fullFileName, AspectRatioType.DontCare, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity, Stretch.UniformToFill))
+                                if (backImageAnimator.OpenImage(fullFileName, AspectRatioType.FILL, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity, Stretch.UniformToFill))
                                 {
                                     if (textSurfaceLayoutData.ImageAnimations)
                                     {
@@ -348,7 +353,7 @@ namespace CalraRa.Surface
 
             if (currPlaylistItem != null)
             {
-                if (currPlaylistItem.PlaylistItemType == PlaylistItemType.Video || currPlaylistItem.PlaylistItemType == PlaylistItemType.Audio)
+                if (currPlaylistItem.PlaylistItemType == PlaylistItemType.Video || currPlaylistItem.PlaylistItemType == PlaylistItemType.Music)
                 {
                     try
                     {
@@ -428,12 +433,14 @@ namespace CalraRa.Surface
             sourceProvider.MediaPlayer.TakeSnapshot(fi);
         }
 
+        public bool HasError => hasError;
+
         public bool HasDuration
         {
             get
             {
                 return currPlaylistItem != null && (currPlaylistItem.PlaylistItemType == PlaylistItemType.Video ||
-                    currPlaylistItem.PlaylistItemType == PlaylistItemType.Audio);
+                    currPlaylistItem.PlaylistItemType == PlaylistItemType.Music);
             }
         }
 
@@ -467,7 +474,7 @@ namespace CalraRa.Surface
 		{
 			//Max time 
 			bool isTimeOver = (maxDisplayTimeSec > 0) && lastPlayTC + Convert.ToUInt64((maxDisplayTimeSec * 1000)) < currentTC;
-            return isFinished | isTimeOver;
+            return isFinished | isTimeOver | CheckTimeIsStopped();
         }
 
         private void CopyToBitmap(bool show)

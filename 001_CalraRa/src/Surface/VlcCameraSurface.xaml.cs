@@ -10,7 +10,6 @@ using Vlc.DotNet.Wpf;
 using MibeFen;
 using MibeFen.Config;
 using MibeFen.Logging;
-using MibeFen.XmlTypes;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
 
@@ -49,6 +48,11 @@ namespace CalraRa.Surface
             var di = new DirectoryInfo(path);
             string[] optionsToStreamPlayer = { };
             _streamPlayerControl.SourceProvider.CreatePlayer(di, optionsToStreamPlayer);
+            // libvlc raises its events on its own thread; the handler runs on the UI thread.
+            RoutedEventHandler playerEvent = (s, e) => { if (Dispatcher.CheckAccess()) HandlePlayerEvent(s, e); else Dispatcher.BeginInvoke(new Action(() => HandlePlayerEvent(s, e))); };
+            _streamPlayerControl.SourceProvider.MediaPlayer.StreamStarted += playerEvent;
+            _streamPlayerControl.SourceProvider.MediaPlayer.StreamStopped += playerEvent;
+            _streamPlayerControl.SourceProvider.MediaPlayer.StreamFailed += playerEvent;
 
             surfaceHelper = new Surface.Helpers.SurfaceWithTextHelper(canvas);
             surfaceHelper.AddTitleTextBox(textTitle);
@@ -64,9 +68,9 @@ namespace CalraRa.Surface
             if (!CalraRa.Layout.LayoutUtils.GetRegionLayoutData(region).UseVideoVlcWithoutImage)
                 return false;
 
-            if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Media)
+            if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Video)
                 return supExtensions.Contains(System.IO.Path.GetExtension(playlistItem.FileName).ToLower().Replace(".", ""));
-            if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.StreamUrlVlc)
+            if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.IP_Camer)
                 return true;
             return false;
         }
@@ -91,7 +95,7 @@ namespace CalraRa.Surface
 
             try
             {
-                if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Media)
+                if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Video)
                 { 
                     String devMediaDir = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
                     LogWriter.Instance.Msg(region, this, String.Format("Open: {0}", devMediaDir));
@@ -104,7 +108,7 @@ namespace CalraRa.Surface
                     currentUri = playlistItem.FileName;
                     return true;
                 } else
-                    if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.StreamUrlVlc)
+                    if (playlistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.IP_Camer)
                     {
                         // Older items keep the stream address in FileName. It is moved into
                         // ExtraDataString once, which changes the shared PlaylistItem, so later
@@ -158,7 +162,7 @@ namespace CalraRa.Surface
             // marks the item finished so the playlist moves on.
             isFinished = false;
 
-            if (this.currPlaylistItem != null && this.currPlaylistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Media)
+            if (this.currPlaylistItem != null && this.currPlaylistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Video)
             {
             try
                 {
@@ -202,11 +206,13 @@ namespace CalraRa.Surface
         {
         }
 
+        public bool HasError => hasError;
+
         public bool HasDuration
         {
             get
             {
-                if (currPlaylistItem != null && currPlaylistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Media)
+                if (currPlaylistItem != null && currPlaylistItem.PlaylistItemType == IxriTo.Enums.PlaylistItemType.Video)
                     return true;
                 return false;
             }

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using CalraRa.Layout;
 using CalraRa.Surface.Helpers;
 using MibeFen.Config;
-using MibeFen.GZ;
 using MibeFen.Logging;
 using MibeFen.SQLite;
 using IxriTo;
@@ -53,6 +52,11 @@ namespace CalraRa.Surface
             vlcForms.BeginInit();
             vlcForms.VlcLibDirectory = p_libDirectory;
             vlcForms.EndInit();
+            // libvlc raises its events on its own thread; the handler runs on the UI thread.
+            RoutedEventHandler playerEvent = (s, e) => { if (Dispatcher.CheckAccess()) HandlePlayerEvent(s, e); else Dispatcher.BeginInvoke(new Action(() => HandlePlayerEvent(s, e))); };
+            vlcForms.StreamStarted += playerEvent;
+            vlcForms.StreamStopped += playerEvent;
+            vlcForms.StreamFailed += playerEvent;
 
             this.surfaceHelper = new SurfaceWithTextHelper(this.canvas);
             this.surfaceHelper.AddTitleTextBox(this.textTitle);
@@ -62,17 +66,17 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             // Only regions set to use the VLC video surface accept items. Files must have one of
-            // the supported extensions, compared in lower case without the dot. Every URI item is
+            // the supported extensions, compared in lower case without the dot. Every IP camera item is
             // accepted.
             if (!LayoutUtils.GetRegionLayoutData(region).UseVideoVlcWithoutImage)
                 return false;
 
             switch (playlistItem.PlaylistItemType)
             {
-                case PlaylistItemType.File:
+                case PlaylistItemType.Video:
                     return supExtensions.Contains(Path.GetExtension(playlistItem.FileName).ToLower().Replace(".", ""));
 
-                case PlaylistItemType.URI:
+                case PlaylistItemType.IP_Camer:
                     return true;
             }
             return false;
@@ -85,8 +89,8 @@ namespace CalraRa.Surface
             this.maxDisplayTimeSec = playlistItem.StaticDisplayTimeSec;
 
             // A static display time set on the item wins. The play-time estimate is only used when
-            // it is 0 and the region is not EPaper.
-            if (this.maxDisplayTimeSec == 0 && ConfigManager.Instance.GetRegionData(region).RegionType != IxriTo.Enums.RegionType.EPaper)
+            // it is 0 and the region is not an interactive screen.
+            if (this.maxDisplayTimeSec == 0 && ConfigManager.Instance.GetRegionData(region).RegionType != IxriTo.Enums.RegionType.INTERACTIVE_SCREEN)
             {
                 int videoTimeSec = SqlLite.Instance.GetPlayTimeSingle(playlistItem.GuidId);
 
@@ -134,7 +138,7 @@ namespace CalraRa.Surface
             {
                 switch (playlistItem.PlaylistItemType)
                 {
-                    case PlaylistItemType.File:
+                    case PlaylistItemType.Video:
 
                         string fullFilePath = Path.Combine(filesPath, playlistItem.FileName);
                         LogWriter.Instance.Msg(region, this, "Open Video: " + fullFilePath);
@@ -144,7 +148,7 @@ namespace CalraRa.Surface
                         currentUri = playlistItem.FileName;
                         return true;
 
-                    case PlaylistItemType.URI:
+                    case PlaylistItemType.IP_Camer:
 
                         // Stream items may carry the URI in FileName. It is moved into
                         // ExtraDataString once, and FileName is cleared, so later calls compare
@@ -269,7 +273,7 @@ namespace CalraRa.Surface
             this._lastUpdateTime = DateTime.Now;
 
             if (currPlaylistItem != null &&
-                currPlaylistItem.PlaylistItemType == PlaylistItemType.File)
+                currPlaylistItem.PlaylistItemType == PlaylistItemType.Video)
             {
                 try
                 {
@@ -320,6 +324,8 @@ namespace CalraRa.Surface
         {
         }
 
+        public bool HasError => hasError;
+
         public bool HasDuration
         {
             // Only files count as having a duration; streams run until stopped or until the time
@@ -327,7 +333,7 @@ namespace CalraRa.Surface
             get
             {
                 if (currPlaylistItem != null &&
-                    currPlaylistItem.PlaylistItemType == PlaylistItemType.File)
+                    currPlaylistItem.PlaylistItemType == PlaylistItemType.Video)
                     return true;
                 return false;
             }
@@ -370,8 +376,8 @@ namespace CalraRa.Surface
         }
 
         /// <summary>
-        /// Finishes when a stopped event was seen or the limit in seconds has passed since
-        /// lastPlayTC. The tick counts are taken to be in milliseconds. Example: 130 s adds 130000.
+        /// Finishes when a stopped event was seen, playback stalled, or the limit in seconds has
+        /// passed since lastPlayTC. The tick counts are taken to be in milliseconds. Example: 130 s adds 130000.
         /// </summary>
         public bool IsFinished(UInt64 lastPlayTC, UInt64 currentTC)
         {
@@ -384,7 +390,7 @@ namespace CalraRa.Surface
                 isMax = (timeToStop < currentTC);
             }
 
-            return isFinished || isMax;
+            return isFinished | isMax | CheckTimeIsStopped();
         }
 
 

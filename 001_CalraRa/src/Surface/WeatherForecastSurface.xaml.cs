@@ -3,7 +3,6 @@ using MibeFen.Logging;
 using MibeFen.OpenWeatherMap;
 using MibeFen.Utils;
 using CalraRa.Animations;
-using CalraRa.Player;
 using CalraRa.Surface.Helpers;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
@@ -46,7 +45,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             PlaylistItemType type = playlistItem.PlaylistItemType;
-            if (type == PlaylistItemType.WeatherForecastCurrent && (playlistItem.PlaylistItemTypeParam == 1))
+            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == 1))
                 return true;
             return false;
         }
@@ -130,7 +129,7 @@ namespace CalraRa.Surface
                         string fileNamePath = ConfigManager.Instance.FindFilePathOrRepo(fileName, region, filesPath);
                         // The zoom runs only if the image loaded and the layout enables
                         // animations.
-                        if (!backImageAnimator.OpenImage(fileNamePath, AspectRatioType.Normal, layoutData.AutoBackground, this.mainCanv, layoutData.BackgroundOpacity) || !layoutData.ImageAnimations)
+                        if (!backImageAnimator.OpenImage(fileNamePath, AspectRatioType.FILL, layoutData.AutoBackground, this.mainCanv, layoutData.BackgroundOpacity) || !layoutData.ImageAnimations)
                             break;
                         backImageAnimator.ZoomInToAlmostCenter();
                         break;

@@ -48,7 +48,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             PlaylistItemType type = playlistItem.PlaylistItemType;
-            if (type == PlaylistItemType.WeatherForecastCurrent && (playlistItem.PlaylistItemTypeParam == 0))
+            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == 0))
                 return true;
             return false;
         }
@@ -183,7 +183,7 @@ namespace CalraRa.Surface
                         string fileNamePath = ConfigManager.Instance.FindFilePathOrRepo(fileName, region, filesPath);
                         // The zoom animation starts only when the image opened and animations are
                         // enabled in the layout.
-                        if (backImageAnimator.OpenImage(fileNamePath, AspectRatioType.Normal, layoutData.AutoBackground, this.mainCanv, layoutData.BackgroundOpacity) && layoutData.ImageAnimations)
+                        if (backImageAnimator.OpenImage(fileNamePath, AspectRatioType.FILL, layoutData.AutoBackground, this.mainCanv, layoutData.BackgroundOpacity) && layoutData.ImageAnimations)
                             backImageAnimator.ZoomInToAlmostCenter();
                     }
                 }

@@ -41,7 +41,7 @@ namespace CalraRa.Surface
 
 		public bool IsSupported(PlaylistItem playlistItem)
 		{
-			if (playlistItem.PlaylistItemType == PlaylistItemType.JsonData)
+			if (playlistItem.PlaylistItemType == PlaylistItemType.WorkSchedule)
 				return true;
 
 			return false;
@@ -61,13 +61,13 @@ namespace CalraRa.Surface
 			if (playlistItem.textSurfaceLayoutData != null && playlistItem.textSurfaceLayoutData.UseThisInsteadDefaults)
 				layoutData = playlistItem.textSurfaceLayoutData;
 
-			surfaceHelper.Prepare(layoutData, playlistItem.PlaylistItemTypeParam, mainCanv);
+			surfaceHelper.Prepare(layoutData, (ParamText)playlistItem.PlaylistItemTypeParam, mainCanv);
 
 			string backFileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName, region, filesPath);
 			if (!string.IsNullOrEmpty(backFileName))
 			{
 				string bgFileName = ConfigManager.Instance.FindFilePathOrRepo(backFileName, region, filesPath);
-				if (backImageAnimator.OpenImage(bgFileName, AspectRatioType.ANY, layoutData.AutoBackground, mainCanv, layoutData.BackgroundOpacity))
+				if (backImageAnimator.OpenImage(bgFileName, AspectRatioType.FILL, layoutData.AutoBackground, mainCanv, layoutData.BackgroundOpacity))
 					if (layoutData.ImageAnimations)
 						backImageAnimator.ZoomIn();
 

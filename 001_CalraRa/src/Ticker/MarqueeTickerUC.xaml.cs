@@ -174,7 +174,7 @@ namespace CalraRa.Ticker
 
             switch (tickerLayout.TickerType)
             {
-                case TickerType.Horizontal:
+                case TickerType.TEXT:
                     tickerDataInterface = new TextTicker();
                     break;
                 default:

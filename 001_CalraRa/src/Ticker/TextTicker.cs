@@ -69,13 +69,13 @@ namespace CalraRa.Ticker
 
                         switch (RssData.RssChannelDataShow)
                         {
-                            case IxriTo.Enums.RssItemDataShow.OnlyTitle:
+                            case IxriTo.Enums.RssItemDataShow.RSS_SHOW_TITLE:
                                 AddTextIfNotEmpty(channelData.title);
                                 break;
-                            case IxriTo.Enums.RssItemDataShow.OnlyContent:
+                            case IxriTo.Enums.RssItemDataShow.RSS_SHOW_DESCRIPTION:
                                 AddTextIfNotEmpty(channelData.description);
                                 break;
-                            case IxriTo.Enums.RssItemDataShow.TitleAndContent:
+                            case IxriTo.Enums.RssItemDataShow.RSS_SHOW_TITLE_AND_DESC:
                                 AddTextIfNotEmpty(channelData.title + ": " + channelData.description);
                                 break;
                         }
@@ -88,13 +88,13 @@ namespace CalraRa.Ticker
                         {
                             switch (RssData.RssItemDataShow)
                             {
-                                case IxriTo.Enums.RssItemDataShow.OnlyTitle:
+                                case IxriTo.Enums.RssItemDataShow.RSS_SHOW_TITLE:
                                     AddTextIfNotEmpty(descriptionPrefix + channelData.Items[i].title);
                                     break;
-                                case IxriTo.Enums.RssItemDataShow.OnlyContent:
+                                case IxriTo.Enums.RssItemDataShow.RSS_SHOW_DESCRIPTION:
                                     AddTextIfNotEmpty(descriptionPrefix + channelData.Items[i].description);
                                     break;
-                                case IxriTo.Enums.RssItemDataShow.TitleAndContent:
+                                case IxriTo.Enums.RssItemDataShow.RSS_SHOW_TITLE_AND_DESC:
                                     AddTextIfNotEmpty(descriptionPrefix + channelData.Items[i].title + ": " + channelData.Items[i].description);
                                     break;
                             }

@@ -46,9 +46,9 @@ namespace CalraRa.Ticker
                 // Ticker numbers in config are 1-based, while the array index is 0-based.
                 var layoutNew = LayoutUtils.GetTickerLayoutData(i + 1);
                 // if ticker type have been changed so another ticker uc is used
-                if (!((layoutNew.TickerType == TickerType.Horizontal && tickerUC is MarqueeTickerUC)
-                    || (layoutNew.TickerType == TickerType.DateTime && tickerUC is DateTimeTickerUC)
-                    || (layoutNew.TickerType == TickerType.Replace && tickerUC is ReplaceTickerUC)))
+                if (!((layoutNew.TickerType == TickerType.TEXT && tickerUC is MarqueeTickerUC)
+                    || (layoutNew.TickerType == TickerType.TEXT_DATE_TIME && tickerUC is DateTimeTickerUC)
+                    || (layoutNew.TickerType == TickerType.TEXT_REPLACE && tickerUC is ReplaceTickerUC)))
                 {
                     // remove ticker ui control from canvas
                     var usercontrol = this.tickers[i].GetUserControl();
@@ -87,19 +87,19 @@ namespace CalraRa.Ticker
             var layout = LayoutUtils.GetTickerLayoutData(tickerData.Number);
             switch (layout.TickerType)
             {
-                case TickerType.Horizontal:
+                case TickerType.TEXT:
                     // Each ticker is initialised before it is added to the canvas, and its control
                     // stays in the canvas until Rebuild replaces it.
                     this.tickers[i] = new MarqueeTickerUC();
                     this.tickers[i].Init(tickerData);
                     this.canvas.Children.Add(this.tickers[i].GetUserControl());
                     break;
-                case TickerType.Replace:
+                case TickerType.TEXT_REPLACE:
                     this.tickers[i] = new ReplaceTickerUC();
                     this.tickers[i].Init(tickerData);
                     this.canvas.Children.Add(this.tickers[i].GetUserControl());
                     break;
-                case TickerType.DateTime:
+                case TickerType.TEXT_DATE_TIME:
                     this.tickers[i] = new DateTimeTickerUC();
                     this.tickers[i].Init(tickerData);
                     this.canvas.Children.Add(this.tickers[i].GetUserControl());
@@ -145,10 +145,10 @@ namespace CalraRa.Ticker
                 // current config.
                 tickers[i].Refresh();
 
-                LicensePlan licensePlan = ConfigManager.Instance.LicenseKeyData != null ? ConfigManager.Instance.LicenseKeyData.Plan : LicensePlan.Free;
+                LicensePlan licensePlan = ConfigManager.Instance.LicenseKeyData != null ? ConfigManager.Instance.LicenseKeyData.Plan : LicensePlan.BASIC;
 
                 // A ticker is shown only when it is active in the layout and the licence plan
-                // allows its 1-based number; with no licence data the Free plan is used.
+                // allows its 1-based number; with no licence data the BASIC plan is used.
                 if (tickers[i].IsActive() && LicensePlanUtils.IsTickerAvaliable(licensePlan, (i + 1)))
                 {
                     tickers[i].GetUserControl().Visibility = Visibility.Visible;

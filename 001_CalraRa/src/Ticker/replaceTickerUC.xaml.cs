@@ -174,7 +174,7 @@ namespace CalraRa.Ticker
 
             switch (tickerLayout.TickerType)
             {
-                case TickerType.Replace:
+                case TickerType.TEXT_REPLACE:
                     tickerDataInterface = new TextTicker();
                     break;
                 default:

@@ -54,7 +54,7 @@ namespace CalraRa.Utils
         SensorText[] sensorTextList = new SensorText[7];
         System.Nullable<DateTime> valueDateFrom = null;
         System.Nullable<DateTime> valueDateTo = null;
-        ParamAirQuality paramAirQualit = ParamAirQuality.CH;
+        ParamAirQuality paramAirQualit = ParamAirQuality.TableLayout;
 
         public double borderOpacity = 1;
 
@@ -210,7 +210,7 @@ namespace CalraRa.Utils
                 sensorText.SetCode(paramCode);
                 sensorText.codeTextBlock.Text = paramCode;
                 sensorText.valueTextBlock.Text = Math.Round(val, 1).ToString();
-                sensorText.descriptionTextBlock.Text = LangUtils.GetAirQualityParamName(paramCode, paramAirQualit == ParamAirQuality.SK);
+                sensorText.descriptionTextBlock.Text = LangUtils.GetAirQualityParamName(paramCode, paramAirQualit == ParamAirQuality.HorizontalLayout);
 
                 System.Nullable<Color> tColor = GetThresholdColor(paramCode, val);
 
@@ -285,7 +285,7 @@ namespace CalraRa.Utils
         /// Writes the footer from the collected span and collapses every slot that received no
         /// usable reading; call it after all SetParamValue calls.
         /// </summary>
-        public void CommitData(TextBlock textFooterTime, TextBlock textFooterTime2, TextBlock textFooterSource, string sourceName)
+        public void CommitData(TextBlock textFooterTime, TextBlock textFooterTime2 = null, TextBlock textFooterSource = null, string sourceName = "")
         {
             textFooterTime.Text = "";
             if (textFooterTime2 != null) textFooterTime2.Text = "";

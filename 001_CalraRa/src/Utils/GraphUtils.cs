@@ -53,10 +53,10 @@ namespace CalraRa.Utils
             {
                 switch (layoutData.AspectRatioType)
                 {
-                    case AspectRatioType.Uniform:
+                    case AspectRatioType.PROPORTIONAL:
                         image.Stretch = Stretch.Uniform;
                         break;
-                    case AspectRatioType.UniformToFill:
+                    case AspectRatioType.UNIFORM_TO_FILL:
                         image.Stretch = Stretch.UniformToFill;
                         break;
                     default:

@@ -54,9 +54,9 @@ namespace CalraRa.Surface.Helpers
             }
 
         /// <summary>
-        /// Returns the next Spot button after the current item when the last history entry is a
+        /// Returns the next MENU_BUTTON after the current item when the last history entry is a
         /// carousel menu. Returns null with an empty history, with one button or fewer, or when the
-        /// current item is not among its Spot buttons.
+        /// current item is not among its MENU_BUTTON buttons.
         /// </summary>
         public InteractiveButtonData GetNextIfCarousel(PlaylistItem currentPlaylistItem)
             {
@@ -65,15 +65,15 @@ namespace CalraRa.Surface.Helpers
             if (backPlaylistItem == null) return null;
 
             // Parameters 7 and 8 are the two carousel kinds; IsLastCarousel checks the same pair.
-            if (backPlaylistItem.PlaylistItemType == PlaylistItemType.PlaylistItemType_Interactive)
+            if (backPlaylistItem.PlaylistItemType == PlaylistItemType.InteractiveMenu)
                 {
                 if (backPlaylistItem.PlaylistItemTypeParam == 7 || backPlaylistItem.PlaylistItemTypeParam == 8)
                     {
-                    // Needs more than one button in total, though fewer than two Spot buttons may
+                    // Needs more than one button in total, though fewer than two MENU_BUTTON buttons may
                     // still be left after filtering.
                     if (backPlaylistItem.interactiveButtons != null && backPlaylistItem.interactiveButtons.Count() > 1)
                         {
-                        var ib = backPlaylistItem.interactiveButtons.Where(n => n.ButtonType == IxriTo.Enums.InteractiveButtonType.Spot).ToList();
+                        var ib = backPlaylistItem.interactiveButtons.Where(n => n.ButtonType == IxriTo.Enums.InteractiveButtonType.MENU_BUTTON).ToList();
 
                         int idx = ib.FindIndex(n => n.PlaylistItemGuid == currentPlaylistItem.GuidId);
                         if (idx == -1) return null;
@@ -85,7 +85,7 @@ namespace CalraRa.Surface.Helpers
                         else
                             {
                             // At the end of the list, kind 7 stops and returns null, while kind 8
-                            // wraps back to the first Spot button.
+                            // wraps back to the first MENU_BUTTON.
                             if (backPlaylistItem.PlaylistItemTypeParam == 7) return null;
 
                             idx = 0;
@@ -105,7 +105,7 @@ namespace CalraRa.Surface.Helpers
 
             if (backPlaylistItem != null)
                 {
-                if (backPlaylistItem.PlaylistItemType == PlaylistItemType.PlaylistItemType_Interactive)
+                if (backPlaylistItem.PlaylistItemType == PlaylistItemType.InteractiveMenu)
                     {
                     if (backPlaylistItem.PlaylistItemTypeParam == 7 || backPlaylistItem.PlaylistItemTypeParam == 8)
                         {

@@ -2,7 +2,6 @@ using MibeFen;
 using MibeFen.Config;
 using MibeFen.Utils;
 using IxriTo.Enums;
-using IxriTo.EltenoUC;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
 using CalraRa.Layout;
@@ -271,17 +270,17 @@ namespace CalraRa.Surface.Helpers
             height = Math.Max(10, height);
 
             // Navigation, show and rating buttons use the side-by-side icon-and-text layout. Every
-            // other type, including GoDeep, becomes an image tile if it names an image, and a
+            // other type, including MENU_BUTTON, becomes an image tile if it names an image, and a
             // text-only button otherwise.
             switch (buttonData.ButtonType)
             {
-                case InteractiveButtonType.Prev:
-                case InteractiveButtonType.Show:
-                case InteractiveButtonType.GoBack:
-                case InteractiveButtonType.Like:
-                case InteractiveButtonType.Dislike:
+                case InteractiveButtonType.NEXT_BUTTON:
+                case InteractiveButtonType.HOME_BUTTON:
+                case InteractiveButtonType.PREV_BUTTON:
+                case InteractiveButtonType.LIKE_BUTTON:
+                case InteractiveButtonType.DISLIKE_BUTTON:
                     return CreateMenuButton(buttonData, width, height);
-                case InteractiveButtonType.Show_Nothing:
+                case InteractiveButtonType.POSITION_BUTTON:
                 default:
                     if (!string.IsNullOrEmpty(buttonData.Image))
                     {
@@ -339,7 +338,7 @@ namespace CalraRa.Surface.Helpers
                 int top = 10;
                 switch (buttonData.AlignmentCorner)
                 {
-                    case AlignmentCorner.BottomLeft:
+                    case AlignmentCorner.LEFT_BOTTOM:
                         left = buttonData.MarginX;
                         // The bottom and right corners use the layout's button size, not the size
                         // of this particular button. A button with its own Width or Height is
@@ -348,15 +347,15 @@ namespace CalraRa.Surface.Helpers
                         // negative positions.
                         top = (int)(canvas.ActualHeight - layoutData.ButtonHeight - buttonData.MarginY);
                         break;
-                    case AlignmentCorner.TopRight:
+                    case AlignmentCorner.RIGHT_TOP:
                         left = (int)(canvas.ActualWidth - layoutData.ButtonWidth - buttonData.MarginX);
                         top = buttonData.MarginY;
                         break;
-                    case AlignmentCorner.BottomRight:
+                    case AlignmentCorner.RIGHT_BOTTOM:
                         left = (int)(canvas.ActualWidth - layoutData.ButtonWidth - buttonData.MarginX);
                         top = (int)(canvas.ActualHeight - layoutData.ButtonHeight - buttonData.MarginY);
                         break;
-                    case AlignmentCorner.TopLeft:
+                    case AlignmentCorner.LEFT_TOP:
                     default:
                         left = buttonData.MarginX;
                         top = buttonData.MarginY;
@@ -474,33 +473,33 @@ namespace CalraRa.Surface.Helpers
 
             switch (param)
             {
-                case ParamInteractiveMenu.Column:
+                case ParamInteractiveMenu.Table1Col:
                     numColumns = 1;
                     numRows = buttons.Count;
                     break;
-                case ParamInteractiveMenu.TileW2:
+                case ParamInteractiveMenu.Table2Col:
                     numColumns = 2;
                     // This is ceiling division. For example, 5 buttons over 2 columns need 3 rows,
                     // and the last row is half empty.
                     numRows = (int)Math.Ceiling((double)buttons.Count / numColumns);
                     break;
-                case ParamInteractiveMenu.TileW3:
+                case ParamInteractiveMenu.Table3Col:
                     numColumns = 3;
                     numRows = (int)Math.Ceiling((double)buttons.Count / numColumns);
                     break;
-                case ParamInteractiveMenu.TileW4:
+                case ParamInteractiveMenu.Table4Col:
                     numColumns = 4;
                     numRows = (int)Math.Ceiling((double)buttons.Count / numColumns);
                     break;
-                case ParamInteractiveMenu.TwoLines:
+                case ParamInteractiveMenu.Left1Col:
                     numColumns = 2;
                     numRows = buttons.Count;
                     break;
-                case ParamInteractiveMenu.LikeDislike:
+                case ParamInteractiveMenu.Right1Col:
                     numColumns = 2;
                     numRows = buttons.Count;
                     break;
-                case ParamInteractiveMenu.HorizMarginVertMargin:
+                case ParamInteractiveMenu.PositionSetForButton:
                     numColumns = 1;
                     numRows = 1;
                     for (int i = 0; i < buttons.Count; i++)
@@ -535,24 +534,24 @@ namespace CalraRa.Surface.Helpers
             {
                 InteractiveButtonData buttonData = buttons[i];
                 // Rows 0 to 2 hold the title area, so button rows start at 3. For example, with
-                // TileW3 and 7 buttons, button 4 goes to row 3 + 4/3 = 4 and column 4 % 3 = 1.
+                // Table3Col and 7 buttons, button 4 goes to row 3 + 4/3 = 4 and column 4 % 3 = 1.
                 int row = 3 + i / numColumns;
                 int col = i % numColumns;
 
                 // Some layouts place buttons differently from the row-major fill.
-                // HorizMarginVertMargin uses the button's own margins as its cell. LikeDislike
-                // stacks one button per row in column 1. TwoLines stacks them in column 0.
-                if (param == ParamInteractiveMenu.HorizMarginVertMargin)
+                // PositionSetForButton uses the button's own margins as its cell. Right1Col
+                // stacks one button per row in column 1. Left1Col stacks them in column 0.
+                if (param == ParamInteractiveMenu.PositionSetForButton)
                 {
                     col = buttonData.MarginX;
                     row = 3 + buttonData.MarginY;
                 }
-                else if (param == ParamInteractiveMenu.LikeDislike)
+                else if (param == ParamInteractiveMenu.Right1Col)
                 {
                     col = 1;
                     row = 3 + i;
                 }
-                else if (param == ParamInteractiveMenu.TwoLines)
+                else if (param == ParamInteractiveMenu.Left1Col)
                 {
                     col = 0;
                     row = 3 + i;
@@ -567,7 +566,7 @@ namespace CalraRa.Surface.Helpers
             }
         }
 
-        public InteractiveButtonData GetButtonData(InteractiveButtonType buttonType, InteractiveButtonData interactiveButtonData, RegionData regionData, TextSurfaceLayoutData layoutData, string PlaylistItemGuid, int MarginX, int MarginY)
+        public InteractiveButtonData GetButtonData(InteractiveButtonType buttonType, InteractiveButtonData interactiveButtonData, RegionData regionData, TextSurfaceLayoutData layoutData, string PlaylistItemGuid, int MarginX, int MarginY = 0)
         {
             // This builds the same button as the overload below, then sets the target item and the
             // grid cell. A null result, meaning a Like or Dislike button with nothing configured,
@@ -592,7 +591,7 @@ namespace CalraRa.Surface.Helpers
 
             switch (buttonType)
             {
-                case InteractiveButtonType.Show:
+                case InteractiveButtonType.HOME_BUTTON:
                     buttonData.Title = regionData.InteractiveMenuButtonText;
                     buttonData.Image = regionData.InteractiveMenuButtonImage;
                     // Without a title only the icon is left, so the width is set equal to the
@@ -603,7 +602,7 @@ namespace CalraRa.Surface.Helpers
                         buttonData.Width = buttonData.Height;
                     }
                     break;
-                case InteractiveButtonType.GoBack:
+                case InteractiveButtonType.PREV_BUTTON:
                     buttonData.Title = regionData.InteractiveMenuBackText;
                     buttonData.Image = regionData.InteractiveMenuBackImage;
                     if (string.IsNullOrEmpty(buttonData.Title))
@@ -612,7 +611,7 @@ namespace CalraRa.Surface.Helpers
                         buttonData.Width = buttonData.Height;
                     }
                     break;
-                case InteractiveButtonType.Prev:
+                case InteractiveButtonType.NEXT_BUTTON:
                     // A title passed in takes priority over the region's configured text for this
                     // button.
                     buttonData.Title = !string.IsNullOrEmpty(interactiveButtonData?.Title) ? interactiveButtonData.Title : regionData.InteractiveMenuNextText;
@@ -623,7 +622,7 @@ namespace CalraRa.Surface.Helpers
                         buttonData.Width = buttonData.Height;
                     }
                     break;
-                case InteractiveButtonType.Like:
+                case InteractiveButtonType.LIKE_BUTTON:
                     // Returning null means that no Like button is made when neither text nor image
                     // is configured. Callers must handle null.
                     if (string.IsNullOrEmpty(regionData.InteractiveMenuLikeText) &&
@@ -639,7 +638,7 @@ namespace CalraRa.Surface.Helpers
                         buttonData.Width = buttonData.Height;
                     }
                     break;
-                case InteractiveButtonType.Dislike:
+                case InteractiveButtonType.DISLIKE_BUTTON:
                     if (string.IsNullOrEmpty(regionData.InteractiveMenuDislikeText) &&
                         string.IsNullOrEmpty(regionData.InteractiveMenuDislikeImage))
                     {
@@ -653,11 +652,11 @@ namespace CalraRa.Surface.Helpers
                         buttonData.Width = buttonData.Height;
                     }
                     break;
-                case InteractiveButtonType.GoDeep:
+                case InteractiveButtonType.MENU_BUTTON:
                     buttonData.Title = interactiveButtonData?.Title;
                     buttonData.Image = interactiveButtonData?.Image;
                     break;
-                case InteractiveButtonType.Show_Nothing:
+                case InteractiveButtonType.POSITION_BUTTON:
                     buttonData.Title = interactiveButtonData?.Title;
                     buttonData.Image = interactiveButtonData?.Image;
                     break;
@@ -738,13 +737,13 @@ namespace CalraRa.Surface.Helpers
             // HorizontalAlignment unchanged.
             switch (layoutData.ButtonAlignmentParam)
             {
-                case (int)ParamText.Center:
+                case (int)ParamText.ALIGNMENT_CENTER:
                     tb.HorizontalAlignment = HorizontalAlignment.Center;
                     break;
-                case (int)ParamText.Left:
+                case (int)ParamText.ALIGNMENT_LEFT:
                     tb.HorizontalAlignment = HorizontalAlignment.Left;
                     break;
-                case (int)ParamText.Right:
+                case (int)ParamText.ALIGNMENT_RIGHT:
                     tb.HorizontalAlignment = HorizontalAlignment.Right;
                     break;
             }

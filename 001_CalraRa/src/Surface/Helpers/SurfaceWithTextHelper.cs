@@ -166,19 +166,19 @@ namespace CalraRa.Surface.Helpers
         {
             foreach (TextBlock e in titleTextBoxes)
             {
-                e.Text = paramImage == ParamImage.NoText ? "" : title;
+                e.Text = paramImage == ParamImage.NoTitleAndDesc ? "" : title;
             }
             foreach (TextBlock e in descTextBoxes)
             {
-                e.Text = paramImage == ParamImage.NoText ? "" : desciption;
+                e.Text = paramImage == ParamImage.NoTitleAndDesc ? "" : desciption;
             }
 
             // border and text align position
             // default
             TextAlignment alignment = TextAlignment.Left;
 
-            // With NoText the texts are emptied and the borders keep their current cells.
-            if (paramImage != ParamImage.NoText)
+            // With NoTitleAndDesc the texts are emptied and the borders keep their current cells.
+            if (paramImage != ParamImage.NoTitleAndDesc)
             {
                 // Borders are found by name; if borderTitle is missing, nothing is moved, even
                 // when borderDesc exists.
@@ -189,7 +189,7 @@ namespace CalraRa.Surface.Helpers
                 {
                     switch (paramImage)
                     {
-                        case ParamImage.Above:
+                        case ParamImage.TitleCenter:
                             borderTitle.SetValue(Grid.ColumnProperty, 0);
                             borderTitle.SetValue(Grid.ColumnSpanProperty, 3);
                             borderTitle.SetValue(Grid.RowProperty, 1);
@@ -200,7 +200,7 @@ namespace CalraRa.Surface.Helpers
                             alignment = TextAlignment.Center;
                             break;
 
-                        case ParamImage.Bottom:
+                        case ParamImage.TitleBottomCenter:
                             borderTitle.SetValue(Grid.ColumnProperty, 0);
                             borderTitle.SetValue(Grid.ColumnSpanProperty, 3);
                             borderTitle.SetValue(Grid.RowProperty, 3);
@@ -211,7 +211,7 @@ namespace CalraRa.Surface.Helpers
                             alignment = TextAlignment.Center;
                             break;
 
-                        case ParamImage.Left:
+                        case ParamImage.TitleBottomLeft:
                             borderTitle.SetValue(Grid.ColumnProperty, 0);
                             borderTitle.SetValue(Grid.ColumnSpanProperty, 1);
                             borderTitle.SetValue(Grid.RowProperty, 3);
@@ -221,7 +221,7 @@ namespace CalraRa.Surface.Helpers
 
                             break;
 
-                        case ParamImage.Right:
+                        case ParamImage.TitleBottomRight:
                             borderTitle.SetValue(Grid.ColumnProperty, 2);
                             borderTitle.SetValue(Grid.ColumnSpanProperty, 1);
                             borderTitle.SetValue(Grid.RowProperty, 3);
@@ -232,7 +232,7 @@ namespace CalraRa.Surface.Helpers
                             alignment = TextAlignment.Right;
                             break;
 
-                        case ParamImage.Horizontal:
+                        case ParamImage.TitleRight:
                             borderTitle.SetValue(Grid.ColumnProperty, 2);
                             borderTitle.SetValue(Grid.ColumnSpanProperty, 1);
                             borderTitle.SetValue(Grid.RowProperty, 1);
@@ -265,15 +265,15 @@ namespace CalraRa.Surface.Helpers
 
             switch (paramText)
             {
-                case ParamText.Center:
+                case ParamText.ALIGNMENT_CENTER:
                     alignment = TextAlignment.Center;
                     break;
 
-                case ParamText.Left:
+                case ParamText.ALIGNMENT_LEFT:
                     alignment = TextAlignment.Left;
                     break;
 
-                case ParamText.Right:
+                case ParamText.ALIGNMENT_RIGHT:
                     alignment = TextAlignment.Right;
                     break;
             }

@@ -1,5 +1,4 @@
 using MibeFen.Config;
-using MibeFen.Themes;
 using MibeFen.Utils;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
