@@ -1,10 +1,19 @@
 using CalraRa.Layout;
 using CalraRa.Utils;
+using IxriTo;
+using IxriTo.License;
+using IxriTo.XmlTypes;
+using MibeFen.ArtNet;
 using MibeFen.Config;
+using MibeFen.Logging;
+using MibeFen.SQLite;
+using MibeFen.Utils;
+using SelveRen;
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace CalraRa {
     /// <summary>
@@ -15,6 +24,10 @@ namespace CalraRa {
 
         private bool fullScreenMode;
         private bool layoutBuilt;
+        private bool restartTriggered;
+        private readonly DateTime startTime = DateTime.Now;
+        private CommServer commServer;
+        private DispatcherTimer slowTimer;
 
         public MainWindow() {
             InitializeComponent();
@@ -28,14 +41,71 @@ namespace CalraRa {
                 RegistrySettings.DataPath = dialog.Answer.Trim();
             }
 
-            fullScreenMode = ConfigManager.Instance.GetFullScreen();
-            if (fullScreenMode) {
-                WindowStyle = WindowStyle.None;
-                ResizeMode = ResizeMode.NoResize;
-                WindowState = WindowState.Maximized;
-            }
+            ApplyFullScreen();
+
+            // Play history is recorded from the first item on, so the database comes first.
+            SqlLite.Instance.Initialize();
+            ConfigManager.Instance.PublishDate = SysUtilsLoc.GetBuildDate(DateTime.Now);
+            ApplyLicense();
+
+            commServer = new CommServer();
+            commServer.Start();
+
+            ArtNetEngine.Instance.DmxReceived += (s, packet) => Dispatcher.BeginInvoke(new Action(() => LayoutManager.Instance.ArtnetDmxReceived(packet)));
+            ApplyArtnet();
 
             LayoutManager.Instance.Set(canvas, clock, logo);
+
+            slowTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(Constants.MAIN_WND_SLOW_TMR_MSEC) };
+            slowTimer.Tick += SlowTimer_Tick;
+            slowTimer.Start();
+        }
+
+        private void ApplyFullScreen() {
+            fullScreenMode = ConfigManager.Instance.GetFullScreen();
+            WindowStyle = fullScreenMode ? WindowStyle.None : WindowStyle.SingleBorderWindow;
+            ResizeMode = fullScreenMode ? ResizeMode.NoResize : ResizeMode.CanResize;
+            WindowState = fullScreenMode ? WindowState.Maximized : WindowState.Normal;
+        }
+
+        /// <summary>
+        /// The licence gates read ConfigManager.LicenseKeyData; it stays null, and the lowest plan
+        /// applies, unless the key is valid for this computer.
+        /// </summary>
+        private void ApplyLicense() {
+            ConfigManager.Instance.LicenseKeyData = LicenseUtils.GetLicenseKeyData(ConfigManager.Instance.GetGeneralConfigData().LicenseKey);
+        }
+
+        private void ApplyArtnet() {
+            GeneralConfigData gcd = ConfigManager.Instance.GetGeneralConfigData();
+            ArtNetEngine.Instance.Stop();
+            try {
+                if (gcd.ArtnetEnabled && LicensePlanUtils.IsArtnetAvaliable(ConfigManager.Instance.LicenseKeyData?.Plan ?? LicensePlan.BASIC)) {
+                    ArtNetEngine.Instance.Start(gcd.ArtnetPort, gcd.ArtnetBroadcast);
+                }
+            } catch (Exception e) {
+                LogWriter.Instance.ExceptionLog("Art-Net", e);
+            }
+        }
+
+        /// <summary>
+        /// Re-applies what a remote manager changed, and restarts the computer as App does when no
+        /// content change came for too long or when the automatic restart is due.
+        /// </summary>
+        private void SlowTimer_Tick(object sender, EventArgs e) {
+            if (ConfigManager.Instance.GeneralConfigChanged) {
+                ApplyLicense();
+                ApplyFullScreen();
+                ApplyArtnet();
+            }
+
+            GeneralConfigData gcd = ConfigManager.Instance.GetGeneralConfigData();
+            bool noContent = gcd.NoContentChangeRestart && Watchdog.Instance.LastHeartbeat.AddMinutes(gcd.NoContentRestartAfterMinutes) < DateTime.Now;
+            bool autoRestart = gcd.AutoRestart && startTime.AddHours(gcd.AutoRestartFrequencyHours) < DateTime.Now;
+            if (!restartTriggered && (noContent || autoRestart)) {
+                restartTriggered = true;
+                SysUtils.Restart(false);
+            }
         }
 
         /// <summary>
@@ -58,7 +128,10 @@ namespace CalraRa {
         }
 
         private void Window_Closing(object sender, CancelEventArgs e) {
+            slowTimer.Stop();
             LayoutManager.Instance.Stop(true);
+            commServer.Stop();
+            ArtNetEngine.Instance.Stop();
         }
 
         public bool IsFullScreenMode() {
