@@ -1,6 +1,8 @@
+using CalraRa.Ftp;
 using CalraRa.Layout;
 using CalraRa.Utils;
 using IxriTo;
+using IxriTo.Enums;
 using IxriTo.License;
 using IxriTo.XmlTypes;
 using MibeFen.ArtNet;
@@ -89,8 +91,8 @@ namespace CalraRa {
         }
 
         /// <summary>
-        /// Re-applies what a remote manager changed, and restarts the computer as App does when no
-        /// content change came for too long or when the automatic restart is due.
+        /// Re-applies what a remote manager changed, runs the FTP sync, and restarts the computer as
+        /// App does when no content change came for too long or when the automatic restart is due.
         /// </summary>
         private void SlowTimer_Tick(object sender, EventArgs e) {
             if (ConfigManager.Instance.GeneralConfigChanged) {
@@ -100,6 +102,10 @@ namespace CalraRa {
             }
 
             GeneralConfigData gcd = ConfigManager.Instance.GetGeneralConfigData();
+            if (gcd.FtpSyncType != FtpSyncType.NONE && !ConfigManager.Instance.FtpSyncIsWorking) {
+                _ = FtpSync.Instance.SyncAsync();
+            }
+
             bool noContent = gcd.NoContentChangeRestart && Watchdog.Instance.LastHeartbeat.AddMinutes(gcd.NoContentRestartAfterMinutes) < DateTime.Now;
             bool autoRestart = gcd.AutoRestart && startTime.AddHours(gcd.AutoRestartFrequencyHours) < DateTime.Now;
             if (!restartTriggered && (noContent || autoRestart)) {
