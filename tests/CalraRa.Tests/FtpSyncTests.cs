@@ -11,6 +11,7 @@ using IxriTo.Enums;
 using IxriTo.XmlTypes;
 using MibeFen.Config;
 using MibeFen.Logging;
+using MibeFen.Tests;
 using Xunit;
 
 namespace CalraRa.Tests
@@ -80,17 +81,15 @@ loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
         }
     }
 
-    [Collection("registry")]
+    [Collection("env")]
     public class FtpSyncTests : IClassFixture<FtpServers>
     {
         private static readonly DateTime Before = new DateTime(2000, 1, 1), Time = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         private readonly FtpServers servers;
         private readonly string content;
 
-        public FtpSyncTests(TempRegistry registry, FtpServers servers)
+        public FtpSyncTests(FtpServers servers)
         {
-            RegistrySettings.DataPath = Path.Combine(registry.Root, "data");
-            Directory.CreateDirectory(RegistrySettings.DataPath);
             this.servers = servers;
             content = ConfigManager.Instance.GetContentPath();
             ConfigManager.Instance.LastFtpSync = Before;

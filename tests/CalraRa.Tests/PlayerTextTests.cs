@@ -1,63 +1,17 @@
 using System;
 using System.IO;
-using System.Reflection;
 using CalraRa;
 using CalraRa.Utils;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
-using Microsoft.Win32;
+using MibeFen.Tests;
 using Xunit;
 
 namespace CalraRa.Tests
 {
-    /// <summary>
-    /// A private registry in a temp folder: Mono keeps HKEY_LOCAL_MACHINE under MONO_REGISTRY_PATH
-    /// and HKEY_CURRENT_USER under the home folder read at start-up, so the user store is moved too.
-    /// </summary>
-    public sealed class TempRegistry : IDisposable
-    {
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "calrara-" + Guid.NewGuid().ToString("N"));
-
-        public TempRegistry()
-        {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "machine"));
-            FieldInfo userStore = typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler")?.GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static);
-            if (userStore == null)
-                throw new InvalidOperationException("The registry can't be kept apart from the user's own.");
-            userStore.SetValue(null, Path.Combine(Root, "user"));
-            Directory.CreateDirectory(Root);
-        }
-
-        public void Dispose()
-        {
-            // Mono writes changed keys later on; they are written now, while the folder is there.
-            Flush(Registry.CurrentUser);
-            try { Directory.Delete(Root, true); } catch (IOException) { }
-        }
-
-        private static void Flush(RegistryKey key)
-        {
-            foreach (string name in key.GetSubKeyNames())
-                using (RegistryKey subKey = key.OpenSubKey(name))
-                    Flush(subKey);
-            key.Flush();
-        }
-    }
-
-    /// <summary>Mono opens the user store once per process, so every class shares one registry.</summary>
-    [CollectionDefinition("registry")]
-    public class RegistryCollection : ICollectionFixture<TempRegistry> { }
-
-    [Collection("registry")]
+    [Collection("env")]
     public class PlayerTextTests
     {
-        private readonly string Root;
-
-        public PlayerTextTests(TempRegistry registry)
-        {
-            Root = registry.Root;
-        }
-
         [Fact]
         public void TranslatorGivesTheResourceValueOrTheKey()
         {
@@ -72,7 +26,7 @@ namespace CalraRa.Tests
         [Fact]
         public void CsvReaderGivesTodaysText()
         {
-            string file = Path.Combine(Root, "days.csv");
+            string file = Path.Combine(Env.Root, "days.csv");
             DateTime today = DateTime.Today, other = today.AddDays(1);
             File.WriteAllLines(file, new[] {
                 "day;month;text",

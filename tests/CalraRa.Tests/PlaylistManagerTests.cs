@@ -8,14 +8,9 @@ using Xunit;
 
 namespace CalraRa.Tests
 {
-    [Collection("registry")]
+    [Collection("env")]
     public class PlaylistManagerTests
     {
-        public PlaylistManagerTests(TempRegistry registry)
-        {
-            RegistrySettings.DataPath = Path.Combine(registry.Root, "data");
-            Directory.CreateDirectory(RegistrySettings.DataPath);
-        }
 
         [Fact]
         public void NextItemPutsDueFrequencyItemsFirstAndSkipsInactiveOnes()
