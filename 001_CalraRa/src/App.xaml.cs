@@ -61,12 +61,12 @@ namespace CalraRa {
 
                 SysUtils.Restart(false);
 
-                // Choosing Yes runs "shutdown /a", aborting the restart that was just scheduled.
+                // Choosing No runs "shutdown /a", aborting the restart that was just scheduled.
                 if (System.Windows.Forms.MessageBox.Show(
                       Translator.Instance.Translate("RestartMessage"),
                       Translator.Instance.Translate("RestartSystem"),
                       System.Windows.Forms.MessageBoxButtons.YesNo,
-                      System.Windows.Forms.MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Yes) {
+                      System.Windows.Forms.MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.No) {
                     System.Diagnostics.ProcessStartInfo processInfo = new System.Diagnostics.ProcessStartInfo("shutdown", "/a");
                     processInfo.CreateNoWindow = true;
                     processInfo.UseShellExecute = false;

@@ -28,12 +28,26 @@ namespace MibeFen.Tests
                 RegistrySettings.OpenWeatherMapAddress = http.Address;
                 RegistrySettings.OpenWeatherMapApiKey = "k1";
 
+                // In Warsaw's time zone the noon slot (2026-01-05 12:00:00 as the service writes it)
+                // must stay at 12:00, where the weather table looks for it.
+                string tz = Environment.GetEnvironmentVariable("TZ");
+                Environment.SetEnvironmentVariable("TZ", "Europe/Warsaw");
+                TimeZoneInfo.ClearCachedData();
                 CityForecastData forecast = null;
-                await OpenWeatherApi.Instance.GetForecastAsync("Warsaw,PL", f => forecast = f);
+                try
+                {
+                    Assert.NotEqual(TimeSpan.Zero, TimeZoneInfo.Local.GetUtcOffset(new DateTime(2026, 1, 5)));
+                    await OpenWeatherApi.Instance.GetForecastAsync("Warsaw,PL", f => forecast = f);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TZ", tz);
+                    TimeZoneInfo.ClearCachedData();
+                }
                 Assert.True(forecast.Success);
                 var items = forecast.Items.ToList();
                 Assert.Equal(2, items.Count);
-                Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1767614400).LocalDateTime, items[0].Date);
+                Assert.Equal(new DateTime(2026, 1, 5, 12, 0, 0), items[0].Date);
                 Assert.Equal(new object[] { -2.5, 81.0, 4.1, "light snow", "13d" }, new object[] { items[0].Temp, items[0].Humidity, items[0].WindSpeed, items[0].Description, items[0].Icon });
                 Assert.Equal(1.0, items[1].Temp);
                 Assert.Null(items[1].Icon);

@@ -56,9 +56,8 @@ namespace CalraRa.Animations
             if (defAnimation == AnimationType.RANDOM)
             {
                 Random rnd = new Random();
-                // Next excludes its upper bound, so the draw covers 2 up to one below the largest
-                // enum value.
-                type = (AnimationType)rnd.Next(2, Enum.GetValues(typeof(AnimationType)).Cast<int>().Max());  //Random by array spec values
+                // Next excludes its upper bound, so the draw covers 2 up to the largest enum value.
+                type = (AnimationType)rnd.Next(2, Enum.GetValues(typeof(AnimationType)).Cast<int>().Max() + 1);  //Random by array spec values
             }
 
             ExecuteAnimation(uc, type);

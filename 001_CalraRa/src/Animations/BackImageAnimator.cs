@@ -163,10 +163,6 @@ namespace CalraRa.Animations
             ZoomImage(zoomIn, pX, pY, zoom, duration);
         }
 
-        /// <summary>
-        /// The flag is inverted here compared with RunAnimation: ZoomOut passes true, ZoomIn passes
-        /// false.
-        /// </summary>
         public void RunAnimationImage(ImageAnimationType animationType)
         {
             switch (animationType)
@@ -175,10 +171,10 @@ namespace CalraRa.Animations
                     ZoomImage(RandomReal.Instance.RandomD(0.0, 1.0) < 0.5);
                     break;
                 case ImageAnimationType.ZOOM_OUT:
-                    ZoomImage(true);
+                    ZoomImage(false);
                     break;
                 case ImageAnimationType.ZOOM_IN:
-                    ZoomImage(false);
+                    ZoomImage(true);
                     break;
             }
         }

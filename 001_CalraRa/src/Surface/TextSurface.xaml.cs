@@ -168,13 +168,13 @@ namespace CalraRa.Surface
 
 
                         string rssDataFromFile = "";
-                        if (!string.IsNullOrEmpty(playlistItem.FileName))
+                        if (playlistItem.PlaylistItemType == PlaylistItemType.RssChannel && !string.IsNullOrEmpty(playlistItem.FileName))
                         {
                             rssDataFromFile = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
                         }
 
-                        // The local file path takes priority when found; otherwise ExtraDataString
-                        // is used as the source. The callback may arrive on another thread.
+                        // For an RSS channel the local file path takes priority when found; otherwise
+                        // (and always for educational channels) ExtraDataString is used as the source. The callback may arrive on another thread.
                         RssReader.Instance.GetRssDataAsync(string.IsNullOrEmpty(rssDataFromFile) ? playlistItem.ExtraDataString : rssDataFromFile, OnResponceNotSafeRssData);
                         // Non-empty placeholders keep the description and footer rows from being
                         // empty while downloading.

@@ -253,11 +253,11 @@ namespace CalraRa.Surface
             {
                 vlcForms.Video.Adjustments.Hue = playlistItem.Hue;
                 // Item values are offsets around 0. Example: brightness 0 gives 1.0 and brightness
-                // 50 gives 1.5. Gamma is divided by 10 in integer maths, so 15 gives 1.
+                // 50 gives 1.5. Gamma is divided by 10, so 15 gives 1.5.
                 vlcForms.Video.Adjustments.Brightness = (playlistItem.Brightness + 100) / 100f;
                 vlcForms.Video.Adjustments.Contrast = (playlistItem.Contrast + 100) / 100f;
                 vlcForms.Video.Adjustments.Saturation = (playlistItem.Saturation + 100) / 100f;
-                vlcForms.Video.Adjustments.Gamma = playlistItem.Gamma / 10;
+                vlcForms.Video.Adjustments.Gamma = playlistItem.Gamma / 10f;
             }
         }
 

@@ -153,9 +153,8 @@ namespace CalraRa.Surface
                     // taken in list order, so this assumes the list is sorted by time.
                     if (result.Date > DateTime.Now && today == null)
                         today = result;
-                    // Exact DateTime equality, so only an item stamped at exactly 12:00:00 local
-                    // time matches. If the feed uses other hours or UTC stamps, the three noon
-                    // slots stay empty.
+                    // Exact DateTime equality, so only an item stamped at exactly 12:00:00 on the
+                    // service's own clock matches.
                     if (result.Date == Today12(DateTime.Now))
                         todayNoon = result;
                     if (result.Date == Tommorow12(DateTime.Now))

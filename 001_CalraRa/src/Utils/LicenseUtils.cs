@@ -1,4 +1,5 @@
 using IxriTo.License;
+using IxriTo.Utils;
 using MibeFen.License;
 using MibeFen.LicenseKeyDataGenerator;
 using System;
@@ -9,15 +10,18 @@ namespace CalraRa.Utils
     {
         /// <summary>
         /// The decoded licence key when it was made for this computer (either form of its machine
-        /// code) and, for a key that restricts using, its date has not passed; otherwise null, and
-        /// the lowest plan applies.
+        /// code, never the all-zero one) and, for a key that restricts using, its date has not
+        /// passed; otherwise null, and the lowest plan applies.
         /// </summary>
         public static LicenseKeyData GetLicenseKeyData(string licenseKey)
         {
             LicenseKeyDataGenerator generator = new LicenseKeyDataGenerator();
             if (!generator.FromLicenseKey(licenseKey))
                 return null;
-            if (generator.MachineCode != LicenseKey.GetComputerCodeStr(false) && generator.MachineCode != LicenseKey.GetComputerCodeStr(true))
+            // The all-zero code is what a computer whose hardware can't be read gives; no key is
+            // accepted for it.
+            if (generator.MachineCode == ByteUtils.ByteArrayToHexString(new byte[6])
+                || (generator.MachineCode != LicenseKey.GetComputerCodeStr(false) && generator.MachineCode != LicenseKey.GetComputerCodeStr(true)))
                 return null;
             if (generator.RestrictedUsing && generator.ValidDateTime < DateTime.Now)
                 return null;

@@ -12,7 +12,8 @@ namespace MibeFen.OpenWeatherMap
     /// <summary>
     /// Client of the OpenWeatherMap web API (address and key: RegistrySettings.OpenWeatherMapAddress
     /// and OpenWeatherMapApiKey). Each call answers through its callback on a worker thread; a
-    /// failed call answers with Success false.
+    /// failed call answers with Success false. Forecast slots keep the service's own clock (UTC,
+    /// as its dt_txt writes them), so the noon slots stay at 12:00.
     /// </summary>
     public class OpenWeatherApi
     {
@@ -33,7 +34,7 @@ namespace MibeFen.OpenWeatherMap
                     JObject json = await Get("forecast?q=" + Uri.EscapeDataString(query ?? "") + "&units=metric");
                     result.Items = json["list"].Select(i => new FiveDaysForecastResult
                     {
-                        Date = DateTimeOffset.FromUnixTimeSeconds((long)i["dt"]).LocalDateTime,
+                        Date = DateTimeOffset.FromUnixTimeSeconds((long)i["dt"]).UtcDateTime,
                         Temp = (double?)i.SelectToken("main.temp") ?? 0,
                         Humidity = (double?)i.SelectToken("main.humidity") ?? 0,
                         WindSpeed = (double?)i.SelectToken("wind.speed") ?? 0,

@@ -97,9 +97,8 @@ namespace CalraRa.Surface.Helpers
         /// </summary>
         public void ClearTextBoxes()
         {
-            // Keeps only the last child; with an empty panel the count is -1 and RemoveRange
-            // throws.
-            backControl.Children.RemoveRange(0, backControl.Children.Count - 1);
+            if (backControl.Children.Count > 0)
+                backControl.Children.RemoveRange(0, backControl.Children.Count - 1);
             descTextBoxes.Clear();
         }
 
