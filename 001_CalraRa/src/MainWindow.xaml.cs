@@ -47,6 +47,7 @@ namespace CalraRa {
 
             // Play history is recorded from the first item on, so the database comes first.
             SqlLite.Instance.Initialize();
+            SqlLite.Instance.ClearItemsHistory();
             ConfigManager.Instance.PublishDate = SysUtilsLoc.GetBuildDate(DateTime.Now);
             ApplyLicense();
 

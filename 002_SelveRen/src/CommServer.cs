@@ -879,11 +879,16 @@ namespace SelveRen
 
             FilePrintScreenResponse response = new FilePrintScreenResponse(request);
 
-            string fileName = Enumerable.Range(1, Consts.MAX_REGION_COUNT)
-                .Select(region => Path.Combine(ConfigManager.Instance.GetContentPath(), "screenshot" + region + ".png"))
-                .Where(File.Exists).OrderByDescending(File.GetLastWriteTimeUtc).FirstOrDefault();
+            // The layout's next 5 s tick takes the screenshots; region 1's is sent once it is newer
+            // than the request, waiting at most 8 s.
+            DateTime asked = DateTime.UtcNow;
+            ConfigManager.Instance.ScreenshotRequested = true;
+            string fileName = Path.Combine(ConfigManager.Instance.GetContentPath(), "screenshot1.png");
+            Func<bool> taken = () => File.Exists(fileName) && File.GetLastWriteTimeUtc(fileName) > asked;
+            for (int waited = 0; waited < 8000 && !taken(); waited += 200)
+                Thread.Sleep(200);
 
-            if (fileName != null)
+            if (taken())
             {
                 response.buffer = File.ReadAllBytes(fileName);
             }

@@ -137,7 +137,7 @@ namespace RemoteManager.Example
             });
             if (!done.Task.Wait(30000))
                 throw new TimeoutException("no reply to " + request.GetType().Name);
-            if (done.Task.Result is FileBodySendResponse last)
+            if (done.Task.Result is FileBodySendResponse last && !last.HasError)
                 onPart?.Invoke("part " + last.PartIndex + " of " + last.PartCount + " sent");
             return done.Task.Result;
         }

@@ -9,8 +9,10 @@ using System.Threading.Tasks;
 using CalraRa.Ftp;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
+using IxriTo.XmlTypes.Layout;
 using MibeFen.Config;
 using MibeFen.Logging;
+using MibeFen.Security;
 using MibeFen.Tests;
 using Xunit;
 
@@ -140,9 +142,14 @@ loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
             region.GetPlaylistsByNo(2).FtpSyncDisabled = true;
             ConfigManager.Instance.SetRegionData(region);
             PlaylistData cached = ConfigManager.Instance.GetPlaylistData(1, 1);
+            new TickerData(4).ToFile(Path.Combine(servers.Ftp, "media", "TickerB4.xml"));
+            new LayoutData().ToFile(Path.Combine(servers.Ftp, "media", "layout3.xml"));
+            _ = ConfigManager.Instance.TickersChanged | ConfigManager.Instance.LayoutChanged;
 
             await Sync(FtpProtocolType.FTP, FtpSyncType.DOWNLOAD, "media");
             Assert.Equal(new[] { "new" }, cached.Items.Select(i => i.GuidId));
+            Assert.True(ConfigManager.Instance.TickersChanged);
+            Assert.True(ConfigManager.Instance.LayoutChanged);
             // The copy takes the remote time, so the next sync leaves it alone.
             Assert.Equal(Time, File.GetLastWriteTimeUtc(ConfigManager.Instance.GetPlaylistConfigFileName(1, 1)));
             Assert.True(ConfigManager.Instance.LastFtpSync > Before);
@@ -170,6 +177,13 @@ loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
             File.SetLastWriteTimeUtc(remote, Time);
             await Sync(FtpProtocolType.FTP, FtpSyncType.UPLOAD, "up");
             Assert.Equal(new byte[] { 9, 9, 9 }, File.ReadAllBytes(remote));
+
+            // The content path is the data folder here; the player's own files stay on the player.
+            ConfigManager.Instance.SetFullScreen(false);
+            UserManager.Instance.SetUsersData(UserManager.Instance.usersData);
+            Assert.True(File.Exists(Path.Combine(content, "player.xml")) && File.Exists(Path.Combine(content, "users.xml")));
+            await Sync(FtpProtocolType.FTP, FtpSyncType.UPLOAD, "up");
+            Assert.False(File.Exists(Path.Combine(servers.Ftp, "up", "player.xml")) || File.Exists(Path.Combine(servers.Ftp, "up", "users.xml")));
 
             Write(Path.Combine(content, "screenshot1.png"), 1);
             Write(Path.Combine(content, "screenshot_cam1.png"), 2);

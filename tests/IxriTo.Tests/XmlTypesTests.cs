@@ -153,12 +153,12 @@ namespace IxriTo.Tests
         {
             var doc = new XmlDocument();
             var node = doc.AppendChild(doc.CreateElement("Font"));
-            new FontData { Name = "Tahoma", Style = FontStyleType.Bold, Size = 18, Color = "Green" }.ToXml(node);
+            new FontData { Name = "Tahoma", Style = FontStyleType.Bold, Size = 10.5, Color = "Green" }.ToXml(node);
             var read = new FontData();
             read.FromXml(node);
             Assert.Equal("Tahoma", read.Name);
             Assert.Equal(FontStyleType.Bold, read.Style);
-            Assert.Equal(18, read.Size);
+            Assert.Equal(10.5, read.Size);
 
             node["Size"].InnerText = "big";
             node.RemoveChild(node["Color"]);

@@ -33,6 +33,9 @@ namespace MibeFen.Tests
             Assert.Equal(20, db.GetPlayTimeSingle("a"));
             Assert.Equal("a", Assert.Single(db.GetPlaylistItems(1, 2)).GuidId);
             Assert.Null(db.GetDBItem("unknown"));
+            // A play time with a fraction of a second is read back as written (".5" is 500 ms).
+            db.LogItemHistory(end.AddMilliseconds(500), 5, 2, 1, "c", "c.jpg", "C", "item C");
+            Assert.Equal(end.AddMilliseconds(-4500), db.GetDateOfLastPlay("c"));
 
             DateTime from = end.Date, to = end.Date.AddDays(1);
             Assert.Equal(new[] { 30, 20, 10 }, db.GetItemHistory(a.Oid, from, to).Select(r => r.PlayTimeSec));

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Authentication;
 using System.Threading;
+using System.Threading.Tasks;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
@@ -206,15 +207,23 @@ namespace SelveRen.Tests
         }
 
         [Fact]
-        public void PrintScreenSendsTheLatestScreenshot()
+        public void PrintScreenSendsRegionOnesScreenshotTakenAfterTheRequest()
         {
+            // A screenshot older than the request is not sent; with nothing taking a new one the
+            // request fails after its wait.
+            string shot1 = Path.Combine(ConfigManager.Instance.GetContentPath(), "screenshot1.png");
+            File.WriteAllBytes(shot1, new byte[] { 1 });
             Assert.True(player.Ask<FilePrintScreenResponse>(new FilePrintScreenRequest()).HasError);
+            Assert.True(ConfigManager.Instance.ScreenshotRequested);
 
-            string content = ConfigManager.Instance.GetContentPath();
-            File.WriteAllBytes(Path.Combine(content, "screenshot1.png"), new byte[] { 1 });
-            File.WriteAllBytes(Path.Combine(content, "screenshot2.png"), new byte[] { 2 });
-            File.SetLastWriteTimeUtc(Path.Combine(content, "screenshot1.png"), DateTime.UtcNow.AddMinutes(-1));
+            // The layout's tick, played here, takes the screenshots the request asks for.
+            var tick = Task.Run(() =>
+            {
+                Assert.True(SpinWait.SpinUntil(() => ConfigManager.Instance.ScreenshotRequested, 5000));
+                File.WriteAllBytes(shot1, new byte[] { 2 });
+            });
             var shot = player.Ask<FilePrintScreenResponse>(new FilePrintScreenRequest());
+            tick.Wait();
             Assert.False(shot.HasError);
             Assert.Equal(new byte[] { 2 }, shot.buffer);
             Assert.Equal(4, shot.region4PlayerStatus.Region);

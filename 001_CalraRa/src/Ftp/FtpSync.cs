@@ -3,6 +3,7 @@ using IxriTo.Enums;
 using IxriTo.XmlTypes;
 using MibeFen.Config;
 using MibeFen.Logging;
+using MibeFen.SQLite;
 using Renci.SshNet;
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,8 @@ namespace CalraRa.Ftp
     /// Syncs the content path with the FTP/SFTP folder of the general config: DOWNLOAD brings the
     /// remote files, UPLOAD sends the local ones, UPLOAD_SCREENSHOT sends only the screenshots. A file
     /// is copied when it is missing on the other side or differs in size or modification time; the
-    /// copy then gets the source's time. Playlists marked FtpSyncDisabled are left out.
+    /// copy then gets the source's time. Playlists marked FtpSyncDisabled and the data folder's own
+    /// files are left out.
     /// </summary>
     public sealed class FtpSync
     {
@@ -35,30 +37,32 @@ namespace CalraRa.Ftp
 
         /// <summary>
         /// Runs one sync on a pool thread; FtpSyncIsWorking is true until it ends, and LastFtpSync
-        /// is set only when it ends without error.
+        /// is set only when it ends without error. The fetched files are then handed to
+        /// ConfigManager.FileHasChanged on the thread that started the sync (MainWindow's UI
+        /// thread), so playlists are not reloaded while its timers walk them.
         /// </summary>
-        public Task SyncAsync()
+        public async Task SyncAsync()
         {
             ConfigManager.Instance.FtpSyncIsWorking = true;
-            return Task.Run(() =>
+            var fetched = new List<string>();
+            try
             {
-                try
-                {
-                    Sync(ConfigManager.Instance.GetGeneralConfigData());
-                    ConfigManager.Instance.LastFtpSync = DateTime.Now;
-                }
-                catch (Exception e)
-                {
-                    LogWriter.Instance.ExceptionLog("FtpSync", e);
-                }
-                finally
-                {
-                    ConfigManager.Instance.FtpSyncIsWorking = false;
-                }
-            });
+                await Task.Run(() => Sync(ConfigManager.Instance.GetGeneralConfigData(), fetched));
+                ConfigManager.Instance.LastFtpSync = DateTime.Now;
+            }
+            catch (Exception e)
+            {
+                LogWriter.Instance.ExceptionLog("FtpSync", e);
+            }
+            finally
+            {
+                ConfigManager.Instance.FtpSyncIsWorking = false;
+            }
+            foreach (string local in fetched)
+                ConfigManager.Instance.FileHasChanged(local);
         }
 
-        private static void Sync(GeneralConfigData gcd)
+        private static void Sync(GeneralConfigData gcd, List<string> fetched)
         {
             string content = ConfigManager.Instance.GetContentPath();
             string root = "/" + (gcd.FtpFolder ?? "").Trim().Trim('/');
@@ -71,12 +75,12 @@ namespace CalraRa.Ftp
                     {
                         string rel = f.Path.Substring(root.Length).TrimStart('/');
                         string local = Path.Combine(content, rel.Replace('/', Path.DirectorySeparatorChar));
-                        if (Skipped(rel) || Same(new FileInfo(local), f.Size, f.Time))
+                        if (Skipped(rel) || Own(local) || Same(new FileInfo(local), f.Size, f.Time))
                             continue;
                         Directory.CreateDirectory(Path.GetDirectoryName(local));
                         remote.Get(f.Path, local);
                         File.SetLastWriteTimeUtc(local, f.Time);
-                        ConfigManager.Instance.FileHasChanged(local);
+                        fetched.Add(local);
                     }
                     return;
                 }
@@ -91,7 +95,7 @@ namespace CalraRa.Ftp
                     string rel = local.Substring(content.Length).TrimStart(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '/');
                     string path = root.TrimEnd('/') + "/" + rel;
                     var info = new FileInfo(local);
-                    if (Skipped(rel) || (remoteFiles.TryGetValue(rel, out var f) && Same(info, f.Size, f.Time)))
+                    if (Skipped(rel) || Own(local) || (remoteFiles.TryGetValue(rel, out var f) && Same(info, f.Size, f.Time)))
                         continue;
                     if (rel.Contains("/"))
                         remote.MakeDir(path.Substring(0, path.LastIndexOf('/')));
@@ -154,6 +158,17 @@ namespace CalraRa.Ftp
         {
             return local.Exists && local.Length == size
                 && local.LastWriteTimeUtc.Ticks / TimeSpan.TicksPerSecond == time.Ticks / TimeSpan.TicksPerSecond;
+        }
+
+        /// <summary>
+        /// True for the data folder's own files (settings, remote connection, users, log, play
+        /// history), which are not content even where the content path is the data folder.
+        /// </summary>
+        private static bool Own(string local)
+        {
+            return new[] { ConfigManager.Instance.GetGeneralConfigFileName(), ConfigManager.Instance.GetRemConnectionFileName(),
+                ConfigManager.Instance.GetUsersFileName(), LogWriter.Instance.FullFileName(), SqlLite.Instance.DbFileName }
+                .Any(own => own != null && Path.GetFullPath(local).StartsWith(Path.GetFullPath(own), StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>True for files of a playlist whose region marks it FtpSyncDisabled.</summary>

@@ -417,7 +417,7 @@ namespace CalraRa.Layout
                 ResizeLayout();
             }
 
-            if (ConfigManager.Instance.GetGeneralConfigData().FtpSyncType == FtpSyncType.UPLOAD_SCREENSHOT)
+            if (ConfigManager.Instance.ScreenshotRequested || ConfigManager.Instance.GetGeneralConfigData().FtpSyncType == FtpSyncType.UPLOAD_SCREENSHOT)
             {
                 Screenshot();
             }

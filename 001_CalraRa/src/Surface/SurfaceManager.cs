@@ -258,7 +258,7 @@ namespace CalraRa.Surface
 		{
 			try
 			{
-				string contentPath = RegistrySettings.ContentPath;
+				string contentPath = ConfigManager.Instance.GetContentPath();
 				string fileName = FtpExtensions.EnsurePostfix(contentPath, "\\") + "screenshot" + region + ".png";
 				GraphicUtils.ScreenshotToPng(playerSurfaceUC, fileName, (int)playerSurfaceUC.ActualWidth, (int)playerSurfaceUC.ActualHeight, 0);
 				string fileName2 = FtpExtensions.EnsurePostfix(contentPath, "\\") + "screenshot_cam" + region + ".png";

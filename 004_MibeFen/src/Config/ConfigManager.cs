@@ -81,6 +81,8 @@ namespace MibeFen.Config
 
         private bool layoutChanged = false;
 
+        private bool screenshotRequested = false;
+
 
         #region Constructor
 
@@ -160,8 +162,8 @@ namespace MibeFen.Config
                 }
             }
 
-            // Only tickers 1 to 3 are checked here.
-            for (int tk = 1; tk < 4; tk++)
+            // Tickers 1 to 4.
+            for (int tk = 1; tk <= 4; tk++)
             {
                 if (GetTickerConfigFileName(tk).Equals(changedFilePath))
                 {
@@ -174,10 +176,12 @@ namespace MibeFen.Config
             for (int i = 0; i < 20; i++)
             {
                 // Layout index 0 maps to "layout.xml" and 1 to 19 map to "layoutN.xml". A match
-                // drops the cached current layout so GetCurrentLayoutData rereads it.
+                // drops the cached current layout so GetCurrentLayoutData rereads it, and raises
+                // LayoutChanged.
                 if (GetLayoutFileName(i).Equals(changedFilePath))
                 {
                     currentLayoutData = null;
+                    layoutChanged = true;
                 }
             }
         }
@@ -266,19 +270,19 @@ namespace MibeFen.Config
             return GetContentPath();
         }
 
-        private string GetGeneralConfigFileName()
+        public string GetGeneralConfigFileName()
         {
             // General, connection and user files always live under dataPath, even when a separate
             // content path is configured.
             return Path.Combine(dataPath, "player.xml");
         }
 
-        private string GetRemConnectionFileName()
+        public string GetRemConnectionFileName()
         {
             return Path.Combine(dataPath, "RemConnection.xml");
         }
 
-        private string GetUsersFileName()
+        public string GetUsersFileName()
         {
             return Path.Combine(dataPath, "users.xml");
         }
@@ -983,6 +987,21 @@ namespace MibeFen.Config
                 layoutChanged = false;
                 return tmp;
             }
+        }
+
+        /// <summary>
+        /// Set when a remote manager asks for a screenshot, so the layout's next tick takes them.
+        /// Reading it also consumes (resets) it.
+        /// </summary>
+        public bool ScreenshotRequested
+        {
+            get
+            {
+                bool tmp = screenshotRequested;
+                screenshotRequested = false;
+                return tmp;
+            }
+            set { screenshotRequested = value; }
         }
 
         /// <summary>

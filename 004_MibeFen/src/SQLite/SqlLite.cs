@@ -19,7 +19,7 @@ namespace MibeFen.SQLite {
         static int ITEMS_HISTORY_DAYS = 180;
 
         private string dataPath;
-        private string DbFileName;
+        public string DbFileName { get; private set; }
 
         private SQLiteConnection connection;
 
@@ -627,10 +627,10 @@ namespace MibeFen.SQLite {
 
                     int ms = 0;
                     // Groups.Count is one more than the pattern's capture groups, so it is 8 only
-                    // for the fractional patterns. Digits are taken as written, so ".5" becomes 5
-                    // ms rather than 500 and ".25" becomes 25 ms.
+                    // for the fractional patterns. The digits are a fraction of a second, so ".5"
+                    // becomes 500 ms and ".25" becomes 250 ms.
                     if (match.Groups.Count > 7)
-                        ms = Convert.ToInt32(match.Groups[7].Value);
+                        ms = Convert.ToInt32(match.Groups[7].Value.PadRight(3, '0'));
 
 
                     dateTime = new DateTime(year, month, day, hour, min, sec, ms);

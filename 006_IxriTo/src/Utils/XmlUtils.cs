@@ -59,6 +59,11 @@ namespace IxriTo.Utils
             SetValue(node, name, value.ToString(CultureInfo.InvariantCulture));
         }
 
+        public static double GetDouble(this XmlNode node, string name, double def)
+        {
+            return double.TryParse(GetValue(node, name), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : def;
+        }
+
         public static void SetDouble(this XmlNode node, string name, double value)
         {
             SetValue(node, name, value.ToString("R", CultureInfo.InvariantCulture));

@@ -37,15 +37,13 @@ namespace IxriTo.XmlTypes
         }
 
         /// <summary>
-        /// The size is read as an integer although it is written as a double, so 10.5 may not
-        /// survive a round trip. A missing colour becomes White here, while a new instance defaults
-        /// to Black.
+        /// A missing colour becomes White here, while a new instance defaults to Black.
         /// </summary>
         public void FromXml(XmlNode node)
         {
             this.Name = XmlUtils.GetString(node, "Name", "");
             this.Style = StrToFontStyle(XmlUtils.GetString(node, "Style", ""));
-            this.Size = XmlUtils.GetInt(node, "Size", 24);
+            this.Size = XmlUtils.GetDouble(node, "Size", 24);
             this.Color = XmlUtils.GetString(node, "Color", "White");
         }
 
