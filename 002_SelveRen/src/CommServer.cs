@@ -870,8 +870,8 @@ namespace SelveRen
         }
 
         /// <summary>
-        /// Sends the latest of the screenshots the player writes per region (screenshot{region}.png
-        /// in the content folder) with the status of the first four regions.
+        /// Sends region 1's screenshot (screenshot1.png in the content folder), taken after the
+        /// request, with the status of the first four regions.
         /// </summary>
         private void OnFilePrintScreenRequest(TcpClient tcpClient, MessageBase msg)
         {

@@ -66,6 +66,7 @@ namespace CalraRa.Ftp
         {
             string content = ConfigManager.Instance.GetContentPath();
             string root = "/" + (gcd.FtpFolder ?? "").Trim().Trim('/');
+            string[] own = OwnFiles();
             Remote remote = Open(gcd);
             using (remote.Client)
             {
@@ -75,7 +76,7 @@ namespace CalraRa.Ftp
                     {
                         string rel = f.Path.Substring(root.Length).TrimStart('/');
                         string local = Path.Combine(content, rel.Replace('/', Path.DirectorySeparatorChar));
-                        if (Skipped(rel) || Own(local) || Same(new FileInfo(local), f.Size, f.Time))
+                        if (Skipped(rel) || IsOwn(own, local) || Same(new FileInfo(local), f.Size, f.Time))
                             continue;
                         Directory.CreateDirectory(Path.GetDirectoryName(local));
                         remote.Get(f.Path, local);
@@ -95,7 +96,7 @@ namespace CalraRa.Ftp
                     string rel = local.Substring(content.Length).TrimStart(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '/');
                     string path = root.TrimEnd('/') + "/" + rel;
                     var info = new FileInfo(local);
-                    if (Skipped(rel) || Own(local) || (remoteFiles.TryGetValue(rel, out var f) && Same(info, f.Size, f.Time)))
+                    if (Skipped(rel) || IsOwn(own, local) || (remoteFiles.TryGetValue(rel, out var f) && Same(info, f.Size, f.Time)))
                         continue;
                     if (rel.Contains("/"))
                         remote.MakeDir(path.Substring(0, path.LastIndexOf('/')));
@@ -161,14 +162,21 @@ namespace CalraRa.Ftp
         }
 
         /// <summary>
-        /// True for the data folder's own files (settings, remote connection, users, log, play
-        /// history), which are not content even where the content path is the data folder.
+        /// The full paths of the data folder's own files (settings, remote connection, users, log,
+        /// play history), which are not content even where the content path is the data folder.
         /// </summary>
-        private static bool Own(string local)
+        private static string[] OwnFiles()
         {
             return new[] { ConfigManager.Instance.GetGeneralConfigFileName(), ConfigManager.Instance.GetRemConnectionFileName(),
                 ConfigManager.Instance.GetUsersFileName(), LogWriter.Instance.FullFileName(), SqlLite.Instance.DbFileName }
-                .Any(own => own != null && Path.GetFullPath(local).StartsWith(Path.GetFullPath(own), StringComparison.OrdinalIgnoreCase));
+                .Where(own => own != null).Select(Path.GetFullPath).ToArray();
+        }
+
+        /// <summary>True for one of those files (or one named after it, such as a journal).</summary>
+        private static bool IsOwn(string[] own, string local)
+        {
+            string full = Path.GetFullPath(local);
+            return own.Any(o => full.StartsWith(o, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>True for files of a playlist whose region marks it FtpSyncDisabled.</summary>
