@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
@@ -42,7 +41,7 @@ loop.run_until_complete(asyncssh.listen('127.0.0.1', int(sys.argv[2]), server_ho
 loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
 ";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "calrara-ftp-" + Guid.NewGuid().ToString("N"));
-        public readonly int FtpPort = FreePort(), SftpPort = FreePort();
+        public readonly int FtpPort = Env.FreePort(), SftpPort = Env.FreePort();
         private readonly Process process;
 
         public string Ftp => Path.Combine(Root, "ftp");
@@ -63,15 +62,6 @@ loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
                     try { using (new TcpClient("127.0.0.1", port)) break; }
                     catch (SocketException) when (i < 100 && !process.HasExited) { }
                 }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()

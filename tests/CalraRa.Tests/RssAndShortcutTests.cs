@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using CalraRa.Utils;
+using MibeFen.Tests;
 using MibeFen.Types;
 using System.Windows.Input;
 using Xunit;
@@ -23,10 +23,7 @@ namespace CalraRa.Tests
         [Fact]
         public void RssReaderReadsTheFeedAndKeepsItForTheRefreshTime()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string root = "http://127.0.0.1:" + Env.FreePort() + "/";
             int requests = 0;
             using (HttpListener listener = new HttpListener())
             {

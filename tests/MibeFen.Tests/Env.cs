@@ -42,6 +42,16 @@ namespace MibeFen.Tests
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
 
+        /// <summary>A TCP port on 127.0.0.1 that is free now.</summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         private static void Flush(RegistryKey key)
         {
             foreach (string name in key.GetSubKeyNames())
@@ -65,10 +75,7 @@ namespace MibeFen.Tests
 
         public LocalHttp(IDictionary<string, string> answers)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            Address = "http://127.0.0.1:" + Env.FreePort() + "/";
             listener.Prefixes.Add(Address);
             listener.Start();
             Task.Run(async () =>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using MibeFen.Config;
@@ -27,7 +25,7 @@ namespace SelveRen.Tests
 
         public Player()
         {
-            int port = FreePort(), centralPort = FreePort();
+            int port = Env.FreePort(), centralPort = Env.FreePort();
             RegistrySettings.TcpPort = port;
             RegistrySettings.ServerAddress = "127.0.0.1";
             RegistrySettings.ServerPort = centralPort;
@@ -43,15 +41,6 @@ namespace SelveRen.Tests
             Assert.True(SpinWait.SpinUntil(() => Server.Status() == StatusEnum.Online, 10000), "the player does not listen");
             Client = new CommClient { Address = "127.0.0.1", Port = port, isConnectionToServer = false };
             Client.Start();
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>
