@@ -76,6 +76,7 @@ namespace SelveRen
         }
         private readonly List<ResponseCallbackObject> callBacks = new List<ResponseCallbackObject>();
         private readonly object callBacksLock = new object();
+        private readonly HashSet<TcpClient> validatedClients = new HashSet<TcpClient>();
         private readonly object tickCountLock = new object();
         #endregion
         public CommServer()
@@ -128,6 +129,7 @@ namespace SelveRen
         {
             listenerCancellationTokenSource = new CancellationTokenSource();
             listenerTask = Task.Run(() => RunListenerAsync(listenerCancellationTokenSource.Token));
+            SpinWait.SpinUntil(() => listenerStatus == StatusEnum.Online || listenerTask.IsCompleted);
 
             return listenerStatus == StatusEnum.Online;
         }
@@ -190,6 +192,8 @@ namespace SelveRen
             }
             finally
             {
+                lock (validatedClients)
+                    validatedClients.Remove(tcpClient);
                 tcpClient.Close();
             }
         }
@@ -200,7 +204,7 @@ namespace SelveRen
             {
                 try
                 {
-                    BinaryFormatter formatter = new BinaryFormatter();
+                    BinaryFormatter formatter = new BinaryFormatter { Binder = new MessageBinder() };
                     MessageBase msg = (MessageBase)formatter.Deserialize(tcpClient.GetStream());
                     OnMessageReceived(tcpClient, msg);
                 }
@@ -212,6 +216,9 @@ namespace SelveRen
 
                 return true;
             }
+            // Readable with nothing to read: the other end has closed the connection.
+            if (tcpClient.Client.Poll(0, SelectMode.SelectRead) && tcpClient.Available == 0)
+                throw new IOException("ConnectionClosed");
             return false;
         }
         #endregion
@@ -295,7 +302,10 @@ namespace SelveRen
             {
                 Type messageType = msg.GetType();
 
-                if (messageType == typeof(ServerLoginResponse))
+                // A remote manager logs in first on its connection; the central server's link is the player's own.
+                if (tcpClient != serverTcpClient && messageType != typeof(ValidationRequest) && !IsValidated(tcpClient))
+                    ExceptionResponce(tcpClient, msg, new AuthenticationException("InvalidLoginOrPasswordException"));
+                else if (messageType == typeof(ServerLoginResponse))
                     OnServerLoginResponse(tcpClient, msg);
                 else if (messageType == typeof(ValidationRequest))
                     OnValidationRequest(tcpClient, msg);
@@ -377,6 +387,8 @@ namespace SelveRen
                 response.IsValid = true;
                 response.SessionId = Guid.NewGuid();
                 response.userData = userData;
+                lock (validatedClients)
+                    validatedClients.Add(tcpClient);
             }
             else
             {
@@ -385,6 +397,12 @@ namespace SelveRen
                 response.Exception = new AuthenticationException("InvalidLoginOrPasswordException");
             }
             SendMessage(tcpClient, response);
+        }
+
+        private bool IsValidated(TcpClient tcpClient)
+        {
+            lock (validatedClients)
+                return validatedClients.Contains(tcpClient);
         }
 
         private void OnPlaylistRequest(TcpClient tcpClient, MessageBase msg)
@@ -571,7 +589,7 @@ namespace SelveRen
                 {
                     try
                     {
-                        File.Delete(filenameWithPath);
+                        File.Delete(InContentFolder(filenameWithPath));
                     }
                     catch
                     {
@@ -585,7 +603,7 @@ namespace SelveRen
             {
                 try
                 {
-                    File.Delete(request.FullFilename);
+                    File.Delete(InContentFolder(request.FullFilename));
                 }
                 catch
                 {
@@ -594,6 +612,18 @@ namespace SelveRen
             }
 
             SendMessage(tcpClient, response);
+        }
+
+        /// <summary>
+        /// Gives the full name of a file in the content folder; a file outside it is refused.
+        /// </summary>
+        private static string InContentFolder(string fileName)
+        {
+            string folder = Path.GetFullPath(ConfigManager.Instance.GetContentPath()).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullName = Path.GetFullPath(fileName);
+            if (!fullName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                throw new UnauthorizedAccessException(fileName);
+            return fullName;
         }
 
         private void OnFileSendRequest(TcpClient tcpClient, MessageBase msg)
@@ -618,7 +648,8 @@ namespace SelveRen
                     FileStream = fileStream
                 };
 
-                callBacks.Add(callBackObj);
+                lock (callBacksLock)
+                    callBacks.Add(callBackObj);
             }
             catch (Exception e)
             {
@@ -639,7 +670,9 @@ namespace SelveRen
             response.PartCount = request.PartCount;
             response.PartIndex = request.PartIndex;
 
-            ResponseCallbackObject callBackObj = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
+            ResponseCallbackObject callBackObj;
+            lock (callBacksLock)
+                callBackObj = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
 
             if (callBackObj != null)
             {
@@ -649,7 +682,8 @@ namespace SelveRen
                 {
                     callBackObj.FileStream.Close();
 
-                    callBacks.Remove(callBackObj);
+                    lock (callBacksLock)
+                        callBacks.Remove(callBackObj);
                 }
             }
             else

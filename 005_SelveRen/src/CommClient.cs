@@ -117,6 +117,8 @@ namespace SelveRen
                     return;
                 }
             }
+            if (fs != null && callback == null)
+                callback = response => { }; // the file's parts are sent from its callback object
             cbo = AddCallback(callback, message);
             if (fs != null)
             {
@@ -124,7 +126,8 @@ namespace SelveRen
                 cbo.PartIndex = 0;
                 cbo.PartCount = Convert.ToInt32(Math.Ceiling(fs.Length / (double)Consts.FILE_BUFFER_SIZE));
             }
-            messageQueue.Add(message);
+            lock (messageQueue)
+                messageQueue.Add(message);
         }
         private ResponseCallbackObject AddCallback(Delegate callBack, MessageBase message)
         {
@@ -133,7 +136,8 @@ namespace SelveRen
             if (callBack != null)
             {
                 ResponseCallbackObject cbo = new ResponseCallbackObject() { Id = id, CallBack = callBack };
-                callBacks.Add(cbo);
+                lock (callBacks)
+                    callBacks.Add(cbo);
                 return cbo;
             }
             return null;
@@ -142,9 +146,12 @@ namespace SelveRen
         {
             MessageBase msg;
 
-            if (messageQueue.Any() == false)
-                return;
-            msg = messageQueue[0];
+            lock (messageQueue)
+            {
+                if (messageQueue.Any() == false)
+                    return;
+                msg = messageQueue[0];
+            }
             BinaryFormatter bf = new BinaryFormatter();
             try
             {
@@ -156,7 +163,8 @@ namespace SelveRen
             {
                 Stop();
             }
-            messageQueue.Remove(msg);
+            lock (messageQueue)
+                messageQueue.Remove(msg);
         }
         private bool ReceivingMethod()
         {
@@ -166,7 +174,7 @@ namespace SelveRen
             }
             try
             {
-                BinaryFormatter f = new BinaryFormatter();
+                BinaryFormatter f = new BinaryFormatter { Binder = new MessageBinder() };
                 Stream s = tcpClient.GetStream();
                 MessageBase msg = f.Deserialize(s) as MessageBase;
                 OnMessageReceived(msg);
@@ -203,7 +211,9 @@ namespace SelveRen
         }
         private bool SendNextFilePart( MessageBase msg)
         {
-            ResponseCallbackObject cbo = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
+            ResponseCallbackObject cbo;
+            lock (callBacks)
+                cbo = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
             if (cbo == null)
             {
                 return false;
@@ -239,7 +249,8 @@ namespace SelveRen
                 request.Tag = msg.Tag;
                 cbo.PartIndex += 1;
                 request.PartIndex = cbo.PartIndex;
-                messageQueue.Add(request);
+                lock (messageQueue)
+                    messageQueue.Add(request);
                 return true;
             }
             else
@@ -250,12 +261,15 @@ namespace SelveRen
         }
         private void InvokeMessageCallback(MessageBase msg, bool deleteCallback)
         {
-            ResponseCallbackObject cbo = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
+            ResponseCallbackObject cbo;
+            lock (callBacks)
+                cbo = callBacks.SingleOrDefault(x => x.Id == msg.CallbackID);
             if (cbo != null)
             {
                 if (deleteCallback)
                 {
-                    callBacks.Remove(cbo);
+                    lock (callBacks)
+                        callBacks.Remove(cbo);
                 }
                 try
                 {
@@ -369,7 +383,8 @@ namespace SelveRen
                 cancellationTokenSource.Dispose();
                 cancellationTokenSource = null;
             }
-            if (communicationTask != null)
+            // Called from the communication task itself, the cancellation ends it; it can't wait for itself.
+            if (communicationTask != null && Task.CurrentId != communicationTask.Id)
             {
                 try
                 {
@@ -394,7 +409,8 @@ namespace SelveRen
             serverLoginRequest.Password = ServerPassword;
             serverLoginRequest.MachineCode = machineCode;
             serverLoginRequest.Version = appVersion;
-            messageQueue.Add(serverLoginRequest);
+            lock (messageQueue)
+                messageQueue.Add(serverLoginRequest);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace CentralServer
         {
             using (client)
             {
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { Binder = new SelveRen.Utils.MessageBinder() };
                 var stream = client.GetStream();
                 try
                 {

@@ -37,21 +37,21 @@ namespace SelveRen.Tests
 
             Server = new CommServer();
             Server.SetOnlyLocal(true);
-            Server.Start();
-            Assert.True(SpinWait.SpinUntil(() => Server.Status() == StatusEnum.Online, 10000), "the player does not listen");
+            Assert.True(Server.Start(), "the player does not listen");
             Client = new CommClient { Address = "127.0.0.1", Port = port, isConnectionToServer = false };
             Client.Start();
+            Assert.True(Ask<ValidationResponse>(new ValidationRequest { Name = "admin", Password = "admin" }).IsValid);
         }
 
         /// <summary>
-        /// Sends the request and returns every reply to it, up to the last one (a file send gets
-        /// one reply per part).
+        /// Sends the request (through the logged-in client unless another is given) and returns every
+        /// reply to it, up to the last one (a file send gets one reply per part).
         /// </summary>
-        public List<ResponseMessageBase> AskAll(RequestMessageBase request)
+        public List<ResponseMessageBase> AskAll(RequestMessageBase request, CommClient client = null)
         {
             var replies = new List<ResponseMessageBase>();
             var done = new TaskCompletionSource<bool>();
-            Client.SendMessage(request, reply =>
+            (client ?? Client).SendMessage(request, reply =>
             {
                 replies.Add(reply);
                 var part = reply as FileBodySendResponse;
@@ -62,9 +62,9 @@ namespace SelveRen.Tests
             return replies;
         }
 
-        public T Ask<T>(RequestMessageBase request) where T : ResponseMessageBase
+        public T Ask<T>(RequestMessageBase request, CommClient client = null) where T : ResponseMessageBase
         {
-            return Assert.IsType<T>(AskAll(request).Last());
+            return Assert.IsType<T>(AskAll(request, client).Last());
         }
 
         public void Dispose()

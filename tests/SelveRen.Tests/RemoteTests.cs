@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Authentication;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,6 +18,7 @@ using MibeFen.Logging;
 using MibeFen.SQLite;
 using MibeFen.Tests;
 using SelveRen.Messages;
+using SelveRen.Utils;
 using Xunit;
 
 namespace SelveRen.Tests
@@ -147,6 +153,122 @@ namespace SelveRen.Tests
 
             Assert.True(player.Ask<FileDeleteResponse>(new FileDeleteRequest { FullFilenameList = new[] { stored }.ToList() }).Done);
             Assert.False(File.Exists(stored));
+
+            // Only files in the content folder are deleted.
+            Assert.False(player.Ask<FileDeleteResponse>(new FileDeleteRequest { FullFilenameList = new List<string>(), FullFilename = source }).Done);
+            Assert.True(File.Exists(source));
+        }
+
+        [Fact]
+        public void FileSentWithoutACallbackArrivesWhole()
+        {
+            Directory.CreateDirectory(ConfigManager.Instance.GetPlaylistDataPath(3, 2));
+            string source = Path.Combine(Env.Root, "note.txt");
+            File.WriteAllText(source, "note");
+            player.Client.SendMessage(new FileSendRequest { FileNameWithPath = source, Region = 3, Playlist = 2 }, null);
+            string stored = Path.Combine(ConfigManager.Instance.GetPlaylistDataPath(3, 2), "note.txt");
+            Assert.True(SpinWait.SpinUntil(() => { try { return File.ReadAllText(stored) == "note"; } catch (IOException) { return false; } }, 5000));
+        }
+
+        [Fact]
+        public void RequestsWaitForALoginOnTheirConnection()
+        {
+            var other = new CommClient { Address = "127.0.0.1", Port = player.Client.Port, isConnectionToServer = false };
+            other.Start();
+            try
+            {
+                string kept = Path.Combine(ConfigManager.Instance.GetContentPath(), "kept.txt");
+                File.WriteAllText(kept, "");
+                var delete = player.Ask<ResponseMessageBase>(new FileDeleteRequest { FullFilenameList = new List<string> { kept } }, other);
+                Assert.IsType<AuthenticationException>(delete.Exception);
+                Assert.True(File.Exists(kept));
+                var status = player.Ask<ResponseMessageBase>(new StatusRequest(), other);
+                Assert.True(status.HasError);
+                Assert.IsNotType<StatusResponse>(status);
+
+                Assert.True(player.Ask<ValidationResponse>(new ValidationRequest { Name = "admin", Password = "admin" }, other).IsValid);
+                Assert.False(player.Ask<StatusResponse>(new StatusRequest(), other).HasError);
+            }
+            finally
+            {
+                other.Stop();
+            }
+        }
+
+        [Serializable]
+        private class NotAMessage
+        {
+            public static readonly ManualResetEventSlim Made = new ManualResetEventSlim();
+
+            [OnDeserialized]
+            private void OnMade(StreamingContext context) { Made.Set(); }
+        }
+
+        [Fact]
+        public void NeitherEndMakesATypeThatIsNotPartOfAMessage()
+        {
+            using (var raw = new TcpClient("127.0.0.1", player.Client.Port))
+            {
+                new BinaryFormatter().Serialize(raw.GetStream(), new NotAMessage());
+                Assert.False(NotAMessage.Made.Wait(1500), "the player made it");
+            }
+
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            var client = new CommClient { Address = "127.0.0.1", Port = ((IPEndPoint)peer.LocalEndpoint).Port, isConnectionToServer = false };
+            client.Start();
+            try
+            {
+                using (var link = peer.AcceptTcpClient())
+                {
+                    new BinaryFormatter().Serialize(link.GetStream(), new NotAMessage());
+                    Assert.False(NotAMessage.Made.Wait(1500), "the client made it");
+                }
+            }
+            finally
+            {
+                client.Stop();
+                peer.Stop();
+            }
+        }
+
+        [Fact]
+        public void ThePlayerClosesAConnectionThatTheOtherEndClosed()
+        {
+            using (var raw = new TcpClient("127.0.0.1", player.Client.Port))
+            {
+                raw.Client.Shutdown(SocketShutdown.Send);
+                raw.ReceiveTimeout = 5000;
+                Assert.Equal(0, raw.GetStream().Read(new byte[1], 0, 1));
+            }
+        }
+
+        [Fact]
+        public void ClientStopsWhenItsWriteFails()
+        {
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            var client = new CommClient { Address = "127.0.0.1", Port = ((IPEndPoint)peer.LocalEndpoint).Port, isConnectionToServer = false };
+            client.Start();
+            peer.AcceptTcpClient().Close();
+            peer.Stop();
+            // The first write may still go out; a later one fails and the client stops itself.
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                client.SendMessage(new StatusRequest(), null);
+                Thread.Sleep(100);
+                return client.Status == StatusEnum.Disconnected && !client.IsStarted();
+            }, 5000));
+        }
+
+        [Fact]
+        public void RequestsSentFromManyThreadsAreAllAnswered()
+        {
+            using (var answered = new CountdownEvent(300))
+            {
+                Parallel.For(0, 300, i => player.Client.SendMessage(new LogRequest { Count = 1 }, reply => answered.Signal()));
+                Assert.True(answered.Wait(20000), answered.CurrentCount + " requests not answered");
+            }
         }
 
         [Fact]
