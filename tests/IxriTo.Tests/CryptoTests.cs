@@ -22,5 +22,17 @@ namespace IxriTo.Tests
             Assert.Equal(text, Crypto.FromStream(Crypto.Decrypt(cipher)));
             Assert.Equal(0, Crypto.Encrypt(new System.IO.MemoryStream()).Length);
         }
+
+        [Fact]
+        public void EncryptedStreamStaysOpen()
+        {
+            Assert.Equal(16, Crypto.Encrypt(Crypto.ToStream("abc")).Length);
+        }
+
+        [Fact]
+        public void EmptyStreamRoundTrip()
+        {
+            Assert.Equal(0, Crypto.Decrypt(Crypto.Encrypt(new System.IO.MemoryStream())).Length);
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace IxriTo.Utils
                 aes.IV = pdb.GetBytes(16);
                 var cs = new CryptoStream(filePath, aes.CreateEncryptor(), CryptoStreamMode.Write);
                 cs.Write(clearBytes, 0, clearBytes.Length);
-                cs.Close();
+                cs.FlushFinalBlock();
             }
 
             return filePath;
@@ -61,6 +61,11 @@ namespace IxriTo.Utils
         public static MemoryStream Decrypt(byte[] cipherBytes)
         {
             MemoryStream filePath = new MemoryStream();
+
+            if (cipherBytes.Length == 0)
+            {
+                return filePath;
+            }
 
             string passPhrase = "---";
 
