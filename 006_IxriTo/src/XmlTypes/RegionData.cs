@@ -102,12 +102,12 @@ namespace IxriTo.XmlTypes
         /// Set Default
         /// </summary>
         public void SetDefault() {
-            // The constructor always creates a summary, so the 20 default playlists are built only
-            // when RegionPlaylistsSummary has been set to null since construction.
+            // The 20 default playlists are added to the summary, which is made first if it was set to
+            // null.
             if (this.RegionPlaylistsSummary == null) {
                 this.RegionPlaylistsSummary = new RegionPlaylistsSummary();
-                this.RegionPlaylistsSummary.SetDefault();
             }
+            this.RegionPlaylistsSummary.SetDefault();
         }
     }
 

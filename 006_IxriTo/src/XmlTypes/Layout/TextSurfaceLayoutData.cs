@@ -338,7 +338,7 @@ namespace IxriTo.XmlTypes.Layout
             if (node["ButtonTitleFont"] == null)
             {
                 ButtonTitleFont = new FontData();
-                ButtonTitleFont.Color = ButtonTextColor;
+                ButtonTitleFont.Color = node.GetString("ButtonTextColor", ButtonTextColor);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace IxriTo.XmlTypes.Layout
             if (node["ButtonDescriptionFont"] == null)
             {
 	            ButtonDescriptionFont = new FontData();
-                ButtonDescriptionFont.Color = ButtonDescTextColor;
+                ButtonDescriptionFont.Color = node.GetString("ButtonDescTextColor", ButtonDescTextColor);
             }
             else
             {
