@@ -44,6 +44,22 @@ namespace MibeFen.Tests
         }
 
         [Fact]
+        public void ChangedRepositoryPlaylistIsReread()
+        {
+            var cm = ConfigManager.Instance;
+            Directory.CreateDirectory(cm.GetRepositoryPath(5));
+            var repository = new PlaylistData(5, 0);
+            repository.Items.Add(new PlaylistItem { Title = "DEF:OPENINGSOUND", FileName = "old.wav" });
+            repository.ToFile(cm.GetPlaylistConfigFileName(5, 0));
+            Assert.EndsWith("old.wav", cm.GetItemShowSoundFile(5));
+
+            repository.Items[0].FileName = "new.wav";
+            repository.ToFile(cm.GetPlaylistConfigFileName(5, 0));
+            cm.FileHasChanged(cm.GetPlaylistConfigFileName(5, 0));
+            Assert.EndsWith("new.wav", cm.GetItemShowSoundFile(5));
+        }
+
+        [Fact]
         public void UsersDefaultAdminUntilSaved()
         {
             string file = Path.Combine(Env.DataPath, "users.xml");

@@ -150,8 +150,8 @@ namespace MibeFen.Config
                     break;
                 }
 
-                // Comprueba si una playlist ha cambiado
-                for (int playlist = 1; playlist <= 20; playlist++)
+                // Comprueba si una playlist ha cambiado; playlist 0 is the region's repository.
+                for (int playlist = 0; playlist <= 20; playlist++)
                 {
                     if (GetPlaylistConfigFileName(region, playlist).Equals(changedFilePath))
                     {
