@@ -288,7 +288,7 @@ namespace MibeFen.Config
         {
             // A missing key means nothing was ever saved; every reader then gets null and applies
             // its own default.
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey(SubKey());
+            using RegistryKey rk = Registry.CurrentUser.OpenSubKey(SubKey());
             if (rk == null) return null;
             // Value names are upper-cased on every read and write.
             object data = rk.GetValue(keyName.ToUpper());
@@ -367,7 +367,8 @@ namespace MibeFen.Config
         {
             // CreateSubKey opens the key or creates it, so the first write on a new machine
             // creates the whole path.
-            Registry.CurrentUser.CreateSubKey(SubKey()).SetValue(valueName.ToUpper(), dateTime.ToBinary());
+            using RegistryKey rk = Registry.CurrentUser.CreateSubKey(SubKey());
+            rk.SetValue(valueName.ToUpper(), dateTime.ToBinary());
         }
 
         /// <summary>
@@ -377,7 +378,8 @@ namespace MibeFen.Config
         /// <param name="value"></param>
         private static void Write(string keyName, string value)
         {
-            Registry.CurrentUser.CreateSubKey(SubKey()).SetValue(keyName.ToUpper(), value);
+            using RegistryKey rk = Registry.CurrentUser.CreateSubKey(SubKey());
+            rk.SetValue(keyName.ToUpper(), value);
         }
         /// <summary>
         /// Escribe un valor entero en el registro (configuración local del visualizador)
@@ -387,7 +389,8 @@ namespace MibeFen.Config
         private static void Write(string keyName, int value)
         {
             // Integers are stored as strings so Read and ReadInt can parse them the same way.
-            Registry.CurrentUser.CreateSubKey(SubKey()).SetValue(keyName.ToUpper(), value.ToString());
+            using RegistryKey rk = Registry.CurrentUser.CreateSubKey(SubKey());
+            rk.SetValue(keyName.ToUpper(), value.ToString());
         }
 
         /// <summary>

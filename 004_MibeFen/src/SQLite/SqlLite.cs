@@ -183,8 +183,8 @@ namespace MibeFen.SQLite {
 
             try {
                 string sql = string.Format("SELECT * FROM Items WHERE Region = {0} AND Playlist = {1}", region, playlist);
-                SQLiteCommand cmd = new SQLiteCommand(sql, connection);
-                SQLiteDataReader rdr = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, connection);
+                using SQLiteDataReader rdr = cmd.ExecuteReader();
                 while (rdr.Read()) {
                     DBItem dbItem = Read(rdr);
                     dbItemList.Add(dbItem);
@@ -225,9 +225,9 @@ namespace MibeFen.SQLite {
         public DateTime GetLastPlayDate() {
             string sql = "SELECT * FROM Items ORDER BY DateOfLastPlay DESC LIMIT 1";
             try {
-                SQLiteCommand cmd = new SQLiteCommand(sql, connection);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, connection);
 
-                SQLiteDataReader rdr = cmd.ExecuteReader();
+                using SQLiteDataReader rdr = cmd.ExecuteReader();
 
                 if (rdr.Read()) {
                     DBItem dbItem = Read(rdr);
@@ -241,9 +241,9 @@ namespace MibeFen.SQLite {
 
         private DBItem GetItem(string guid) {
             string sql = "SELECT * FROM Items WHERE GuidId = @GuidId";
-            SQLiteCommand cmd = new SQLiteCommand(sql, connection);
+            using SQLiteCommand cmd = new SQLiteCommand(sql, connection);
             cmd.Parameters.AddWithValue("@GuidId", guid);
-            SQLiteDataReader rdr = cmd.ExecuteReader();
+            using SQLiteDataReader rdr = cmd.ExecuteReader();
 
             DBItem dbItem = null;
 
