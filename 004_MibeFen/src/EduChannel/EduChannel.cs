@@ -29,11 +29,11 @@ namespace MibeFen.EduChannel
             try
             {
                 // try catch w tym miejscu dlatego, że w 90% połączenie z zewnątrz jest zakazane i trzeba sprawdzić czy się udało, czy nie                        
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
                 };
-                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();

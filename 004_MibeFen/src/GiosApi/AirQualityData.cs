@@ -30,18 +30,22 @@ namespace MibeFen.GiosApi
 
         private void RefreshStationsIfNeeded()
         {
-            if (stations == null || stations.Count == 0)
+            // Requests for several stations may arrive at once; only the first fills the list.
+            lock (stations)
             {
-                var rSt = this.giosAirQuality.GetStations().Result;
-                if (rSt == null)
-                    rSt = new System.Collections.Generic.List<Station>();
-                foreach (var si in rSt)
+                if (stations == null || stations.Count == 0)
                 {
-                    LocalStation ls = new LocalStation();
-                    ls.station = si;
-                    ls.sensors = new System.Collections.Generic.List<LocalSensor>();
-                    stations.Add(ls);
-                }                
+                    var rSt = this.giosAirQuality.GetStations().Result;
+                    if (rSt == null)
+                        rSt = new System.Collections.Generic.List<Station>();
+                    foreach (var si in rSt)
+                    {
+                        LocalStation ls = new LocalStation();
+                        ls.station = si;
+                        ls.sensors = new System.Collections.Generic.List<LocalSensor>();
+                        stations.Add(ls);
+                    }                
+                }
             }
         }
 
@@ -50,9 +54,12 @@ namespace MibeFen.GiosApi
 
         private void RefreshStationSensorsIfNeeded(LocalStation localStation)
         {
-            if (localStation.sensors == null || localStation.sensors.Count == 0)
+            // Two requests for the same station may arrive at once; only the first fills its
+            // sensors. A failed sensor list request (null) throws here, so the caller marks the
+            // station as failed.
+            lock (localStation)
             {
-                try
+                if (localStation.sensors == null || localStation.sensors.Count == 0)
                 {
                     var rSensors = this.giosAirQuality.GetSensors(localStation.station.id).Result;
                     foreach (var sensor in rSensors)
@@ -61,9 +68,6 @@ namespace MibeFen.GiosApi
                         ls.sensor = sensor;
                         localStation.sensors.Add(ls);
                     }
-                }
-                catch(Exception)
-                {
                 }
             }
         }
@@ -126,10 +130,13 @@ namespace MibeFen.GiosApi
 
         public LocalStation GetStationDataFromMem(int id)
         {
-            foreach(LocalStation s in stations)
+            lock (stations)
             {
-                if (s.station.id == id)
-                    return s;
+                foreach(LocalStation s in stations)
+                {
+                    if (s.station.id == id)
+                        return s;
+                }
             }
             return null;
         }              

@@ -1,5 +1,6 @@
 using MibeFen.Config;
 using MibeFen.GiosApi.Model;
+using MibeFen.Logging;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -19,11 +20,11 @@ namespace MibeFen.GiosApi
             try
             {
                 string url = RegistrySettings.GiosAddress + "station/findAll";
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
                 };
-                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
@@ -31,8 +32,9 @@ namespace MibeFen.GiosApi
                     return data;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog("GiosAirQuality GetStations", ex);
             }
             return null;
         }
@@ -42,11 +44,11 @@ namespace MibeFen.GiosApi
             try
             {
                 string url = RegistrySettings.GiosAddress + String.Format("station/sensors/{0}", stationId);
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
                 };
-                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
@@ -54,8 +56,9 @@ namespace MibeFen.GiosApi
                     return data;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog("GiosAirQuality GetSensors", ex);
             }
             return null;
         }
@@ -65,11 +68,11 @@ namespace MibeFen.GiosApi
             try
             {
                 string url = RegistrySettings.GiosAddress + String.Format("data/getData/{0}", sensorId);
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
                 };
-                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
@@ -77,8 +80,9 @@ namespace MibeFen.GiosApi
                     return data;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog("GiosAirQuality GetData", ex);
             }
             return null;
         }
@@ -88,11 +92,11 @@ namespace MibeFen.GiosApi
             try
             {
                 string url = RegistrySettings.GiosAddress + String.Format("aqindex/getIndex/{0}", stationId);           
-                HttpClient httpClient = new HttpClient()
+                using HttpClient httpClient = new HttpClient()
                 {
                     BaseAddress = new Uri(url)
                 };
-                HttpResponseMessage res = httpClient.GetAsync("").Result;
+                using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
@@ -100,8 +104,9 @@ namespace MibeFen.GiosApi
                     return data;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog("GiosAirQuality GetIndex", ex);
             }
             return null;
         }

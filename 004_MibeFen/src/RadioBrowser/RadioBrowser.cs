@@ -20,11 +20,11 @@ namespace MibeFen.RadioBrowser {
 
             try {
 
-                HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
+                using HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
 
                 // .Result blocks the calling thread until the response headers arrive; only the
                 // body read is awaited.
-                var response = client.GetAsync("").Result;
+                using var response = client.GetAsync("").Result;
                 if (response.IsSuccessStatusCode) {
                     string result = await response.Content.ReadAsStringAsync();
 
@@ -40,9 +40,9 @@ namespace MibeFen.RadioBrowser {
             string url = RegistrySettings.RadioBrowserAddress + "stations/bycountrycodeexact/" + Uri.EscapeDataString(countrycode);
 
             try {
-                HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
+                using HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
 
-                var response = client.GetAsync("").Result;
+                using var response = client.GetAsync("").Result;
                 if (response.IsSuccessStatusCode) {
                     string result = await response.Content.ReadAsStringAsync();
 
@@ -85,9 +85,9 @@ namespace MibeFen.RadioBrowser {
 
             try {
 
-                HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
+                using HttpClient client = new HttpClient { BaseAddress = new Uri(url) };
 
-                var response = client.GetAsync("").Result;
+                using var response = client.GetAsync("").Result;
                 if (response.IsSuccessStatusCode) {
                     string result = await response.Content.ReadAsStringAsync();
 
