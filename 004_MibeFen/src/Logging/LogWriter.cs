@@ -87,7 +87,7 @@ namespace MibeFen.Logging
         {
             string s = controlName;
             if (region >= 0)
-                s = $"Region {(region + 1)} - {s}";
+                s = $"Region {region} - {s}";
             ExceptionLog(s, e);
         }
 
