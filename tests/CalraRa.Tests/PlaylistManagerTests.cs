@@ -39,5 +39,24 @@ namespace CalraRa.Tests
             // c has reached its limit of one play.
             Assert.Equal("a", manager.GetNextItem("a").GuidId);
         }
+
+        [Fact]
+        public void PriorItemAfterTheListShrankWrapsToItsLastItem()
+        {
+            SqlLite.Instance.Initialize();
+            Directory.CreateDirectory(ConfigManager.Instance.GetPlaylistDataPath(1, 2));
+            var playlist = new PlaylistData(1, 2);
+            foreach (string guid in new[] { "a", "b", "c", "d" })
+                playlist.Items.Add(new PlaylistItem { GuidId = guid });
+            ConfigManager.Instance.SetPlaylistData(playlist);
+
+            var manager = new PlaylistManager(1, 2);
+            foreach (string guid in new[] { "a", "b", "c", "d" })
+                Assert.Equal(guid, manager.GetNextItem("").GuidId);
+            // The list is cut to two items while the position stands on the fourth.
+            playlist.Items.RemoveRange(2, 2);
+            ConfigManager.Instance.SetPlaylistData(playlist);
+            Assert.Equal("b", manager.GetPriorItem().GuidId);
+        }
     }
 }

@@ -135,8 +135,8 @@ namespace CalraRa.Playlist
         }
 
         /// <summary>
-        /// Steps the shared position backwards, wrapping to the last index, and returns the first
-        /// active item. The empty check sits inside the loop, which never runs on an empty list
+        /// Steps the shared position backwards, wrapping to the last index (also when the list
+        /// shrank below the position), and returns the first active item. The empty check sits inside the loop, which never runs on an empty list
         /// anyway.
         /// </summary>
         public PlaylistItem GetPriorItem(bool onlyInteractiveAutoPlay = false)
@@ -151,7 +151,7 @@ namespace CalraRa.Playlist
             for (int i = 0; i < this.playlistData.Items.Count; i++)
             {
                 this.position--;
-                if (this.position < 0)
+                if (this.position < 0 || this.position > this.playlistData.Items.Count - 1)
                 {
                     this.position = this.playlistData.Items.Count-1;
                 }
