@@ -40,11 +40,13 @@ namespace CalraRa {
                 langCode = CultureInfo.CurrentCulture.Name;
             }
             
-            // Only "pl-PL" keeps the thread's current UI culture; every other code, including the
-            // OS culture fallback, switches to en-US. The raw code is still stored.
+            // "pl-PL" sets the thread's UI culture to Polish; every other code, including the OS
+            // culture fallback, switches to en-US. The raw code is still stored.
             if (! langCode.Equals("pl-PL")) {
                 CultureInfo ci = CultureInfo.CreateSpecificCulture("en-US");
                 Thread.CurrentThread.CurrentUICulture = ci;
+            } else {
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(langCode);
             }
 
             RegistrySettings.LangCode = langCode;

@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using CalraRa;
 using CalraRa.Utils;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
+using MibeFen.Config;
 using MibeFen.Tests;
 using Xunit;
 
@@ -21,6 +24,27 @@ namespace CalraRa.Tests
             Assert.Equal("Tak", Translator.Instance.Translate("lblYes"));
             Assert.Equal("NoSuchKey", Translator.Instance.Translate("NoSuchKey"));
             Assert.Equal("fallback", Translator.Instance.Translate("NoSuchKey", "fallback"));
+        }
+
+        [Fact]
+        public void TranslatorAppliesTheSavedPolishChoiceOnAnEnglishSystem()
+        {
+            CultureInfo ui = Thread.CurrentThread.CurrentUICulture;
+            Translator.Instance.GetLang();
+            string saved = RegistrySettings.LangCode;
+            try
+            {
+                RegistrySettings.LangCode = "pl-PL";
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture("en-US");
+                // A new start of the player, as after a restart.
+                var translator = (Translator)Activator.CreateInstance(typeof(Translator), true);
+                Assert.Equal("pl-PL", translator.GetLang());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = ui;
+                RegistrySettings.LangCode = saved;
+            }
         }
 
         [Fact]
