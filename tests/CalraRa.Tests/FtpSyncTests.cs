@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using CalraRa.Ftp;
+using CalraRa.Utils;
 using IxriTo.Enums;
 using IxriTo.XmlTypes;
 using IxriTo.XmlTypes.Layout;
@@ -204,6 +206,16 @@ loop.run_until_complete(loop.run_in_executor(None, sys.stdin.read))
                 Assert.Equal(Before, ConfigManager.Instance.LastFtpSync);
                 Assert.Contains("FtpSync", LogWriter.Instance.GetLog(1, true).Single());
             }
+        }
+
+        [Fact]
+        public void ListFilesAsksTheGivenPortAndHandsTheNamesBack()
+        {
+            Write(Path.Combine(servers.Ftp, "list", "a.jpg"), 1);
+            Write(Path.Combine(servers.Ftp, "list", "b.mp4"), 2);
+            var files = new List<string>();
+            FtpClientTest.ListFiles("ftp://127.0.0.1", "list", "player", "secret", servers.FtpPort, ref files);
+            Assert.Equal(new[] { "a.jpg", "b.mp4" }, files.OrderBy(n => n, StringComparer.Ordinal));
         }
     }
 }

@@ -28,23 +28,33 @@ namespace CalraRa.Utils
         }
 
         /// <summary>
-        /// Requests a plain name listing of the folder; network or login failures surface as
-        /// exceptions from GetResponse.
+        /// Requests a plain name listing of the folder on the given port and hands the names back
+        /// in files; network or login failures surface as exceptions from GetResponse.
         /// </summary>
         public static void ListFiles(string address, string folder, string username, string password, int port, ref List<string> files)
         {
-            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(AddressFolderCombine(address, folder));
+            UriBuilder uri = new UriBuilder(AddressFolderCombine(address, folder));
+            uri.Port = port;
+            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(uri.Uri);
             request.Method = WebRequestMethods.Ftp.ListDirectory;
 
             request.Credentials = new NetworkCredential(username, password);
             FtpWebResponse response = (FtpWebResponse)request.GetResponse();
 
-            System.IO.StreamReader streamReader = new System.IO.StreamReader(response.GetResponseStream());
-            string names = streamReader.ReadToEnd();
-            streamReader.Close();
-            response.Close();
+            System.IO.StreamReader streamReader = null;
+            string names;
+            try
+            {
+                streamReader = new System.IO.StreamReader(response.GetResponseStream());
+                names = streamReader.ReadToEnd();
+            }
+            finally
+            {
+                streamReader?.Close();
+                response.Close();
+            }
 
-            files = names.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            files = names.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
     }
