@@ -39,8 +39,8 @@ namespace CalraRa {
 
         private static bool _restartTriggered;
         /// <summary>
-        /// Every dispatcher exception is marked handled so the app keeps running; only the first
-        /// one acts, later ones return at once.
+        /// Every dispatcher exception is marked handled so the app keeps running; once a restart
+        /// has been triggered, later ones return at once.
         /// </summary>
         private void AppUI_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e) {
             e.Handled = true;
@@ -50,11 +50,11 @@ namespace CalraRa {
             if (_restartTriggered == true)
                 return;
 
-            _restartTriggered = true;
-
-            // Restart is only attempted in full-screen mode; otherwise the exception is swallowed
-            // with no log.
+            // Restart is only attempted in full-screen mode; otherwise the exception is only
+            // logged, and a later one in full-screen mode still restarts.
             if (this.MainWindow is MainWindow && ((MainWindow)this.MainWindow).IsFullScreenMode()) {
+
+                _restartTriggered = true;
 
                 LogWriter.Instance.ExceptionLog("App AutoRestart", e.Exception);
                 LogWriter.Instance.Msg("App TrackStace " + e.Exception.ToString(), true);
@@ -76,6 +76,8 @@ namespace CalraRa {
 
                     MessageBox.Show(Translator.Instance.Translate("RestartCanceled"));
                 }
+            } else {
+                LogWriter.Instance.ExceptionLog(DEBUG_MSG_NAME, e.Exception);
             }
         }
 

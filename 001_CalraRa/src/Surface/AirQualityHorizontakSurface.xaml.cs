@@ -122,11 +122,11 @@ namespace CalraRa.Surface
 
           // The request is asynchronous, so Open returns true before data arrives; the screen
           // shows "Downloading" until the callback fills it.
-          AirQualityData.Instance.GetStationDataAsync(stationId, OnResponceNotSafeGios);
+          AirQualityData.Instance.GetStationDataAsync(stationId, responce => OnResponceNotSafeGios(responce, playlistItem));
         }
         else
         {
-          OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, OnResponceNotSafeOpenWeather);
+          OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
         }
 
         return true;
@@ -139,21 +139,23 @@ namespace CalraRa.Surface
 
     /// <summary>
     /// The callback may arrive off the UI thread, so filling the controls is marshalled through the
-    /// Dispatcher.
+    /// Dispatcher; a response for an item that is no longer the open one is dropped.
     /// </summary>
-    private void OnResponceNotSafeOpenWeather(OWAirPollution responce)
+    private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
     {
       this.Dispatcher.Invoke(() =>
       {
-        FillStationDataOpenWeather(responce);
+        if (requestedItem == playlistItem)
+          FillStationDataOpenWeather(responce);
       });
     }
 
-    private void OnResponceNotSafeGios(LocalStation responce)
+    private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
     {
       this.Dispatcher.Invoke(() =>
       {
-        FillStationDataGios(responce);
+        if (requestedItem == playlistItem)
+          FillStationDataGios(responce);
       });
     }
 
@@ -169,9 +171,7 @@ namespace CalraRa.Surface
         var backImagePath = MibeFen.Config.ConfigManager.Instance.AirBackImageFromLevel(sensorHelper.AirIndexTrnsTo6scale(owAirPollution.Data.list[0].main.aqi), region);
         if (!String.IsNullOrEmpty(backImagePath))
         {
-          TextSurfaceLayoutData lData = MibeFen.Config.ConfigManager.Instance.GetTextSurfaceLayoutData(region);
-
-          surfaceHelper.SetImageAsBackground(backImagePath, filesPath, region, lData);
+          surfaceHelper.SetImageAsBackground(backImagePath, filesPath, region, layoutData);
         }
 
 
@@ -216,9 +216,7 @@ namespace CalraRa.Surface
         var backImagePath = MibeFen.Config.ConfigManager.Instance.AirBackImageFromLevel(localStation.stIndex.stIndexLevel.id, region);
         if (!String.IsNullOrEmpty(backImagePath))
         {
-          TextSurfaceLayoutData lData = MibeFen.Config.ConfigManager.Instance.GetTextSurfaceLayoutData(region);
-
-          surfaceHelper.SetImageAsBackground(backImagePath, filesPath, region, lData);
+          surfaceHelper.SetImageAsBackground(backImagePath, filesPath, region, layoutData);
         }
 
         sensorHelper.SetLevelDesc(localStation.stIndex.stIndexLevel.id, localStation.stIndex.stIndexLevel.indexLevelName, textDesc, borderDesc);

@@ -132,11 +132,11 @@ namespace CalraRa.Surface
 					// string is parsed. A non-numeric tail throws, which the catch below turns
 					// into a false return.
 					int idStation = int.Parse(playlistItem.ExtraDataString.Substring(playlistItem.ExtraDataString.LastIndexOf("-") + 1));
-					AirQualityData.Instance.GetStationDataAsync(idStation, OnResponceNotSafeGios);
+					AirQualityData.Instance.GetStationDataAsync(idStation, responce => OnResponceNotSafeGios(responce, playlistItem));
 				}
 				else
 				{
-					OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, OnResponceNotSafeOpenWeather);
+					OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
 				}
 
 				return true;
@@ -149,21 +149,24 @@ namespace CalraRa.Surface
 
 		/// <summary>
 		/// Invoked from the async fetch, possibly off the UI thread, so every control update is
-		/// marshalled through the Dispatcher before touching textStreet, borders or the image.
+		/// marshalled through the Dispatcher before touching textStreet, borders or the image. A
+		/// response for an item that is no longer the open one is dropped.
 		/// </summary>
-		private void OnResponceNotSafeOpenWeather(OWAirPollution responce)
+		private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
 		{
 			this.Dispatcher.Invoke(() =>
 			{
-				FillStationDataOpenWeather(responce);
+				if (requestedItem == playlistItem)
+					FillStationDataOpenWeather(responce);
 			});
 		}
 
-		private void OnResponceNotSafeGios(LocalStation responce)
+		private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
 		{
 			this.Dispatcher.Invoke(() =>
 			{
-				FillStationDataGios(responce);
+				if (requestedItem == playlistItem)
+					FillStationDataGios(responce);
 			});
 		}
 

@@ -100,11 +100,11 @@ namespace CalraRa.Surface
                     int stationId = int.Parse(playlistItem.ExtraDataString.Substring(playlistItem.ExtraDataString.LastIndexOf("-") + 1));
                     // The request is not awaited, so Open returns true before any data arrives;
                     // the callback fills the screen later, possibly on another thread.
-                    _ = AirQualityData.Instance.GetStationDataAsync(stationId, OnResponceNotSafeGios);
+                    _ = AirQualityData.Instance.GetStationDataAsync(stationId, responce => OnResponceNotSafeGios(responce, playlistItem));
                 }
                 else
                 {
-                    _ = OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, OnResponceNotSafeOpenWeather);
+                    _ = OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
                 }
                 return true;
             }
@@ -112,17 +112,17 @@ namespace CalraRa.Surface
             return false;
         }
 
-        private void OnResponceNotSafeOpenWeather(OWAirPollution responce)
+        private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
         {
             // The callback may run off the UI thread, so all control updates are marshalled
             // through the Dispatcher; touching the text blocks directly would throw a cross-thread
-            // exception.
-            Dispatcher.Invoke(() => FillStationDataOpenWeather(responce));
+            // exception. A response for an item that is no longer the open one is dropped.
+            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataOpenWeather(responce); });
         }
 
-        private void OnResponceNotSafeGios(LocalStation responce)
+        private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
         {
-            Dispatcher.Invoke(() => FillStationDataGios(responce));
+            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataGios(responce); });
         }
 
         private void FillStationDataOpenWeather(OWAirPollution owAirPollution)
@@ -136,10 +136,9 @@ namespace CalraRa.Surface
                 string backPath = ConfigManager.Instance.AirBackImageFromLevel(sensorHelper.AirIndexTrnsTo6scale(owAirPollution.Data.list[0].main.aqi), region);
                 if (!string.IsNullOrEmpty(backPath))
                 {
-                    // The level background is applied with the region's default layout, not a
-                    // per-item layout chosen in Open.
-                    TextSurfaceLayoutData data = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
-                    surfaceHelper.SetImageAsBackground(backPath, filesPath, region, data);
+                    // The level background is applied with the layout chosen in Open, the item's
+                    // own when it replaces the region default.
+                    surfaceHelper.SetImageAsBackground(backPath, filesPath, region, layoutData);
                 }
                 string levelDesc = LangUtils.GetAirQualityIndexName(sensorHelper.AirIndexTrnsTo6scale(owAirPollution.Data.list[0].main.aqi));
                 sensorHelper.SetLevelDesc(sensorHelper.AirIndexTrnsTo6scale(owAirPollution.Data.list[0].main.aqi), levelDesc, textDesc, borderDesc);
@@ -175,8 +174,7 @@ namespace CalraRa.Surface
                 string backPath = ConfigManager.Instance.AirBackImageFromLevel(localStation.stIndex.stIndexLevel.id, region);
                 if (!string.IsNullOrEmpty(backPath))
                 {
-                    TextSurfaceLayoutData data = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
-                    surfaceHelper.SetImageAsBackground(backPath, filesPath, region, data);
+                    surfaceHelper.SetImageAsBackground(backPath, filesPath, region, layoutData);
                 }
                 sensorHelper.SetLevelDesc(localStation.stIndex.stIndexLevel.id, localStation.stIndex.stIndexLevel.indexLevelName, textDesc, borderDesc);
                 // With fewer than seven sensors, that same slot is cleared so the remaining

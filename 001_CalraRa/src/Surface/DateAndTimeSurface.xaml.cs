@@ -158,6 +158,7 @@ namespace CalraRa.Surface
             }
             catch (Exception e)
             {
+                LogWriter.Instance.ExceptionLog(this.region, this, e);
             }
             return false;
         }

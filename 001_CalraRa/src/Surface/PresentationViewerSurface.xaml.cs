@@ -179,9 +179,11 @@ namespace CalraRa.Surface
     {
       if (inputDocument == null) { return; }
 
-      // After the last page has had its full interval, the next tick finds the index past the end,
-      // detaches the document and reports finished.
-      if (documentViewer.GetPageCount() <= currentPageIndex)
+      // Once the last page of the document or of the range (toPageNumber counts from 1, 0 or less
+      // runs to the end) has had its full interval, the tick detaches the document and reports
+      // finished.
+      if (documentViewer.GetPageCount() <= currentPageIndex + 1
+        || (toPageNumber > 0 && toPageNumber <= currentPageIndex + 1))
       {
         documentViewer.Document = null;
         timer.Stop();
