@@ -35,8 +35,8 @@ namespace CalraRa.Animations
             fadeIn.Completed += animationCompleted;
             frontUserControl.BeginAnimation(UserControl.OpacityProperty, fadeIn);
 
-            // Reports the duration as given, without speedRatio applied.
-            realDuration = duration;
+            // The real run time is the duration divided by speedRatio.
+            realDuration = duration / speedRatio;
         }
 
         public AnimationType getAnimationType()

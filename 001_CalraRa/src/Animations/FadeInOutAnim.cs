@@ -44,7 +44,7 @@ namespace CalraRa.Animations
                 }
             }
 
-            realDuration = duration;
+            realDuration = duration / speedRatio;
         }
 
         public AnimationType getAnimationType()

@@ -32,7 +32,7 @@ namespace CalraRa.Animations
                 if (control == frontUserControl)
                 {
                     // The begin time is duration minus 500 ms, so a duration of 500 ms or less
-                    // starts at once. The real total is longer than the reported duration.
+                    // starts at once. speedRatio does not shorten the begin time.
                     FadeIn(control, duration, speedRatio, duration - 500); // fade after fade out
                 }
                 else if (control.Visibility == Visibility.Visible && control.Opacity > 0.0 && outUserControl == null)
@@ -46,7 +46,7 @@ namespace CalraRa.Animations
                 }
             }
 
-            realDuration = duration;
+            realDuration = Math.Max(duration - 500, 0) + duration / speedRatio;
         }
 
         public AnimationType getAnimationType()

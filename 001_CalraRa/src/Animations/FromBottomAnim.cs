@@ -38,7 +38,7 @@ namespace CalraRa.Animations
             animation.Completed += animationCompleted;
             frontUserControl.BeginAnimation(Canvas.TopProperty, animation);
 
-            realDuration = duration;
+            realDuration = duration / speedRatio;
         }
 
         private void animationCompleted(object sender, EventArgs e)

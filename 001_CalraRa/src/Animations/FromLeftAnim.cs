@@ -37,7 +37,7 @@ namespace CalraRa.Animations
             animation.Completed += animationCompleted;
             frontUserControl.BeginAnimation(Canvas.LeftProperty, animation);
 
-            realDuration = duration;
+            realDuration = duration / speedRatio;
         }
 
         public AnimationType getAnimationType()

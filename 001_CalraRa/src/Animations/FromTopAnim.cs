@@ -38,8 +38,8 @@ namespace CalraRa.Animations
             animation.Completed += animationCompleted;
             frontUserControl.BeginAnimation(Canvas.TopProperty, animation);
 
-            // Reports the duration as given; the real run time is duration divided by speedRatio.
-            realDuration = duration;
+            // The real run time is the duration divided by speedRatio.
+            realDuration = duration / speedRatio;
         }
 
         private void animationCompleted(object sender, EventArgs e)

@@ -399,14 +399,13 @@ namespace CalraRa.Surface
                         using (WordDocument document = new WordDocument(documentFilename, formatType))
                         {
 
-                            //Instantiation of DocToPDFConverter
-                            DocToPDFConverter converter = new DocToPDFConverter();
-                            //Converts Word document into PDF document
-                            PdfDocument pdfDocument = converter.ConvertToPDF(document);
-                            pdfDocument.Save(pdfPath);
-                            //Closes the PDF document instance
-                            pdfDocument.Close(true);
-                            converter.Dispose();
+                            //Instantiation of DocToPDFConverter, disposed also when conversion fails
+                            using (DocToPDFConverter converter = new DocToPDFConverter())
+                            //Converts Word document into PDF document, closed also when saving fails
+                            using (PdfDocument pdfDocument = converter.ConvertToPDF(document))
+                            {
+                                pdfDocument.Save(pdfPath);
+                            }
                         }
                     }
                 }

@@ -84,7 +84,12 @@ namespace CalraRa.Ticker
 
         public void Restart()
         {
-            Start();
+            // Refresh has already restarted a running ticker; starting it again would skip an
+            // item, so only a stopped one is started here.
+            if (dispatcherTimer == null || !dispatcherTimer.IsEnabled)
+            {
+                Start();
+            }
         }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)

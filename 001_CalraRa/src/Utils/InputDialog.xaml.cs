@@ -23,7 +23,12 @@ namespace CalraRa.Utils
         }
         private void Window_ContentRendered(object sender, System.EventArgs e)
         {
-            // Focus goes to the text box even in password mode, where it is hidden.
+            // Focus goes to whichever input is visible.
+            if (passwordBox.Visibility == Visibility.Visible)
+            {
+                passwordBox.Focus();
+                return;
+            }
             txtAnswer.SelectAll();
             txtAnswer.Focus();
         }

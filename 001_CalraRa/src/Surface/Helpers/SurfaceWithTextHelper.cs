@@ -513,6 +513,7 @@ namespace CalraRa.Surface.Helpers
         public void ShowFilledBorders(TextSurfaceLayoutData layoutData)
         {
             Border borderTitle = borders.Find(n => n.Name.Equals("borderTitle"));
+            Border borderSubTitle = borders.Find(n => n.Name.Equals("borderSubTitle"));
 
             foreach (Border border in borders)
             {
@@ -526,7 +527,7 @@ namespace CalraRa.Surface.Helpers
                     }
                 }
                 if (hasText)
-                    SetBorder(border, layoutData, border == borderTitle);
+                    SetBorder(border, layoutData, border == borderTitle || border == borderSubTitle);
             }
         }
 
