@@ -166,8 +166,9 @@ namespace CalraRa.Surface
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog(this.region.ToString() + " " + this.Name, ex);
             }
             return false;
         }

@@ -300,6 +300,7 @@ namespace CalraRa.Surface.Helpers
             {
                 canvas.Children.Remove(this.positionButtonsView[i]);
             }
+            this.positionButtonsView.Clear();
 
             this.buttons = buttons;
             this.layoutData = layoutData;
@@ -420,7 +421,10 @@ namespace CalraRa.Surface.Helpers
                 int height = buttonData.Height > 0 ? buttonData.Height : layoutData.CarouselButtonHeight;
 
                 // Carousel items are always image-and-title tiles, whatever the button type. Their
-                // size is not held to the 10-pixel minimum that CreateButton applies.
+                // size is held to the same 10-pixel minimum that CreateButton applies, so the clip
+                // rectangle never gets a negative size.
+                width = Math.Max(10, width);
+                height = Math.Max(10, height);
                 Border border = CreateButtonImgAndTitle(buttonData, width, height);
                 border.Tag = i;
                 this.carousel.Items.Add(border);
@@ -764,12 +768,13 @@ namespace CalraRa.Surface.Helpers
                 return;
             }
 
-            // Cleared first so that a tap that is out of range or has no index leaves nothing for
-            // animationCompleted to open.
-            this.buttonClickedData = null;
-
             if (bd.Tag != null)
             {
+                // Cleared first so that a tap that is out of range leaves nothing for
+                // animationCompleted to open. A tap on a border already clicked (Tag cleared)
+                // keeps the chosen entry.
+                this.buttonClickedData = null;
+
                 // The index stored in Tag when the button was built maps the tapped border back to
                 // its entry in this.buttons, so Tag must hold an int or be null.
                 int buttonIndex = (int)bd.Tag;
@@ -800,7 +805,8 @@ namespace CalraRa.Surface.Helpers
             animation.To = Colors.Transparent;
             //Prepare animation timing
             animation.Duration = new Duration(TimeSpan.FromMilliseconds(600));
-            animation.Completed += animationCompleted;
+            // The animation clock raises Completed, so the tapped border is passed on as sender.
+            animation.Completed += (s, e) => animationCompleted(border, e);
             //Begin animation
             (border.BorderBrush).BeginAnimation(SolidColorBrush.ColorProperty, animation);
 
