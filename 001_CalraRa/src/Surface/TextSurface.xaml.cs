@@ -143,6 +143,7 @@ namespace CalraRa.Surface
                 this.origSubTitle = playlistItem.SubTitle;
                 this.origDesc = playlistItem.Description;
                 this.origFooter = "";
+                textForDay = "";
 
                 switch (playlistItem.PlaylistItemType)
                 {
@@ -175,7 +176,7 @@ namespace CalraRa.Surface
 
                         // For an RSS channel the local file path takes priority when found; otherwise
                         // (and always for educational channels) ExtraDataString is used as the source. The callback may arrive on another thread.
-                        RssReader.Instance.GetRssDataAsync(string.IsNullOrEmpty(rssDataFromFile) ? playlistItem.ExtraDataString : rssDataFromFile, OnResponceNotSafeRssData);
+                        RssReader.Instance.GetRssDataAsync(string.IsNullOrEmpty(rssDataFromFile) ? playlistItem.ExtraDataString : rssDataFromFile, responce => OnResponceNotSafeRssData(responce, playlistItem));
                         // Non-empty placeholders keep the description and footer rows from being
                         // empty while downloading.
                         origDesc = ".";
@@ -200,11 +201,13 @@ namespace CalraRa.Surface
             return false;
         }
 
-        void OnResponceNotSafeRssData(RssChannelData responce)
+        void OnResponceNotSafeRssData(RssChannelData responce, PlaylistItem requestedItem)
         {
-            // Marshals the RSS response onto the UI thread, since it updates controls.
+            // Marshals the RSS response onto the UI thread, since it updates controls. A response
+            // that arrives after another item was opened is dropped.
             this.Dispatcher.Invoke(() => {
-                OnResponceRssData(responce);
+                if (requestedItem == curPlaylistItem)
+                    OnResponceRssData(responce);
             });
         }
 

@@ -137,7 +137,7 @@ namespace CalraRa.Surface
                 this.textDesc.Text = playlistItem.Description;
 
                 this.imageSide.Margin = new Thickness(playlistItem.MainContentMargin, playlistItem.MainContentMargin, playlistItem.MainContentMargin, playlistItem.MainContentMargin);
-                string imgFileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName, region, filesPath);
+                string imgFileName = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
                 // Any failure here, such as an empty or unresolvable file name, throws into the
                 // catch below, and Open returns false.
                 this.imageSide.Source = new BitmapImage(new System.Uri(imgFileName));
@@ -153,7 +153,7 @@ namespace CalraRa.Surface
             }
             catch (Exception ex)
             {
-
+                LogWriter.Instance.ExceptionLog(region, this, ex);
             }
 
             return false;

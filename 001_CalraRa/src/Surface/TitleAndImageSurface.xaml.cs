@@ -109,7 +109,7 @@ namespace CalraRa.Surface
                 this.imageInside.Margin = new Thickness(playlistItem.MainContentMargin, playlistItem.MainContentMargin, playlistItem.MainContentMargin, playlistItem.MainContentMargin);
 
 
-                string imgFileName = ConfigManager.Instance.GetBackgroundFileName(playlistItem.FileName, region, filesPath);
+                string imgFileName = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
                 // A missing or invalid file name throws, and the catch then makes Open return
                 // false.
                 this.imageInside.Source = new BitmapImage(new System.Uri(imgFileName));
@@ -123,7 +123,7 @@ namespace CalraRa.Surface
             }
             catch (Exception ex)
             {
-
+                LogWriter.Instance.ExceptionLog(region, this, ex);
             }
 
             return false;
