@@ -39,6 +39,11 @@ namespace CalraRa.Surface
         private long _lastCheckedTime = -1;
         private DateTime _lastUpdateTime;
 
+        // Counts the streams Open starts; a stop queued by Stop before a newer stream started
+        // leaves the player alone.
+        private readonly object playerLock = new object();
+        private int playCount;
+
         private static string[] supExtensions = IxriTo.Constants.MediaSurfaceExtensions;
         private static string[] supExtensionsMusic = IxriTo.Constants.MusicSurfaceExtensions;
 
@@ -224,6 +229,7 @@ namespace CalraRa.Surface
                                 LogWriter.Instance.Msg(region, this, "Open: " + playlistItem.ExtraDataString);
                                 if (playlistItem.PlaylistItemType == PlaylistItemType.CaptureDevice)
                                 {
+                                    lock (playerLock) playCount++;
                                     // A webcam opens through DirectShow, with the device name
                                     // passed as the video device option.
                                     sourceProvider.MediaPlayer.Play("dshow://", ":dshow-vdev=" + playlistItem.ExtraDataString);
@@ -232,6 +238,7 @@ namespace CalraRa.Surface
                                 {
                                     Uri uri = new Uri(playlistItem.ExtraDataString);
 
+                                    lock (playerLock) playCount++;
                                     sourceProvider.MediaPlayer.Play(uri, "--http-reconnect");
                                 }
                                 SetEffects(playlistItem);
@@ -401,8 +408,10 @@ namespace CalraRa.Surface
 				if (sourceProvider.MediaPlayer.IsPlaying())
                 {
                     // The stop runs on a pool thread instead of blocking the UI thread, so the
-                    // player may still be stopping when this method returns.
-                    System.Threading.ThreadPool.QueueUserWorkItem(stateInfo => sourceProvider.MediaPlayer.Stop());
+                    // player may still be stopping when this method returns. It is skipped when
+                    // Open has started another stream since, so the new stream keeps playing.
+                    int playing = playCount;
+                    System.Threading.ThreadPool.QueueUserWorkItem(stateInfo => { lock (playerLock) { if (playing == playCount) sourceProvider.MediaPlayer.Stop(); } });
                     MibeFen.Logging.LogWriter.Instance.Msg(region, this, "Stopped");
                 }
 

@@ -36,6 +36,11 @@ namespace CalraRa.Surface
 
         private bool hasError;
 
+        // Counts the media Open hands the player; a stop queued by Stop before newer media was
+        // set leaves the player alone.
+        private readonly object playerLock = new object();
+        private int playCount;
+
         public VlcFormsSurface(int region)
         {
             InitializeComponent();
@@ -144,6 +149,7 @@ namespace CalraRa.Surface
                         LogWriter.Instance.Msg(region, this, "Open Video: " + fullFilePath);
 
                         Uri vid = new Uri(fullFilePath);
+                        lock (playerLock) playCount++;
                         this.vlcForms.SetMedia(vid);
                         currentUri = playlistItem.FileName;
                         return true;
@@ -169,6 +175,7 @@ namespace CalraRa.Surface
 
                             LogWriter.Instance.Msg(region, this, "Open IP_Camer: " + playlistItem.ExtraDataString);
                             Uri cam = new Uri(playlistItem.ExtraDataString);
+                            lock (playerLock) playCount++;
                             // Streams start playing at once, while files only get their media set
                             // here and begin in Start. Effects are applied only when a new stream
                             // opens, so file items never get crop or colour adjustments.
@@ -305,10 +312,16 @@ namespace CalraRa.Surface
                 {
                     // The player is stopped on a thread-pool thread, so the calling thread does
                     // not wait for it. The URI is cleared at once, so the next Open treats any
-                    // stream as new.
+                    // stream as new. The stop is skipped when Open has set newer media since, so
+                    // the new stream or file keeps playing.
+                    int playing = playCount;
                     ThreadPool.QueueUserWorkItem((stateInfo) =>
                     {
-                        vlcForms.Stop();
+                        lock (playerLock)
+                        {
+                            if (playing == playCount)
+                                vlcForms.Stop();
+                        }
                     });
 
                     LogWriter.Instance.Msg(region, this, "Stop");
