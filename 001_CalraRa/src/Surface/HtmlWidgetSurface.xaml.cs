@@ -411,6 +411,9 @@ namespace CalraRa.Surface
             // second call made during that await returns at once.
             if (_scrollStarted || !_pageLoaded || !_startReceived) return;
             _scrollStarted = true;
+            // Stop and Start bump _navSeq; a pass they overtook leaves isFinished and the flag to
+            // the item now shown.
+            int seq = _navSeq;
 
             bool scrollNeeded = await IsScrollNeededAsync();
             if (scrollNeeded)
@@ -419,6 +422,7 @@ namespace CalraRa.Surface
 
                 await SmoothScrollToBottomFromCSharpAsync();
                 await Task.Delay(1000);
+                if (seq != _navSeq) return;
 
                 // Param2 values in param2WithDuration end after one pass. Other values jump to the
                 // top and scroll again until Stop or a size change sets isFinished.
@@ -431,15 +435,17 @@ namespace CalraRa.Surface
                     // visszaugrik vissza
                     ScrollToPoint0();
                     _scrollStarted = false;
-                    // Called without await, so each loop runs as a fresh call. The _scrollStarted
-                    // = false below then runs while that new pass is still scrolling.
+                    // Called without await, so each loop runs as a fresh call. This pass returns
+                    // at once, leaving the flag set by the new pass while it scrolls.
                     TryStartScroll();
+                    return;
                 }
             }
             else
             {
                 // nincs scroll → fix megjelenítési idő
                 await Task.Delay(contentDisplayTimeSec * 1000);
+                if (seq != _navSeq) return;
                 isFinished = true;
             }
 
