@@ -95,8 +95,9 @@ namespace CalraRa.Surface
                 OpenWeatherApi.Instance.GetForecastAsync(playlistItem.ExtraDataString, OnResponceNotSafe);
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogWriter.Instance.ExceptionLog(region, this, ex);
             }
             return false;
         }

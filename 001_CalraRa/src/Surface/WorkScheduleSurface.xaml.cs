@@ -124,8 +124,9 @@ namespace CalraRa.Surface
 
 				return true;
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				LogWriter.Instance.ExceptionLog(region, this, ex);
 			}
 
 			return false;
@@ -259,8 +260,11 @@ namespace CalraRa.Surface
 				string cleanTextStr = StringUtils.CleanText(StringUtils.StripTags(text));
 				if (!string.IsNullOrEmpty(cleanTextStr))
 				{
+					// The text starts at the maximum font size, set on the run so the layout font
+					// does not replace it, and the Viewbox shrinks it to fit the cell.
 					text1.Inlines.Add(new Run(cleanTextStr)
 					{
+						FontSize = maxFontSize,
 						FontWeight = isBold ? FontWeights.Bold : FontWeights.Normal,
 						FontStyle = isItalic ? FontStyles.Italic : FontStyles.Normal,
 						TextDecorations = StringUtils.HasTag(text, "S") ? TextDecorations.Strikethrough
@@ -445,10 +449,11 @@ namespace CalraRa.Surface
 
 			if (cellBorders.Right)
 			{
-				if (SeparatorExists(gridDataRow, gridDataCol + 1, gridDataRowSpan, 1, out Border sepBorder))
+				// Right and bottom borders sit just past the whole merged span.
+				if (SeparatorExists(gridDataRow, gridDataCol + gridDataColSpan, gridDataRowSpan, 1, out Border sepBorder))
 					sepBorder.Background = GraphicUtils.BrushFromColor(color);
 				else
-					CreateSeparator(gridDataRow, gridDataCol + 1, gridDataRowSpan, 1, color);
+					CreateSeparator(gridDataRow, gridDataCol + gridDataColSpan, gridDataRowSpan, 1, color);
 			}
 
 			if (cellBorders.Top)
@@ -463,10 +468,10 @@ namespace CalraRa.Surface
 
 			if (cellBorders.Bottom)
 			{
-				if (SeparatorExists(gridDataRow + 1, gridDataCol, 1, gridDataColSpan, out Border sepBorder))
+				if (SeparatorExists(gridDataRow + gridDataRowSpan, gridDataCol, 1, gridDataColSpan, out Border sepBorder))
 					sepBorder.Background = GraphicUtils.BrushFromColor(color);
 				else
-					CreateSeparator(gridDataRow + 1, gridDataCol, 1, gridDataColSpan, color);
+					CreateSeparator(gridDataRow + gridDataRowSpan, gridDataCol, 1, gridDataColSpan, color);
 			}
 
 
