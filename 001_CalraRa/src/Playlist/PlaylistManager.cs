@@ -136,8 +136,8 @@ namespace CalraRa.Playlist
 
         /// <summary>
         /// Steps the shared position backwards, wrapping to the last index (also when the list
-        /// shrank below the position), and returns the first active item. The empty check sits inside the loop, which never runs on an empty list
-        /// anyway.
+        /// shrank below the position), and returns the first active item. The empty check sits
+        /// inside the loop, which never runs on an empty list anyway.
         /// </summary>
         public PlaylistItem GetPriorItem(bool onlyInteractiveAutoPlay = false)
         {
