@@ -194,7 +194,7 @@ namespace SelveRen
 
             if (msgType == typeof(ServerLoginResponse))
             {
-                if (((ServerLoginResponse)msg).HasError == true)
+                if (msg.HasError == true)
                 {
                     Stop();
                 }
