@@ -304,7 +304,7 @@ namespace SelveRen
 
                 // A remote manager logs in first on its connection; the central server's link is the player's own.
                 if (tcpClient != serverTcpClient && messageType != typeof(ValidationRequest) && !IsValidated(tcpClient))
-                    ExceptionResponce(tcpClient, msg, new AuthenticationException("InvalidLoginOrPasswordException"));
+                    ExceptionResponse(tcpClient, msg, new AuthenticationException("InvalidLoginOrPasswordException"));
                 else if (messageType == typeof(ServerLoginResponse))
                     OnServerLoginResponse(tcpClient, msg);
                 else if (messageType == typeof(ValidationRequest))
@@ -352,20 +352,20 @@ namespace SelveRen
                 else if (messageType == typeof(ReportRequest))
                     OnDBItemHistoryRequest(tcpClient, msg);
                 else
-                    ExceptionResponce(tcpClient, msg, "Player: Unknown query type (" + messageType.ToString() + "). Check version compatibility.");
+                    ExceptionResponse(tcpClient, msg, "Player: Unknown query type (" + messageType.ToString() + "). Check version compatibility.");
             }
             catch (Exception e)
             {
-                ExceptionResponce(tcpClient, msg, e);
+                ExceptionResponse(tcpClient, msg, e);
             }
         }
-        private void ExceptionResponce(TcpClient tcpClient, MessageBase msg, string msgException)
+        private void ExceptionResponse(TcpClient tcpClient, MessageBase msg, string msgException)
         {
-            ExceptionResponce(tcpClient, msg, new Exception( msgException));
+            ExceptionResponse(tcpClient, msg, new Exception( msgException));
         }
 
 
-        private void ExceptionResponce(TcpClient tcpClient, MessageBase msg, Exception e)
+        private void ExceptionResponse(TcpClient tcpClient, MessageBase msg, Exception e)
         {
             ResponseMessageBase response = new ResponseMessageBase( (RequestMessageBase)msg);
             response.HasError = true;
@@ -688,7 +688,7 @@ namespace SelveRen
             }
             else
             {
-                ReponseException(response, new Exception("FileWriteException"));
+                ResponseException(response, new Exception("FileWriteException"));
             }
 
             SendMessage(tcpClient, response);
@@ -744,7 +744,7 @@ namespace SelveRen
 
                     default:
                         {
-                            ExceptionResponce(tcpClient, msg, "Unknown command type. Check version compatibility.");
+                            ExceptionResponse(tcpClient, msg, "Unknown command type. Check version compatibility.");
                             return;
                         }
                 }
@@ -971,7 +971,7 @@ namespace SelveRen
 
 
 
-        private void ReponseException(ResponseMessageBase response, Exception e)
+        private void ResponseException(ResponseMessageBase response, Exception e)
         {
             response.HasError = true;
             response.Exception = e;
