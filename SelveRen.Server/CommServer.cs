@@ -380,7 +380,7 @@ namespace SelveRen
 
             UserData userData = UserManager.Instance.GetUser(request.Name, request.Password);
 
-            ValidationResponse response = new ValidationResponse((ValidationRequest)msg);
+            ValidationResponse response = new ValidationResponse(request);
 
             if (userData != null)
             {
