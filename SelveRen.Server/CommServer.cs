@@ -735,10 +735,9 @@ namespace SelveRen
 
                     case PlayerCommandType.GetSysInfo:
                         {
-                            string str = "IP address: " + SysUtils.GetLocalIPAddress() + Environment.NewLine+ Environment.NewLine +SysUtils.GetRamUsage() + SysUtils.GetDiscUsage()
+                            response.ResponceData = "IP address: " + SysUtils.GetLocalIPAddress() + Environment.NewLine+ Environment.NewLine +SysUtils.GetRamUsage() + SysUtils.GetDiscUsage()
                                 + SysUtils.GetScreenResolution() +Environment.NewLine + Environment.NewLine
                                 + SysUtils.GetAppStartTime();
-                            response.ResponceData = str;
                             break;
                         }
 
