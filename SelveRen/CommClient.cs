@@ -175,8 +175,7 @@ namespace SelveRen
             try
             {
                 BinaryFormatter f = new BinaryFormatter { Binder = new MessageBinder() };
-                Stream s = tcpClient.GetStream();
-                MessageBase msg = f.Deserialize(s) as MessageBase;
+                MessageBase msg = f.Deserialize(tcpClient.GetStream()) as MessageBase;
                 OnMessageReceived(msg);
             }
             catch (Exception)

@@ -171,8 +171,7 @@ namespace SelveRen.Messages
     {
         public ServerPasswordRecoverResponce(RequestMessageBase request) : base(request)
         {
-            ServerPasswordRecoverRequest spr = (ServerPasswordRecoverRequest)request;
-            this.Email = spr.Email;
+            this.Email = ((ServerPasswordRecoverRequest)request).Email;
         }
 
         public bool Result { get; set; }
@@ -261,8 +260,7 @@ namespace SelveRen.Messages
     {
         public ServerPasswordRecoverCodeResponce(RequestMessageBase request) : base(request)
         {
-            ServerPasswordRecoverCodeRequest sprc = (ServerPasswordRecoverCodeRequest)request;
-            this.Email = sprc.Email;
+            this.Email = ((ServerPasswordRecoverCodeRequest)request).Email;
         }
 
         public bool Result { get; set; }
@@ -276,8 +274,7 @@ namespace SelveRen.Messages
     {
         public ServerUserRegisterCodeResponce(RequestMessageBase request) : base(request)
         {
-            ServerUserRegisterCodeRequest suo = (ServerUserRegisterCodeRequest)request;
-            this.Email = suo.Email;
+            this.Email = ((ServerUserRegisterCodeRequest)request).Email;
         }
 
         public bool Result { get; set; }
@@ -433,8 +430,7 @@ namespace SelveRen.Messages
     {
         public CommandResponse(RequestMessageBase request) : base(request)
         {
-            CommandRequest cr = (CommandRequest)request;
-            this.CommandType = cr.CommandType;
+            this.CommandType = ((CommandRequest)request).CommandType;
         }
 
         public PlayerCommandType CommandType { get; set; }
