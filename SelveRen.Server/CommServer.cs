@@ -256,7 +256,7 @@ namespace SelveRen
                     serverConnStatus = StatusEnum.Offline;
                 }
 
-                await Task.Delay(unchecked(30*1000), cancellationToken);
+                await Task.Delay(30 * 1000, cancellationToken);
             }
         }
 
