@@ -515,7 +515,7 @@ namespace MibeFen.Config
         {
             // Reads the cached instance, so GetGeneralConfigData must have run first or this field
             // is null.
-            int previusDefaultLayout = this.generalConfigData.DefaultLayout;
+            int previousDefaultLayout = this.generalConfigData.DefaultLayout;
 
             LastConfigurationChange = DateTime.Now;
             this.generalConfigData = generalConfigData;
@@ -525,7 +525,7 @@ namespace MibeFen.Config
             generalConfigChanged = true;
 
             // A new default layout forces the current layout to reload and raises LayoutChanged.
-            if (previusDefaultLayout != this.generalConfigData.DefaultLayout)
+            if (previousDefaultLayout != this.generalConfigData.DefaultLayout)
             {
                 currentLayoutData = null;
                 layoutChanged = true;

@@ -163,17 +163,17 @@ namespace MibeFen.SQLite {
 
 
         public int GetPlayTimeSingle(string guid) {
-            int averagePayTime = 0;
+            int averagePlayTime = 0;
             try {
                 DBItem item = GetDBItem(guid);
                 if (item != null && item.NumberOfPlays > 0) {
                     // Average seconds per play, rounded up. For example, 100 seconds over 3 plays
                     // gives 34.
-                    averagePayTime = (int)Math.Ceiling((double)item.PlayTimeSec / item.NumberOfPlays);
+                    averagePlayTime = (int)Math.Ceiling((double)item.PlayTimeSec / item.NumberOfPlays);
                 }
             } catch (Exception) {
             }
-            return averagePayTime;
+            return averagePlayTime;
         }
 
 
