@@ -36,11 +36,10 @@ namespace MibeFen.EduChannel
                 using HttpResponseMessage res = httpClient.GetAsync("").Result;
                 if (res.IsSuccessStatusCode)
                 {
-                    var json = await res.Content.ReadAsStringAsync();
-                    String str = json;
+                    var xml = await res.Content.ReadAsStringAsync();
                     XmlDocument xDoc = new XmlDocument();
                     xDoc.XmlResolver = null;
-                    xDoc.LoadXml(str);
+                    xDoc.LoadXml(xml);
                     XmlNode rootNode = xDoc.DocumentElement;
                     if (rootNode != null && rootNode.FirstChild != null)
                     {
