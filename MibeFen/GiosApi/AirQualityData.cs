@@ -109,12 +109,10 @@ namespace MibeFen.GiosApi
             try
             {
                 RefreshStationSensorsIfNeeded(localStation);
-                Task<StIndex> rIndex = this.giosAirQuality.GetIndex(localStation.station.id);
-                localStation.stIndex = rIndex.Result;
+                localStation.stIndex = this.giosAirQuality.GetIndex(localStation.station.id).Result;
                 foreach (var sensor in localStation.sensors)
                 {
-                    Task<SensorData> rSenData = this.giosAirQuality.GetData(sensor.sensor.id);
-                    sensor.sensorData = rSenData.Result;   
+                    sensor.sensorData = this.giosAirQuality.GetData(sensor.sensor.id).Result;   
                 }
                 localStation.loadDate = DateTime.Now;
                 localStation.success = true;

@@ -28,8 +28,7 @@ namespace MibeFen.GiosApi
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<IEnumerable<Station>>(json);
-                    return data;
+                    return JsonConvert.DeserializeObject<IEnumerable<Station>>(json);
                 }
             }
             catch (Exception ex)
@@ -52,8 +51,7 @@ namespace MibeFen.GiosApi
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<IEnumerable<Sensor>>(json);
-                    return data;
+                    return JsonConvert.DeserializeObject<IEnumerable<Sensor>>(json);
                 }
             }
             catch (Exception ex)
@@ -76,8 +74,7 @@ namespace MibeFen.GiosApi
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<SensorData>(json);
-                    return data;
+                    return JsonConvert.DeserializeObject<SensorData>(json);
                 }
             }
             catch (Exception ex)
@@ -100,8 +97,7 @@ namespace MibeFen.GiosApi
                 if (res.IsSuccessStatusCode)
                 {
                     var json = await res.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<StIndex>(json);
-                    return data;
+                    return JsonConvert.DeserializeObject<StIndex>(json);
                 }
             }
             catch (Exception ex)

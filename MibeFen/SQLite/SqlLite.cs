@@ -186,8 +186,7 @@ namespace MibeFen.SQLite {
                 using SQLiteCommand cmd = new SQLiteCommand(sql, connection);
                 using SQLiteDataReader rdr = cmd.ExecuteReader();
                 while (rdr.Read()) {
-                    DBItem dbItem = Read(rdr);
-                    dbItemList.Add(dbItem);
+                    dbItemList.Add(Read(rdr));
                 }
             } catch (Exception ex) {
                 LogWriter.Instance.ExceptionLog(LOG_NAME + " GetPlaylistItems", ex);
@@ -230,9 +229,7 @@ namespace MibeFen.SQLite {
                 using SQLiteDataReader rdr = cmd.ExecuteReader();
 
                 if (rdr.Read()) {
-                    DBItem dbItem = Read(rdr);
-
-                    return dbItem.DateOfLastPlay;
+                    return Read(rdr).DateOfLastPlay;
                 }
             } catch (Exception) {
             }
