@@ -356,8 +356,8 @@ namespace MibeFen.SQLite {
 
             try {
 
-                string fromStr = Convert.ToDateTime(from).ToString("yyyy-MM-dd HH:mm:ss.fff");
-                string toStr = Convert.ToDateTime(to).ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string fromStr = from.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string toStr = to.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
                 // One row per item. NumberOfPlays counts the history rows in the range, while
                 // likes and dislikes are the item's lifetime totals, not values for the range.
@@ -401,8 +401,8 @@ namespace MibeFen.SQLite {
 
             try {
 
-                string fromStr = Convert.ToDateTime(from).ToString("yyyy-MM-dd HH:mm:ss.fff");
-                string toStr = Convert.ToDateTime(to).ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string fromStr = from.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string toStr = to.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
                 // ItemsHistory has no NumberOfLikes or NumberOfDislikes (GeItemsGroupedReport reads
                 // them from Items), so this runs on a connection of its own where a temporary view
@@ -446,8 +446,8 @@ namespace MibeFen.SQLite {
 
             try {
 
-                string fromStr = Convert.ToDateTime(from).ToString("yyyy-MM-dd HH:mm:ss.fff");
-                string toStr = Convert.ToDateTime(to).ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string fromStr = from.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string toStr = to.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
                 string sql = string.Format("SELECT * FROM ItemsHistory WHERE ItemOid = {0} ", ItemOid) +
                     string.Format("AND date(LogDate) >= date('{0}') ", fromStr) +
