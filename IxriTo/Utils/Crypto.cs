@@ -23,48 +23,48 @@ namespace IxriTo.Utils
 			return str;
 		}
 
-		public static MemoryStream Encrypt(MemoryStream encryptString)
+		public static MemoryStream Encrypt(MemoryStream plainStream)
         {
-            MemoryStream filePath = new MemoryStream();
+            MemoryStream cipherStream = new MemoryStream();
 
-            if (encryptString == null || encryptString.Length == 0)
+            if (plainStream == null || plainStream.Length == 0)
             {
-                return filePath;
+                return cipherStream;
             }
 
             string passPhrase = "---";
-            byte[] clearBytes = encryptString.ToArray();
+            byte[] clearBytes = plainStream.ToArray();
 
             using (Aes aes = Aes.Create())
             {
                 Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(passPhrase, new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d });
                 aes.Key = pdb.GetBytes(32);
                 aes.IV = pdb.GetBytes(16);
-                var cs = new CryptoStream(filePath, aes.CreateEncryptor(), CryptoStreamMode.Write);
+                var cs = new CryptoStream(cipherStream, aes.CreateEncryptor(), CryptoStreamMode.Write);
                 cs.Write(clearBytes, 0, clearBytes.Length);
                 cs.FlushFinalBlock();
             }
 
-            return filePath;
+            return cipherStream;
         }
 
-        public static MemoryStream Decrypt(MemoryStream cipherText)
+        public static MemoryStream Decrypt(MemoryStream cipherStream)
         {
-            if (cipherText == null)
+            if (cipherStream == null)
             {
                 return new MemoryStream();
             }
 
-            return Decrypt(cipherText.ToArray());
+            return Decrypt(cipherStream.ToArray());
         }
 
         public static MemoryStream Decrypt(byte[] cipherBytes)
         {
-            MemoryStream filePath = new MemoryStream();
+            MemoryStream plainStream = new MemoryStream();
 
             if (cipherBytes.Length == 0)
             {
-                return filePath;
+                return plainStream;
             }
 
             string passPhrase = "---";
@@ -74,12 +74,12 @@ namespace IxriTo.Utils
                 Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(passPhrase, new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d });
                 aes.Key = pdb.GetBytes(32);
                 aes.IV = pdb.GetBytes(16);
-                var cs = new CryptoStream(filePath, aes.CreateDecryptor(), CryptoStreamMode.Write);
+                var cs = new CryptoStream(plainStream, aes.CreateDecryptor(), CryptoStreamMode.Write);
                 cs.Write(cipherBytes, 0, cipherBytes.Length);
                 cs.FlushFinalBlock();
             }
 
-            return filePath;
+            return plainStream;
         }
 
 	    public static String Encrypt(string encryptString)
