@@ -23,9 +23,7 @@ namespace IxriTo.Utils
 		{
 			Random rnd = new Random();
 
-			int value = rnd.Next(0, 255);
-
-			return (byte) value;
+			return (byte) rnd.Next(0, 255);
 		}
 
 	    public static byte[] HexStringToByteArray(string hexString)

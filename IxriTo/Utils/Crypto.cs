@@ -18,9 +18,7 @@ namespace IxriTo.Utils
 
 		public static string FromStream(MemoryStream value)
 		{
-			var str = Encoding.Unicode.GetString(value.ToArray());
-
-			return str;
+			return Encoding.Unicode.GetString(value.ToArray());
 		}
 
 		public static MemoryStream Encrypt(MemoryStream plainStream)

@@ -13,8 +13,7 @@ namespace IxriTo.Utils
     {
         private static string GetValue(XmlNode node, string name)
         {
-            XmlElement element = node?[name];
-            return element?.InnerText;
+            return node?[name]?.InnerText;
         }
 
         private static void SetValue(XmlNode node, string name, string value)

@@ -595,9 +595,8 @@ namespace IxriTo.XmlTypes
                 XmlNodeList nodeList = node["InteractiveButtons"].ChildNodes;
                 for (int i = 0; i <= nodeList.Count - 1; i++)
                 {
-                    XmlNode node2 = nodeList[i];
                     InteractiveButtonData interactiveButtonData = new InteractiveButtonData();
-                    interactiveButtonData.FromXml(node2);
+                    interactiveButtonData.FromXml(nodeList[i]);
                     interactiveButtons.Add(interactiveButtonData);
                 }
             }

@@ -602,9 +602,8 @@ namespace IxriTo.XmlTypes
             if (node["CalendarWeek"] != null) {
                 var ns = node["CalendarWeek"].ChildNodes;
                 for (int i = 0; i <= ns.Count - 1; i++) {
-                    XmlNode x2 = ns[i];
                     CalendarWeekItem cwi = new CalendarWeekItem();
-                    cwi.FromXml(x2);
+                    cwi.FromXml(ns[i]);
                     this.CalendarWeekItems.Add(cwi);
                 }
             }            
@@ -615,9 +614,8 @@ namespace IxriTo.XmlTypes
             if (node["PlaylistConfig"] != null) {
                 var ns = node["PlaylistConfig"].ChildNodes;
                 for (int i = 0; i <= ns.Count - 1; i++) {
-                    XmlNode x2 = ns[i];
                     PlaylistConfigData pcd = new PlaylistConfigData();
-                    pcd.FromXml(x2);
+                    pcd.FromXml(ns[i]);
                     this.PlaylistConfigDataItems.Add(pcd);
                 }
             }
@@ -666,13 +664,11 @@ namespace IxriTo.XmlTypes
             // and FromXml reads them back as empty lists.
             XmlNode n1 = XmlUtils.AddNode(node, "CalendarWeek");
             foreach (CalendarWeekItem cwi in this.CalendarWeekItems) {
-                XmlNode n2 = XmlUtils.AddNode(n1, "CalendarWeekItem");
-                cwi.ToXml(n2);
+                cwi.ToXml(XmlUtils.AddNode(n1, "CalendarWeekItem"));
             }
             XmlNode n2pl = XmlUtils.AddNode(node, "PlaylistConfig");
             foreach (PlaylistConfigData pcd in this.PlaylistConfigDataItems) {
-                XmlNode n2pl2 = XmlUtils.AddNode(n2pl, "PlaylistConfigItem");
-                pcd.ToXml(n2pl2);
+                pcd.ToXml(XmlUtils.AddNode(n2pl, "PlaylistConfigItem"));
             }
             XmlUtils.SetBool(node, "InteractiveMenuShow", this.InteractiveMenuShow);
             XmlUtils.SetBool(node, "InteractiveMenuBottom", this.InteractiveMenuBottom);
@@ -930,9 +926,8 @@ namespace IxriTo.XmlTypes
             if (node["RssItems"] != null) {
                 var ns = node["RssItems"].ChildNodes;
                 for (int i = 0; i <= ns.Count - 1; i++) {
-                    XmlNode x2 = ns[i];
                     TickerRssData trd = new TickerRssData();
-                    trd.FromXml(x2);
+                    trd.FromXml(ns[i]);
                     this.RssItems.Add(trd);
                 }
             }
@@ -959,8 +954,7 @@ namespace IxriTo.XmlTypes
             this.Edited.ToXml(XmlUtils.AddNode(node, "Edited"));
             XmlNode n1 = XmlUtils.AddNode(node, "RssItems");
             foreach (TickerRssData trd in this.RssItems) { 
-                XmlNode n2 = XmlUtils.AddNode(n1, "RssItem");
-                trd.ToXml(n2);
+                trd.ToXml(XmlUtils.AddNode(n1, "RssItem"));
             }
         }
 

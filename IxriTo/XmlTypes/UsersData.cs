@@ -169,10 +169,8 @@ namespace IxriTo.XmlTypes
             XmlNodeList children = node.ChildNodes;
             for (int i = 0; i < children.Count; i++)
             {
-                XmlNode n = children[i];
-
                 UserData newUser = new UserData();
-                newUser.FromXml(n);
+                newUser.FromXml(children[i]);
                 Users.Add(newUser);
 
             }
@@ -196,8 +194,7 @@ namespace IxriTo.XmlTypes
         {
             foreach(UserData user in Users)
             {
-                XmlNode node2 = XmlUtils.AddNode(node, "User");
-                user.ToXml(node2);
+                user.ToXml(XmlUtils.AddNode(node, "User"));
             }
 
         }
