@@ -662,13 +662,13 @@ namespace IxriTo.XmlTypes
             XmlUtils.SetBool(node, "AutoAddFilesFromDirToPlaylist", this.AutoAddFilesFromDirToPlaylist);
             // The CalendarWeek and PlaylistConfig containers are always written, even when empty,
             // and FromXml reads them back as empty lists.
-            XmlNode n1 = XmlUtils.AddNode(node, "CalendarWeek");
+            XmlNode calendarWeekNode = XmlUtils.AddNode(node, "CalendarWeek");
             foreach (CalendarWeekItem cwi in this.CalendarWeekItems) {
-                cwi.ToXml(XmlUtils.AddNode(n1, "CalendarWeekItem"));
+                cwi.ToXml(XmlUtils.AddNode(calendarWeekNode, "CalendarWeekItem"));
             }
-            XmlNode n2pl = XmlUtils.AddNode(node, "PlaylistConfig");
+            XmlNode playlistConfigNode = XmlUtils.AddNode(node, "PlaylistConfig");
             foreach (PlaylistConfigData pcd in this.PlaylistConfigDataItems) {
-                pcd.ToXml(XmlUtils.AddNode(n2pl, "PlaylistConfigItem"));
+                pcd.ToXml(XmlUtils.AddNode(playlistConfigNode, "PlaylistConfigItem"));
             }
             XmlUtils.SetBool(node, "InteractiveMenuShow", this.InteractiveMenuShow);
             XmlUtils.SetBool(node, "InteractiveMenuBottom", this.InteractiveMenuBottom);
@@ -702,9 +702,9 @@ namespace IxriTo.XmlTypes
         public void ToFile(string filename) {
             XmlDocument doc = new XmlDocument();
             // The root is named Region. FromFile reads DocumentElement whatever its name is.
-            XmlElement ele1 = doc.CreateElement("Region");
-            doc.AppendChild(ele1);
-            this.ToXml(ele1);
+            XmlElement root = doc.CreateElement("Region");
+            doc.AppendChild(root);
+            this.ToXml(root);
             doc.Save(filename);
         }
     }
@@ -952,9 +952,9 @@ namespace IxriTo.XmlTypes
             // non-empty.
             XmlUtils.SetString(node, "RssUrl", this.RssUrl);
             this.Edited.ToXml(XmlUtils.AddNode(node, "Edited"));
-            XmlNode n1 = XmlUtils.AddNode(node, "RssItems");
+            XmlNode rssItemsNode = XmlUtils.AddNode(node, "RssItems");
             foreach (TickerRssData trd in this.RssItems) { 
-                trd.ToXml(XmlUtils.AddNode(n1, "RssItem"));
+                trd.ToXml(XmlUtils.AddNode(rssItemsNode, "RssItem"));
             }
         }
 
@@ -965,9 +965,9 @@ namespace IxriTo.XmlTypes
         public void ToFile(string filename) {
             XmlDocument doc = new XmlDocument();
             // The root is named Ticker. FromFile reads DocumentElement whatever its name is.
-            XmlElement ele1 = doc.CreateElement("Ticker");
-            doc.AppendChild(ele1);
-            this.ToXml(ele1);
+            XmlElement root = doc.CreateElement("Ticker");
+            doc.AppendChild(root);
+            this.ToXml(root);
             doc.Save(filename);
         }
     }

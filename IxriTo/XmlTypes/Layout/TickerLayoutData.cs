@@ -44,11 +44,11 @@ namespace IxriTo.XmlTypes.Layout
         {
             if (System.IO.File.Exists(filename))
             {
-                XmlDocument XmldownLoad = new XmlDocument();
+                XmlDocument doc = new XmlDocument();
 
-                XmldownLoad.Load(filename);
+                doc.Load(filename);
 
-                FromXml(XmldownLoad.DocumentElement);
+                FromXml(doc.DocumentElement);
             }
 
             return true;
