@@ -274,7 +274,7 @@ namespace IxriTo.XmlTypes
             this.Region = region;
 
             this.DefaultPlaylist = 1;
-            this.DefaultStaticDisplayTimeSec = 10;
+            this.DefaultStaticDisplayTimeSec = Constants.DEF_SHOW_TIME_SEC;
             this.AnimationType = AnimationType.FADE_IN_OUT;            
             this.DoNotBreakPlayingWhenPlaylistChanged = false;
             this.AutoAddFilesFromDirToPlaylist = false;
