@@ -72,19 +72,19 @@ namespace CalraRa.Animations
             // A control already at full opacity gets no animation, so its begin time is ignored.
             if (uc.Opacity < 1.0)
             {
-                DoubleAnimation fadeOut = new DoubleAnimation();
-                fadeOut.From = uc.Opacity;
-                fadeOut.To = 1.0;
+                DoubleAnimation fadeIn = new DoubleAnimation();
+                fadeIn.From = uc.Opacity;
+                fadeIn.To = 1.0;
                 // With Stop, opacity returns to its base value when the animation ends; callers
                 // that want it to stay visible must set Opacity themselves.
-                fadeOut.FillBehavior = FillBehavior.Stop;
-                fadeOut.Duration = TimeSpan.FromMilliseconds(duration);
+                fadeIn.FillBehavior = FillBehavior.Stop;
+                fadeIn.Duration = TimeSpan.FromMilliseconds(duration);
                 if (beginTime > 0)
                 {
-                    fadeOut.BeginTime = TimeSpan.FromMilliseconds(beginTime);
+                    fadeIn.BeginTime = TimeSpan.FromMilliseconds(beginTime);
                 }
 
-                uc.BeginAnimation(UserControl.OpacityProperty, fadeOut);
+                uc.BeginAnimation(UserControl.OpacityProperty, fadeIn);
             }
         }
 

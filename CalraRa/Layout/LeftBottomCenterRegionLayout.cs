@@ -24,15 +24,15 @@ namespace CalraRa.Layout
                 return;
 
             SurfaceUC centerSurface = (SurfaceUC)surfaceList[0];
-            SurfaceUC rightS = (SurfaceUC)surfaceList[1];
+            SurfaceUC leftS = (SurfaceUC)surfaceList[1];
             SurfaceUC bottomS = (SurfaceUC)surfaceList[2];
 
             centerSurface.Visibility = Visibility.Visible;
             Canvas.SetTop(centerSurface, 0);
 
-            rightS.Visibility = Visibility.Visible;
-            Canvas.SetTop(rightS, 0);
-            Canvas.SetLeft(rightS, 0);
+            leftS.Visibility = Visibility.Visible;
+            Canvas.SetTop(leftS, 0);
+            Canvas.SetLeft(leftS, 0);
 
             bottomS.Visibility = Visibility.Visible;
             Canvas.SetLeft(bottomS, 0);
@@ -49,12 +49,12 @@ namespace CalraRa.Layout
                 return;
 
             SurfaceUC centerSurface = (SurfaceUC)surfaceList[0];
-            SurfaceUC rightS = (SurfaceUC)surfaceList[1];
+            SurfaceUC leftS = (SurfaceUC)surfaceList[1];
             SurfaceUC bottomS = (SurfaceUC)surfaceList[2];
 
             // The left strip's width is read from region settings 2 and the bottom strip's height
             // from region settings 3.
-            RegionLayoutData rightData = LayoutUtils.GetRegionLayoutData(2);
+            RegionLayoutData leftData = LayoutUtils.GetRegionLayoutData(2);
             RegionLayoutData bottomData = LayoutUtils.GetRegionLayoutData(3);
         
             // The bottom strip is sized first because the side strip and the main region both take
@@ -67,25 +67,25 @@ namespace CalraRa.Layout
                 width = 30;
             bottomS.Width = width;
 
-            rightS.Width = rightData.Size;
-            Canvas.SetTop(rightS, topMargin);
-            Canvas.SetLeft(rightS, 0);
+            leftS.Width = leftData.Size;
+            Canvas.SetTop(leftS, topMargin);
+            Canvas.SetLeft(leftS, 0);
             double height = canvas.Height - topMargin - bottomMargin - bottomS.Height;
             if (height < 30)
                 height = 30;
-            rightS.Height = height;
+            leftS.Height = height;
 
             Canvas.SetTop(centerSurface, topMargin);
             // The main region starts at the left strip's right edge: with a 300 wide strip on a
             // 1920 canvas it spans x 300 to 1920.
-            Canvas.SetLeft(centerSurface, rightS.Width);
-            width = canvas.Width - rightS.Width;
+            Canvas.SetLeft(centerSurface, leftS.Width);
+            width = canvas.Width - leftS.Width;
             if (width < 30)
                 width = 30;
             centerSurface.Width = width;
             // The main region matches the side strip's height, so both end at the bottom strip's
             // top edge.
-            height = rightS.Height;
+            height = leftS.Height;
             if (height < 30)
                 height = 30;
             centerSurface.Height = height;

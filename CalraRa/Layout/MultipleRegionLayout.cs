@@ -49,20 +49,18 @@ namespace CalraRa.Layout
                 double posY = topMargin + regionData.PosY;
                 Canvas.SetLeft(surface, posX);
                 Canvas.SetTop(surface, posY);
-                // PosH feeds the width variable and PosW the height variable, and the two are then
-                // swapped when applied: the surface gets PosW as Width and PosH as Height. Each is
-                // at least 10.
-                double width = regionData.PosH;
-                if (width < 10)
-                    width = 10;
-                double height = regionData.PosW;
+                // The surface gets PosW as Width and PosH as Height, each at least 10.
+                double height = regionData.PosH;
                 if (height < 10)
                     height = 10;
-                surface.Width = height;
-                surface.Height = width;
+                double width = regionData.PosW;
+                if (width < 10)
+                    width = 10;
+                surface.Width = width;
+                surface.Height = height;
 
                 if (layoutData.ShowRegionTitles)
-                    SetTitle(i, posX, posY, height, regionData.Name);
+                    SetTitle(i, posX, posY, width, regionData.Name);
             }
         }
 

@@ -54,7 +54,7 @@ namespace CalraRa.Layout
 
             // The right strip's width is read from region settings 2 and the bottom strip's height
             // from region settings 3.
-            RegionLayoutData centerData = LayoutUtils.GetRegionLayoutData(2);
+            RegionLayoutData rightData = LayoutUtils.GetRegionLayoutData(2);
             RegionLayoutData bottomData = LayoutUtils.GetRegionLayoutData(3);
 
             bottomS.Height = bottomData.Size;
@@ -67,7 +67,7 @@ namespace CalraRa.Layout
                 width = 30;
             bottomS.Width = width;
 
-            rightS.Width = centerData.Size;
+            rightS.Width = rightData.Size;
             Canvas.SetTop(rightS, topMargin);
             Canvas.SetLeft(rightS, canvas.Width - rightS.Width);
             // The right strip's height is taken from bottomS.Height, so the bottom strip must be

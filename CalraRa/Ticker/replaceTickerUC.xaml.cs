@@ -75,9 +75,9 @@ namespace CalraRa.Ticker
 
             // Display time per item: speed 10 gives 8000 ms, each step up takes off 650 ms and
             // each step down adds 650 ms, so speed 20 gives 1500 ms.
-            int showSec = 8000 + -1 * (tickerLayout.Speed - 10) * 650;
+            int showMsec = 8000 + -1 * (tickerLayout.Speed - 10) * 650;
 
-            this.dispatcherTimer.Interval = TimeSpan.FromMilliseconds(showSec);
+            this.dispatcherTimer.Interval = TimeSpan.FromMilliseconds(showMsec);
 
             this.dispatcherTimer.Start();
         }
