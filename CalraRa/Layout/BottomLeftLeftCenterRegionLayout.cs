@@ -32,7 +32,7 @@ namespace CalraRa.Layout
 
             SurfaceUC centerSurface = (SurfaceUC)surfaceList[0];
             SurfaceUC left2Surface = (SurfaceUC)surfaceList[1];
-            SurfaceUC lefSurface = (SurfaceUC)surfaceList[2];
+            SurfaceUC leftSurface = (SurfaceUC)surfaceList[2];
             SurfaceUC bottomS = (SurfaceUC)surfaceList[3];
 
             centerSurface.Visibility = Visibility.Visible;
@@ -42,8 +42,8 @@ namespace CalraRa.Layout
             Canvas.SetTop(left2Surface, 0);
             Canvas.SetLeft(left2Surface, 0);
 
-            lefSurface.Visibility = Visibility.Visible;
-            Canvas.SetLeft(lefSurface, 0);
+            leftSurface.Visibility = Visibility.Visible;
+            Canvas.SetLeft(leftSurface, 0);
             bottomS.Visibility = Visibility.Visible;
 
             for (int i = 4; i < surfaceList.Count; i++)
@@ -59,7 +59,7 @@ namespace CalraRa.Layout
 
             SurfaceUC centerSurface = (SurfaceUC)surfaceList[0];
             SurfaceUC left2Surface = (SurfaceUC)surfaceList[1];
-            SurfaceUC lefSurface = (SurfaceUC)surfaceList[2];
+            SurfaceUC leftSurface = (SurfaceUC)surfaceList[2];
             SurfaceUC bottomS = (SurfaceUC)surfaceList[3];
 
             // The left column width is read from region settings 2 and the bottom strip height
@@ -94,14 +94,14 @@ namespace CalraRa.Layout
                     height = 30;
                 left2Surface.Height = height;
 
-                Canvas.SetTop(lefSurface, topMargin + left2Surface.Height);
-                lefSurface.Width = left2Surface.Width;
+                Canvas.SetTop(leftSurface, topMargin + left2Surface.Height);
+                leftSurface.Width = left2Surface.Width;
                 // The lower left region takes the rest above the bottom strip, so it must be
                 // computed after the upper one is sized.
                 height = canvas.Height - topMargin - bottomMargin  - left2Surface.Height - bottomS.Height;
                 if (height < 30)
                     height = 30;
-                lefSurface.Height = height;
+                leftSurface.Height = height;
 
                 Canvas.SetTop(centerSurface, topMargin);
                 Canvas.SetLeft(centerSurface, left2Surface.Width);
@@ -129,12 +129,12 @@ namespace CalraRa.Layout
                     height = 30;
                 left2Surface.Height = height;
 
-                Canvas.SetTop(lefSurface, topMargin + left2Surface.Height);
-                lefSurface.Width = left2Surface.Width;
+                Canvas.SetTop(leftSurface, topMargin + left2Surface.Height);
+                leftSurface.Width = left2Surface.Width;
                 height = canvas.Height - topMargin - bottomMargin - left2Surface.Height;
                 if (height < 30)
                     height = 30;
-                lefSurface.Height = height;
+                leftSurface.Height = height;
 
 
                 bottomS.Height = bottomData.Size;
@@ -156,7 +156,7 @@ namespace CalraRa.Layout
                 // The main region's height is the column's total height minus the strip: 500 + 500
                 // - 200 gives 800. It uses the already clamped left heights, so it reads them
                 // after they are set.
-                height = left2Surface.Height + lefSurface.Height - bottomS.Height;
+                height = left2Surface.Height + leftSurface.Height - bottomS.Height;
                 if (height < 30)
                     height = 30;
                 centerSurface.Height = height;

@@ -26,7 +26,7 @@ namespace CalraRa.Layout
 
             SurfaceUC centerSurface = (SurfaceUC)surfaceList[0];
             SurfaceUC left2Surface = (SurfaceUC)surfaceList[1];
-            SurfaceUC lefSurface = (SurfaceUC)surfaceList[2];
+            SurfaceUC leftSurface = (SurfaceUC)surfaceList[2];
 
             centerSurface.Visibility = Visibility.Visible;
             Canvas.SetTop(centerSurface, 0);
@@ -35,8 +35,8 @@ namespace CalraRa.Layout
             Canvas.SetTop(left2Surface, 0);
             Canvas.SetLeft(left2Surface, 0);
 
-            lefSurface.Visibility = Visibility.Visible;
-            Canvas.SetLeft(lefSurface, 0);
+            leftSurface.Visibility = Visibility.Visible;
+            Canvas.SetLeft(leftSurface, 0);
             for (int i = 3; i < surfaceList.Count; i++)
             {
                 ((SurfaceUC)surfaceList[i]).Visibility = Visibility.Hidden;

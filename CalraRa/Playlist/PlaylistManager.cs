@@ -54,7 +54,7 @@ namespace CalraRa.Playlist
             return true;
         }
 
-        public PlaylistItem GetNextItem(string currGiud, bool onlyInteractiveAutoPlay = false)
+        public PlaylistItem GetNextItem(string currGuid, bool onlyInteractiveAutoPlay = false)
         {
             // Playlist data is fetched again on every call, so cursor positions can point past the
             // end if the list shrank; the wrap checks below bring them back to 0.
@@ -81,7 +81,7 @@ namespace CalraRa.Playlist
                     this.positionPlaybackFrequency = 0;
                 }
                 PlaylistItem item = this.playlistData.Items[this.positionPlaybackFrequency];
-                if (!MibeFen.Utils.StringUtils.AreEqual(currGiud, item.GuidId))
+                if (!MibeFen.Utils.StringUtils.AreEqual(currGuid, item.GuidId))
                 {
                     if (item.PlaybackFrequency > 0)
                     {

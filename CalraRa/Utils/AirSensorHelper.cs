@@ -54,13 +54,13 @@ namespace CalraRa.Utils
         SensorText[] sensorTextList = new SensorText[7];
         System.Nullable<DateTime> valueDateFrom = null;
         System.Nullable<DateTime> valueDateTo = null;
-        ParamAirQuality paramAirQualit = ParamAirQuality.TableLayout;
+        ParamAirQuality paramAirQuality = ParamAirQuality.TableLayout;
 
         public double borderOpacity = 1;
 
         public AirSensorHelper(ParamAirQuality pAirQuality)
         {
-            paramAirQualit = pAirQuality;
+            paramAirQuality = pAirQuality;
             for (int i = 0; i < 7; i++)
             {
                 sensorTextList[i] = new SensorText();
@@ -210,7 +210,7 @@ namespace CalraRa.Utils
                 sensorText.SetCode(paramCode);
                 sensorText.codeTextBlock.Text = paramCode;
                 sensorText.valueTextBlock.Text = Math.Round(val, 1).ToString();
-                sensorText.descriptionTextBlock.Text = LangUtils.GetAirQualityParamName(paramCode, paramAirQualit == ParamAirQuality.HorizontalLayout);
+                sensorText.descriptionTextBlock.Text = LangUtils.GetAirQualityParamName(paramCode, paramAirQuality == ParamAirQuality.HorizontalLayout);
 
                 System.Nullable<Color> tColor = GetThresholdColor(paramCode, val);
 

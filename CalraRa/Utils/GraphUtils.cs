@@ -76,12 +76,12 @@ namespace CalraRa.Utils
                 {
                     // Needs image.Width and Height set beforehand; otherwise they are NaN and the
                     // comparison is false, so Fill stays.
-                    double sufraceRatio = image.Width / image.Height;
+                    double surfaceRatio = image.Width / image.Height;
                     double imageRatio = image.Source.Width / image.Source.Height;
 
                     // Example: a 16:9 surface (1.78) with a 4:3 image (1.33) differs by 0.45, so
                     // Fill is kept.
-                    if (sufraceRatio-imageRatio>maxFitRatio){
+                    if (surfaceRatio-imageRatio>maxFitRatio){
                         image.Stretch = Stretch.Uniform;
                     }
                 }
