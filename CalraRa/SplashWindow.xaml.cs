@@ -11,8 +11,7 @@ namespace CalraRa {
     public partial class SplashWindow : Window {
         public SplashWindow() {
             InitializeComponent();
-            Assembly asm = System.Reflection.Assembly.GetEntryAssembly();
-            textBlockInfo.Text = VersionUtils.GetVersionString(asm);
+            textBlockInfo.Text = VersionUtils.GetVersionString(Assembly.GetEntryAssembly());
 
             DateTime buildDate = SysUtilsLoc.GetBuildDate(DateTime.Now);
             textBlockCopyright.Text = string.Format("Copyright © 2010 - {0} Brightway Media", buildDate.Year);

@@ -43,8 +43,7 @@ namespace CalraRa {
             // "pl-PL" sets the thread's UI culture to Polish; every other code, including the OS
             // culture fallback, switches to en-US. The raw code is still stored.
             if (! langCode.Equals("pl-PL")) {
-                CultureInfo ci = CultureInfo.CreateSpecificCulture("en-US");
-                Thread.CurrentThread.CurrentUICulture = ci;
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture("en-US");
             } else {
                 Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(langCode);
             }
@@ -58,8 +57,7 @@ namespace CalraRa {
         }
 
         public void SetLang(string langCode) {
-            System.Globalization.CultureInfo ci = CultureInfo.CreateSpecificCulture(langCode);
-            Thread.CurrentThread.CurrentUICulture = ci;
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(langCode);
             RegistrySettings.LangCode = langCode;
         }
 

@@ -55,9 +55,8 @@ namespace CalraRa.Animations
 
             if (defAnimation == AnimationType.RANDOM)
             {
-                Random rnd = new Random();
                 // Next excludes its upper bound, so the draw covers 2 up to the largest enum value.
-                type = (AnimationType)rnd.Next(2, Enum.GetValues(typeof(AnimationType)).Cast<int>().Max() + 1);  //Random by array spec values
+                type = (AnimationType)new Random().Next(2, Enum.GetValues(typeof(AnimationType)).Cast<int>().Max() + 1);  //Random by array spec values
             }
 
             ExecuteAnimation(uc, type);

@@ -114,9 +114,7 @@ namespace CalraRa.Animations
         private void ZoomInOrOut()
         {
             // Even odds of zoom in or zoom out.
-            bool zoomIn = RandomReal.Instance.RandomD(0.0, 1.0) < 0.5;
-
-            ZoomInOut(zoomIn);
+            ZoomInOut(RandomReal.Instance.RandomD(0.0, 1.0) < 0.5);
         }
 
         public void ZoomOut()

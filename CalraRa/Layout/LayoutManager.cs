@@ -478,15 +478,13 @@ namespace CalraRa.Layout
                 try
                 {
                     // LogoOpacity is a percentage; 75 gives opacity 0.75.
-                    double lo = (double)layoutData.LogoOpacity / 100;
-                    this.logoImage.Opacity = lo;
+                    this.logoImage.Opacity = (double)layoutData.LogoOpacity / 100;
                     String fileName = ConfigManager.Instance.GetLogoFileName();
                     // A missing logo file or a failed image load hides the logo rather than
                     // stopping the layout change.
                     if (File.Exists(fileName))
                     {
-                        Uri uri = new Uri(fileName);
-                        this.logoImage.Source = new BitmapImage(uri);
+                        this.logoImage.Source = new BitmapImage(new Uri(fileName));
                     }
                     else
                     {

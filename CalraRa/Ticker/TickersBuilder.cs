@@ -155,8 +155,7 @@ namespace CalraRa.Ticker
                     if (tickers[i].GetTickerLayout().IsTop)
                     {
                         // set on top
-                        double top = topMargin;
-                        Canvas.SetTop(tickers[i].GetUserControl(), top);
+                        Canvas.SetTop(tickers[i].GetUserControl(), topMargin);
                         // Top tickers stack downwards in array order, and each one moves the next
                         // down by its own height.
                         topMargin = topMargin + tickers[i].GetUserControl().Height;

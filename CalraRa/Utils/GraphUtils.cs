@@ -65,8 +65,7 @@ namespace CalraRa.Utils
                 }
 
                 // set opacity
-                double opacity = layoutData.BackgroundOpacity / 100d;
-                image.Opacity = opacity;
+                image.Opacity = layoutData.BackgroundOpacity / 100d;
 
                 BitmapImage bitmap = GraphicUtils.BitmapFromUri(new Uri(fileName));
                 image.Source = bitmap;
