@@ -128,7 +128,7 @@ namespace CalraRa.Ticker
                 double pixelsPerSecond = (double)this.tickerLayout.Speed * 27;
                 // The text travels the canvas width plus its own width: a 1920 px canvas and 780
                 // px of text at speed 10 give 2700 / 270 = 10 s.
-                double secondsToMove = (double)(beginX + endX) / pixelsPerSecond;
+                double secondsToMove = (beginX + endX) / pixelsPerSecond;
 
                 animation.Duration = TimeSpan.FromSeconds(secondsToMove);
 
