@@ -183,17 +183,17 @@ namespace CalraRa.Surface
 		private bool CheckPlaylistChanged(bool currItemFinished)
 		{
 			regionData = ConfigManager.Instance.GetRegionData(region);
-			bool flag = playlistManager != null && playlistManager.IsLastItem(currentPlaylistItem, regionData.RegionType == RegionType.INTERACTIVE_SCREEN);
+			bool isLastItem = playlistManager != null && playlistManager.IsLastItem(currentPlaylistItem, regionData.RegionType == RegionType.INTERACTIVE_SCREEN);
 			int currPlaylistNo = ((playlistManager != null) ? playlistManager.Playlist : (-1));
-			int num = GetActivePlaylist(currItemFinished, flag, currPlaylistNo);
+			int activePlaylist = GetActivePlaylist(currItemFinished, isLastItem, currPlaylistNo);
 			// The manager is rebuilt when either the source region or the playlist number changes.
 			// The main region also republishes its playlist config so other regions can follow it.
-			if (playlistManager == null || GetRegionForPlaylist() != playlistManager.Region || num != playlistManager.Playlist)
+			if (playlistManager == null || GetRegionForPlaylist() != playlistManager.Region || activePlaylist != playlistManager.Playlist)
 			{
-				playlistManager = new PlaylistManager(GetRegionForPlaylist(), num);
+				playlistManager = new PlaylistManager(GetRegionForPlaylist(), activePlaylist);
 				if (regionData.IsMainRegion())
 				{
-					ConfigManager.Instance.SetMainRegionPlaylistConfigData(regionData.GetPlaylistsByNo(num));
+					ConfigManager.Instance.SetMainRegionPlaylistConfigData(regionData.GetPlaylistsByNo(activePlaylist));
 				}
 				LogWriter.Instance.Msg(region, DEBUG_MSG_NAME, "Playlist changed to: " + playlistManager.Playlist);
 				return true;
@@ -203,21 +203,21 @@ namespace CalraRa.Surface
 
 		private int GetActivePlaylist(bool currItemFinished, bool isLastItemInCurrPlaylist, int currPlaylistNo)
 		{
-			int num = 0;
+			int mainRegionPlaylist = 0;
 			// A non-main region follows the playlist chosen for it by the main region. A value
 			// below 1 means none is set, so the region uses its own schedule.
 			if (!regionData.IsMainRegion())
 			{
-				num = ConfigManager.Instance.GetMainRegionPlaylistForRegion(regionData.Region);
+				mainRegionPlaylist = ConfigManager.Instance.GetMainRegionPlaylistForRegion(regionData.Region);
 			}
 			List<int> list = new List<int>();
-			if (num < 1)
+			if (mainRegionPlaylist < 1)
 			{
 				list = regionData.GetNowActivePlaylists();
 			}
 			else
 			{
-				list.Add(num);
+				list.Add(mainRegionPlaylist);
 			}
 			// The current playlist is kept while it is still listed, unless it just finished its
 			// last item.
@@ -230,18 +230,18 @@ namespace CalraRa.Surface
 			// itself.
 			if (currItemFinished && isLastItemInCurrPlaylist && list.Any((int x) => x == currPlaylistNo))
 			{
-				int num2 = list.FindIndex((int x) => x == currPlaylistNo);
+				int index = list.FindIndex((int x) => x == currPlaylistNo);
 				for (int i = 0; i < list.Count; i++)
 				{
-					num2++;
-					if (num2 > list.Count - 1)
+					index++;
+					if (index > list.Count - 1)
 					{
-						num2 = 0;
+						index = 0;
 					}
-					int num3 = list[num2];
-					if (ConfigManager.Instance.GetPlaylistData(GetRegionForPlaylist(), num3, true).HasActiveItems(regionData.RegionType == RegionType.INTERACTIVE_SCREEN))
+					int playlistNo = list[index];
+					if (ConfigManager.Instance.GetPlaylistData(GetRegionForPlaylist(), playlistNo, true).HasActiveItems(regionData.RegionType == RegionType.INTERACTIVE_SCREEN))
 					{
-						return num3;
+						return playlistNo;
 					}
 				}
 			}
@@ -261,8 +261,8 @@ namespace CalraRa.Surface
 				string contentPath = ConfigManager.Instance.GetContentPath();
 				string fileName = FtpExtensions.EnsurePostfix(contentPath, "\\") + "screenshot" + region + ".png";
 				GraphicUtils.ScreenshotToPng(playerSurfaceUC, fileName, (int)playerSurfaceUC.ActualWidth, (int)playerSurfaceUC.ActualHeight, 0);
-				string fileName2 = FtpExtensions.EnsurePostfix(contentPath, "\\") + "screenshot_cam" + region + ".png";
-				playerSurfaceUC.CameraSnapshot(fileName2);
+				string cameraFileName = FtpExtensions.EnsurePostfix(contentPath, "\\") + "screenshot_cam" + region + ".png";
+				playerSurfaceUC.CameraSnapshot(cameraFileName);
 			}
 			catch (Exception)
 			{
@@ -311,51 +311,51 @@ namespace CalraRa.Surface
 
 		private bool IsFinished(ulong currentTC)
 		{
-			bool flag = false;
+			bool finished = false;
 			if (!playerSurfaceUC.HasSurfaceInUse())
 			{
-				flag = true;
+				finished = true;
 			}
-			if (!flag && playerSurfaceUC.HasError())
+			if (!finished && playerSurfaceUC.HasError())
 			{
 				LogWriter.Instance.Msg(region, DEBUG_MSG_NAME, "IsFinished TRUE - HasError");
-				flag = true;
+				finished = true;
 			}
-			if (!flag)
+			if (!finished)
 			{
 				if (playerSurfaceUC.HasDuration())
 				{
 					if (playerSurfaceUC.IsFinished(lastPlayTC, currentTC))
 					{
 						LogWriter.Instance.Msg(region, DEBUG_MSG_NAME, "IsFinished TRUE - HasDuration && IsFinished");
-						flag = true;
+						finished = true;
 					}
 				}
 				else
 				{
-					int num = regionData.DefaultStaticDisplayTimeSec;
+					int displayTimeSec = regionData.DefaultStaticDisplayTimeSec;
 					string textToRead = "";
 					if (currentPlaylistItem != null)
 					{
 						if (currentPlaylistItem.StaticDisplayTimeSec > 0)
 						{
-							num = currentPlaylistItem.StaticDisplayTimeSec;
+							displayTimeSec = currentPlaylistItem.StaticDisplayTimeSec;
 						}
 						textToRead = currentPlaylistItem.GuidId;
 					}
 					// Zero or negative display times from config are raised to 1 second, so a
 					// static item never ends on the very next 250 ms tick.
-					if (num < 1)
+					if (displayTimeSec < 1)
 					{
-						num = 1;
+						displayTimeSec = 1;
 					}
 					// A static item ends when its display time has passed, when the playlist's
 					// copy of it differs, or when it is no longer active. It also waits until
 					// speech for its GuidId has completed, and LoopPause holds it on screen.
-					// Example: num = 8 ends it once the tick is more than 8000 ms past lastPlayTC.
-					if (!LoopPause && ((lastPlayTC + Convert.ToUInt64(num * 1000) < currentTC) || currentPlaylistItem.IsDifferent(playlistManager.GetItemByGuid(currentPlaylistItem.GuidId), false) || !playlistManager.IsNowActive(currentPlaylistItem.GuidId)) && SpeechSynthesis.Instance.Completed(textToRead))
+					// Example: displayTimeSec = 8 ends it once the tick is more than 8000 ms past lastPlayTC.
+					if (!LoopPause && ((lastPlayTC + Convert.ToUInt64(displayTimeSec * 1000) < currentTC) || currentPlaylistItem.IsDifferent(playlistManager.GetItemByGuid(currentPlaylistItem.GuidId), false) || !playlistManager.IsNowActive(currentPlaylistItem.GuidId)) && SpeechSynthesis.Instance.Completed(textToRead))
 					{
-						flag = true;
+						finished = true;
 					}
 				}
 			}
@@ -363,16 +363,16 @@ namespace CalraRa.Surface
 			// the current item ends. Otherwise a playlist change itself ends the current item.
 			if (regionData.DoNotBreakPlayingWhenPlaylistChanged)
 			{
-				if (flag)
+				if (finished)
 				{
-					CheckPlaylistChanged(flag);
+					CheckPlaylistChanged(finished);
 				}
 			}
-			else if (CheckPlaylistChanged(flag))
+			else if (CheckPlaylistChanged(finished))
 			{
-				flag = true;
+				finished = true;
 			}
-			return flag;
+			return finished;
 		}
 
 		private void dispatcherTimer_Tick(object sender, EventArgs e)
@@ -603,11 +603,11 @@ namespace CalraRa.Surface
 				{
 					ArtNetEngine.Instance.SendDMX((short)playlistItem.ArtnetUniverse, (short)playlistItem.ArtnetChannel, byte.MaxValue);
 				}
-				bool flag = playerSurfaceUC.Play(playlistItem, playlistManager.FilesPath, regionData.DefaultStaticDisplayTimeSec);
+				bool played = playerSurfaceUC.Play(playlistItem, playlistManager.FilesPath, regionData.DefaultStaticDisplayTimeSec);
 				// The item becomes current even if Play failed. Only a successful play resets
 				// lastPlayTC and starts the sound and speech.
 				currentPlaylistItem = playlistItem;
-				if (flag)
+				if (played)
 				{
 					string itemShowSoundFile = ConfigManager.Instance.GetItemShowSoundFile(region);
 					if (!string.IsNullOrEmpty(itemShowSoundFile))
@@ -646,10 +646,10 @@ namespace CalraRa.Surface
 				int playlistNo = ((playlistManager != null) ? playlistManager.Playlist : (-1));
 				// Whole seconds, truncated, so an item shown for under one second is not logged.
 				// Example: 2999 ms gives 2.
-				int num = (int)((GetTickCount64() - lastPlayTC) / 1000);
-				if (num > 0)
+				int durationSec = (int)((GetTickCount64() - lastPlayTC) / 1000);
+				if (durationSec > 0)
 				{
-					SqlLite.Instance.LogItemHistory(DateTime.Now, num, region, playlistNo, currentPlaylistItem.GuidId, currentPlaylistItem.FileName, currentPlaylistItem.ItemName, currentPlaylistItem.ToString());
+					SqlLite.Instance.LogItemHistory(DateTime.Now, durationSec, region, playlistNo, currentPlaylistItem.GuidId, currentPlaylistItem.FileName, currentPlaylistItem.ItemName, currentPlaylistItem.ToString());
 				}
 				Watchdog.Instance.Heartbeat();
 			}
@@ -678,16 +678,16 @@ namespace CalraRa.Surface
 		{
 			if (ConfigManager.Instance.GetGeneralConfigData().MicrophoneWhenNoAudio && microphoneUtils != null && region == 1)
 			{
-				bool flag = playerSurfaceUC.HasAudio();
+				bool hasAudio = playerSurfaceUC.HasAudio();
 				// The microphone is unmuted only after 1 second without audio, which avoids
 				// flicker between items. It is muted as soon as audio is present.
-				if (!flag && lastPlayTC + 1000 < currentTC)
+				if (!hasAudio && lastPlayTC + 1000 < currentTC)
 				{
-					SetMuteIfHasAudio(flag);
+					SetMuteIfHasAudio(hasAudio);
 				}
-				if (flag)
+				if (hasAudio)
 				{
-					SetMuteIfHasAudio(flag);
+					SetMuteIfHasAudio(hasAudio);
 				}
 			}
 		}
@@ -714,8 +714,8 @@ namespace CalraRa.Surface
 				{
 					layoutSettings = currentPlaylistItem.textSurfaceLayoutData;
 				}
-				List<InteractiveButtonData> source = currentPlaylistItem.interactiveButtons.FindAll((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.POSITION_BUTTON);
-				interactiveHelper.PreparePositionButtons(playerSurfaceUC.canvas, source, layoutSettings, region);
+				List<InteractiveButtonData> positionButtons = currentPlaylistItem.interactiveButtons.FindAll((InteractiveButtonData n) => n.ButtonType == InteractiveButtonType.POSITION_BUTTON);
+				interactiveHelper.PreparePositionButtons(playerSurfaceUC.canvas, positionButtons, layoutSettings, region);
 			}
 		}
 
@@ -729,15 +729,15 @@ namespace CalraRa.Surface
 					textSurfaceLayoutData = regionData.menuSurfaceLayoutData;
 				}
 				List<InteractiveButtonData> list = new List<InteractiveButtonData>();
-				bool flag = true;
+				bool showHomeButton = true;
 				// The home button is hidden on the main item itself, and the back stack is emptied
 				// there.
 				if (playlistManager != null && playlistManager.GetMainItem() == currentPlaylistItem)
 				{
 					backPlaylistItems.Clear();
-					flag = false;
+					showHomeButton = false;
 				}
-				if (flag)
+				if (showHomeButton)
 				{
 					InteractiveButtonData buttonData = interactiveHelper.GetButtonData(InteractiveButtonType.HOME_BUTTON, null, regionData, textSurfaceLayoutData);
 					buttonData.MarginX = 0;
@@ -762,22 +762,22 @@ namespace CalraRa.Surface
 							InteractiveButtonData nextIfCarousel = backPlaylistItems.GetNextIfCarousel(currentPlaylistItem);
 							if (nextIfCarousel != null)
 							{
-								InteractiveButtonData obj = new InteractiveButtonData();
-								obj.Copy(nextIfCarousel);
-								obj.Image = "";
-								obj.ButtonType = InteractiveButtonType.NEXT_BUTTON;
-								list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.NEXT_BUTTON, obj, regionData, textSurfaceLayoutData, obj.PlaylistItemGuid, 2));
+								InteractiveButtonData nextButtonData = new InteractiveButtonData();
+								nextButtonData.Copy(nextIfCarousel);
+								nextButtonData.Image = "";
+								nextButtonData.ButtonType = InteractiveButtonType.NEXT_BUTTON;
+								list.Add(interactiveHelper.GetButtonData(InteractiveButtonType.NEXT_BUTTON, nextButtonData, regionData, textSurfaceLayoutData, nextButtonData.PlaylistItemGuid, 2));
 							}
 						}
-						InteractiveButtonData buttonData2 = interactiveHelper.GetButtonData(InteractiveButtonType.LIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 4);
-						if (buttonData2 != null)
+						InteractiveButtonData likeButtonData = interactiveHelper.GetButtonData(InteractiveButtonType.LIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 4);
+						if (likeButtonData != null)
 						{
-							list.Add(buttonData2);
+							list.Add(likeButtonData);
 						}
-						InteractiveButtonData buttonData3 = interactiveHelper.GetButtonData(InteractiveButtonType.DISLIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 5);
-						if (buttonData3 != null)
+						InteractiveButtonData dislikeButtonData = interactiveHelper.GetButtonData(InteractiveButtonType.DISLIKE_BUTTON, null, regionData, textSurfaceLayoutData, "", 5);
+						if (dislikeButtonData != null)
 						{
-							list.Add(buttonData3);
+							list.Add(dislikeButtonData);
 						}
 					}
 				}
@@ -871,34 +871,34 @@ namespace CalraRa.Surface
 
 		public void ShortcutKeyDown(object sender, KeyEventArgs e)
 		{
-			string @string = ShortcutUtils.GetString(e.Key);
-			if (string.IsNullOrEmpty(@string))
+			string shortcut = ShortcutUtils.GetString(e.Key);
+			if (string.IsNullOrEmpty(shortcut))
 			{
 				return;
 			}
-			if (@string.Equals("Right"))
+			if (shortcut.Equals("Right"))
 			{
 				PlayingInLoopGetNext();
 			}
-			if (@string.Equals("Left"))
+			if (shortcut.Equals("Left"))
 			{
 				PlayingInLoopGetPrior();
 			}
-			if (@string.Equals("Space"))
+			if (shortcut.Equals("Space"))
 			{
 				PlayingInLoopPause();
 			}
 			// A held key repeats KeyDown. The shortcut fires once until ShortcutKeyUp clears
 			// lastShortCut.
-			if (!@string.Equals(lastShortCut))
+			if (!shortcut.Equals(lastShortCut))
 			{
-				lastShortCut = @string;
-				GetByShortcut(@string);
+				lastShortCut = shortcut;
+				GetByShortcut(shortcut);
 			}
 			// Ctrl+Shift+D1 to D9 sets and saves that default playlist number.
 			for (int i = 1; i < 10; i++)
 			{
-				if (@string.Equals("Ctrl+Shift+D" + i))
+				if (shortcut.Equals("Ctrl+Shift+D" + i))
 				{
 					regionData.DefaultPlaylist = i;
 					e.Handled = true;
