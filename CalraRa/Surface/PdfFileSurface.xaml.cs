@@ -289,8 +289,8 @@ namespace CalraRa.Surface
                             pdfViewer.GotoPage(pageNumber + 1);
                             FitSizeToPage();
 
-                            var animation1 = new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(300));
-                            pdfViewer.BeginAnimation(OpacityProperty, animation1);
+                            var fadeInAnimation = new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(300));
+                            pdfViewer.BeginAnimation(OpacityProperty, fadeInAnimation);
                         };
                         pdfViewer.BeginAnimation(OpacityProperty, animation);
                     }

@@ -280,39 +280,39 @@ namespace CalraRa.Surface
         /// </summary>
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
-            var textTitle1 = TextMarkupUtil.ReplaceText(origTitle, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
-            if (textTitle1 != null)
+            var newTitle = TextMarkupUtil.ReplaceText(origTitle, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
+            if (newTitle != null)
             {
-                if (!textTitle1.Equals(textTitle.Text))
+                if (!newTitle.Equals(textTitle.Text))
                 {
-                    textTitle.Text = textTitle1;
+                    textTitle.Text = newTitle;
                 }
             }
 
-            var textsubTitle1 = TextMarkupUtil.ReplaceText(origSubTitle, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
-            if (textsubTitle1 != null)
+            var newSubTitle = TextMarkupUtil.ReplaceText(origSubTitle, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
+            if (newSubTitle != null)
             {
-                if (!textsubTitle1.Equals(textsubTitle.Text))
+                if (!newSubTitle.Equals(textsubTitle.Text))
                 {
-                    textsubTitle.Text = textsubTitle1;
+                    textsubTitle.Text = newSubTitle;
                 }
             }
 
-            var textDesc1 = TextMarkupUtil.ReplaceText(origDesc, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
-            if (textDesc1 != null)
+            var newDesc = TextMarkupUtil.ReplaceText(origDesc, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
+            if (newDesc != null)
             {
-                if (!textDesc1.Equals(textDesc.Text))
+                if (!newDesc.Equals(textDesc.Text))
                 {
-                    textDesc.Text = textDesc1;
+                    textDesc.Text = newDesc;
                 }
             }
 
-            var textFooter1 = TextMarkupUtil.ReplaceText(origFooter, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
-            if (textFooter1 != null)
+            var newFooter = TextMarkupUtil.ReplaceText(origFooter, ConfigManager.Instance.GetGeneralConfigData().HoursShift);
+            if (newFooter != null)
             {
-                if (!textFooter1.Equals(textFooter.Text))
+                if (!newFooter.Equals(textFooter.Text))
                 {
-                    textFooter.Text = textFooter1;
+                    textFooter.Text = newFooter;
                 }
             }
            

@@ -75,10 +75,10 @@ namespace CalraRa.Surface
             LogWriter.Instance.Msg(region, this, "Open: " + playlistItem.Title);
             // The region defaults are used unless the item carries its own layout data with
             // UseThisInsteadDefaults set.
-            TextSurfaceLayoutData textSurfaceLayoutData2 = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
+            TextSurfaceLayoutData textSurfaceLayoutData = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
             if(playlistItem.textSurfaceLayoutData != null && playlistItem.textSurfaceLayoutData.UseThisInsteadDefaults)
             {
-                textSurfaceLayoutData2 = playlistItem.textSurfaceLayoutData;
+                textSurfaceLayoutData = playlistItem.textSurfaceLayoutData;
             }
 
             // Param 1 swaps the sides: the image goes to column 0 and the wider column moves to
@@ -106,7 +106,7 @@ namespace CalraRa.Surface
                 col2.Width = new GridLength(40, GridUnitType.Star);
             }
 
-            surfaceHelper.Prepare(textSurfaceLayoutData2, System.Windows.TextAlignment.Left, this.mainCanv);
+            surfaceHelper.Prepare(textSurfaceLayoutData, System.Windows.TextAlignment.Left, this.mainCanv);
 
 
 
@@ -118,14 +118,14 @@ namespace CalraRa.Surface
                     string backgroundImgAbsoluteFileName = ConfigManager.Instance.FindFilePathOrRepo(backgroundImgFileName, region, filesPath);
                     // Zooming starts only when the image opened and the layout allows image
                     // animations.
-                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
+                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity) && textSurfaceLayoutData.ImageAnimations)
                     {
                         this.backImageAnimator.ZoomIn();
                     }
 
                     // Text borders become semi-transparent only when a background image is
                     // configured, so the text stays readable over it.
-                    surfaceHelper.SetBordersSemiTransparent(textSurfaceLayoutData2);
+                    surfaceHelper.SetBordersSemiTransparent(textSurfaceLayoutData);
                 }
                 else
                 {
@@ -142,13 +142,13 @@ namespace CalraRa.Surface
                 // catch below, and Open returns false.
                 this.imageSide.Source = new BitmapImage(new System.Uri(imgFileName));
 
-                this.surfaceHelper.SetImageRoundedCorners(this.imageSide, textSurfaceLayoutData2.CornerRadius);
+                this.surfaceHelper.SetImageRoundedCorners(this.imageSide, textSurfaceLayoutData.CornerRadius);
 
                 // Titles are sized after the texts and the image are set, because DataIsSet and
                 // SetTitleHeightPercent work on the filled controls.
                 surfaceHelper.DataIsSet(0);
 
-                surfaceHelper.SetTitleHeightPercent(textSurfaceLayoutData2.TitleHeight);
+                surfaceHelper.SetTitleHeightPercent(textSurfaceLayoutData.TitleHeight);
                 return true;
             }
             catch (Exception ex)

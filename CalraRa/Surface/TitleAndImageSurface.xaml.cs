@@ -68,15 +68,15 @@ namespace CalraRa.Surface
             LogWriter.Instance.Msg(region, this, "Open: " + playlistItem.Title);
             // The item's own layout replaces the regional defaults only when it is present and
             // flagged UseThisInsteadDefaults.
-            TextSurfaceLayoutData textSurfaceLayoutData2 = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
+            TextSurfaceLayoutData textSurfaceLayoutData = ConfigManager.Instance.GetTextSurfaceLayoutData(region);
             if (playlistItem.textSurfaceLayoutData != null && playlistItem.textSurfaceLayoutData.UseThisInsteadDefaults)
             {
-                textSurfaceLayoutData2 = playlistItem.textSurfaceLayoutData;
+                textSurfaceLayoutData = playlistItem.textSurfaceLayoutData;
             }
 
             // The item type param doubles as the ParamText passed to Prepare, so for this surface
             // it is always the value 0.
-            surfaceHelper.Prepare(textSurfaceLayoutData2, (ParamText)playlistItem.PlaylistItemTypeParam, this.mainCanv);
+            surfaceHelper.Prepare(textSurfaceLayoutData, (ParamText)playlistItem.PlaylistItemTypeParam, this.mainCanv);
 
       
             try
@@ -87,14 +87,14 @@ namespace CalraRa.Surface
                     string backgroundImgAbsoluteFileName = ConfigManager.Instance.FindFilePathOrRepo(backgroundImgFileName, region, filesPath);
                     // Animation runs only if the background opened and ImageAnimations is set in
                     // the chosen layout.
-                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData2.AutoBackground, mainCanv, textSurfaceLayoutData2.BackgroundOpacity) && textSurfaceLayoutData2.ImageAnimations)
+                    if (this.backImageAnimator.OpenImage(backgroundImgAbsoluteFileName, AspectRatioType.FILL, textSurfaceLayoutData.AutoBackground, mainCanv, textSurfaceLayoutData.BackgroundOpacity) && textSurfaceLayoutData.ImageAnimations)
                     {
                         this.backImageAnimator.ZoomIn();
                     }
 
                     // Semi-transparent borders are used only behind text that sits over a
                     // background image; without one they are fully transparent.
-                    surfaceHelper.SetBordersSemiTransparent(textSurfaceLayoutData2);
+                    surfaceHelper.SetBordersSemiTransparent(textSurfaceLayoutData);
 
 
                 }
@@ -114,7 +114,7 @@ namespace CalraRa.Surface
                 // false.
                 this.imageInside.Source = new BitmapImage(new System.Uri(imgFileName));
 
-                this.surfaceHelper.SetImageRoundedCorners(this.imageInside, textSurfaceLayoutData2.CornerRadius);
+                this.surfaceHelper.SetImageRoundedCorners(this.imageInside, textSurfaceLayoutData.CornerRadius);
 
                 // DataIsSet runs after the texts and the image are assigned, so it sees the final
                 // content.

@@ -285,10 +285,10 @@ namespace CalraRa.Surface
                                 }
                             }
 
-                            var fullFileName2 = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
+                            var fullMusicFileName = ConfigManager.Instance.FindFilePathOrRepo(playlistItem.FileName, region, filesPath);
 
-                            LogWriter.Instance.Msg(region, this, "Open: " + fullFileName2);
-                            sourceProvider.MediaPlayer.SetMedia(new Uri(fullFileName2));
+                            LogWriter.Instance.Msg(region, this, "Open: " + fullMusicFileName);
+                            sourceProvider.MediaPlayer.SetMedia(new Uri(fullMusicFileName));
 
                             currentUri = playlistItem.FileName;
 

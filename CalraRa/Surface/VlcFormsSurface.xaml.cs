@@ -51,11 +51,11 @@ namespace CalraRa.Surface
 
             // The native libvlc folder is chosen by process bitness: a pointer size of 4 means
             // 32-bit.
-            DirectoryInfo p_libDirectory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "libvlc", IntPtr.Size == 4 ? "win-x86" : "win-x64"));
+            DirectoryInfo libDirectory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "libvlc", IntPtr.Size == 4 ? "win-x86" : "win-x64"));
             // The library directory is set between BeginInit and EndInit, so the control loads
             // libvlc with this path.
             vlcForms.BeginInit();
-            vlcForms.VlcLibDirectory = p_libDirectory;
+            vlcForms.VlcLibDirectory = libDirectory;
             vlcForms.EndInit();
             // libvlc raises its events on its own thread; the handler runs on the UI thread.
             RoutedEventHandler playerEvent = (s, e) => { if (Dispatcher.CheckAccess()) HandlePlayerEvent(s, e); else Dispatcher.BeginInvoke(new Action(() => HandlePlayerEvent(s, e))); };

@@ -241,18 +241,18 @@ namespace CalraRa.Surface
 
 			container.Margin = new Thickness(3);
 
-			TextBlock text1 = new TextBlock();
-			text1.Typography.Capitals = FontCapitals.SmallCaps;
-			text1.HorizontalAlignment = HorizontalAlignment.Left;
-			text1.VerticalAlignment = VerticalAlignment.Center;
-			text1.TextWrapping = TextWrapping.Wrap;
+			TextBlock textBlock = new TextBlock();
+			textBlock.Typography.Capitals = FontCapitals.SmallCaps;
+			textBlock.HorizontalAlignment = HorizontalAlignment.Left;
+			textBlock.VerticalAlignment = VerticalAlignment.Center;
+			textBlock.TextWrapping = TextWrapping.Wrap;
 			if (StringUtils.HasTag(text, "FColor"))
 			{
 				Color textColor = GraphicUtils.ColorFromString(StringUtils.GetTagValueStr(text, "FColor"), GraphicUtils.ColorFromString(layoutData.DescColor, Colors.Black));
 				// An all-zero colour (transparent black) is treated as no colour, and the block's
 				// tag is left unset.
 				if (textColor.A > 0 || textColor.R > 0 || textColor.G > 0 || textColor.B > 0)
-					text1.Tag = new TextBlockTag(textColor);
+					textBlock.Tag = new TextBlockTag(textColor);
 			}
 
 			if (!string.IsNullOrEmpty(text))
@@ -262,7 +262,7 @@ namespace CalraRa.Surface
 				{
 					// The text starts at the maximum font size, set on the run so the layout font
 					// does not replace it, and the Viewbox shrinks it to fit the cell.
-					text1.Inlines.Add(new Run(cleanTextStr)
+					textBlock.Inlines.Add(new Run(cleanTextStr)
 					{
 						FontSize = maxFontSize,
 						FontWeight = isBold ? FontWeights.Bold : FontWeights.Normal,
@@ -273,7 +273,7 @@ namespace CalraRa.Surface
 				}
 			}
 
-			container.Child = text1;
+			container.Child = textBlock;
 
 			// create cell border
 			Border border = new Border();

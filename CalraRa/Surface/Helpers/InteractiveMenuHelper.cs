@@ -170,10 +170,10 @@ namespace CalraRa.Surface.Helpers
 
             Grid grid = new Grid();
             // Column 0 sizes itself to the icon, and the title takes the remaining width.
-            var lay1 = new ColumnDefinition() { Width = GridLength.Auto };
-            grid.ColumnDefinitions.Add(lay1);
-            var lay = new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) };
-            grid.ColumnDefinitions.Add(lay);
+            var iconColumn = new ColumnDefinition() { Width = GridLength.Auto };
+            grid.ColumnDefinitions.Add(iconColumn);
+            var titleColumn = new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) };
+            grid.ColumnDefinitions.Add(titleColumn);
             var geometry = new RectangleGeometry { Rect = new System.Windows.Rect(0, 0, width - (2 * BUTTON_THICKNESS), height - (2 * BUTTON_THICKNESS)), RadiusX = this.layoutData.ButtonCornerRadius, RadiusY = this.layoutData.ButtonCornerRadius };
             grid.Clip = geometry;
             border.Child = grid;
