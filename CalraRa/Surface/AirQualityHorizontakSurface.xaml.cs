@@ -122,11 +122,11 @@ namespace CalraRa.Surface
 
           // The request is asynchronous, so Open returns true before data arrives; the screen
           // shows "Downloading" until the callback fills it.
-          AirQualityData.Instance.GetStationDataAsync(stationId, responce => OnResponceNotSafeGios(responce, playlistItem));
+          AirQualityData.Instance.GetStationDataAsync(stationId, response => OnResponseNotSafeGios(response, playlistItem));
         }
         else
         {
-          OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
+          OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, response => OnResponseNotSafeOpenWeather(response, playlistItem));
         }
 
         return true;
@@ -141,21 +141,21 @@ namespace CalraRa.Surface
     /// The callback may arrive off the UI thread, so filling the controls is marshalled through the
     /// Dispatcher; a response for an item that is no longer the open one is dropped.
     /// </summary>
-    private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
+    private void OnResponseNotSafeOpenWeather(OWAirPollution response, PlaylistItem requestedItem)
     {
       this.Dispatcher.Invoke(() =>
       {
         if (requestedItem == playlistItem)
-          FillStationDataOpenWeather(responce);
+          FillStationDataOpenWeather(response);
       });
     }
 
-    private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
+    private void OnResponseNotSafeGios(LocalStation response, PlaylistItem requestedItem)
     {
       this.Dispatcher.Invoke(() =>
       {
         if (requestedItem == playlistItem)
-          FillStationDataGios(responce);
+          FillStationDataGios(response);
       });
     }
 

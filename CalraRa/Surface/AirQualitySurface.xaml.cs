@@ -132,11 +132,11 @@ namespace CalraRa.Surface
 					// string is parsed. A non-numeric tail throws, which the catch below turns
 					// into a false return.
 					int idStation = int.Parse(playlistItem.ExtraDataString.Substring(playlistItem.ExtraDataString.LastIndexOf("-") + 1));
-					AirQualityData.Instance.GetStationDataAsync(idStation, responce => OnResponceNotSafeGios(responce, playlistItem));
+					AirQualityData.Instance.GetStationDataAsync(idStation, response => OnResponseNotSafeGios(response, playlistItem));
 				}
 				else
 				{
-					OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
+					OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, response => OnResponseNotSafeOpenWeather(response, playlistItem));
 				}
 
 				return true;
@@ -152,21 +152,21 @@ namespace CalraRa.Surface
 		/// marshalled through the Dispatcher before touching textStreet, borders or the image. A
 		/// response for an item that is no longer the open one is dropped.
 		/// </summary>
-		private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
+		private void OnResponseNotSafeOpenWeather(OWAirPollution response, PlaylistItem requestedItem)
 		{
 			this.Dispatcher.Invoke(() =>
 			{
 				if (requestedItem == playlistItem)
-					FillStationDataOpenWeather(responce);
+					FillStationDataOpenWeather(response);
 			});
 		}
 
-		private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
+		private void OnResponseNotSafeGios(LocalStation response, PlaylistItem requestedItem)
 		{
 			this.Dispatcher.Invoke(() =>
 			{
 				if (requestedItem == playlistItem)
-					FillStationDataGios(responce);
+					FillStationDataGios(response);
 			});
 		}
 

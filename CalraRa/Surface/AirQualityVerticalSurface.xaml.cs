@@ -100,11 +100,11 @@ namespace CalraRa.Surface
                     int stationId = int.Parse(playlistItem.ExtraDataString.Substring(playlistItem.ExtraDataString.LastIndexOf("-") + 1));
                     // The request is not awaited, so Open returns true before any data arrives;
                     // the callback fills the screen later, possibly on another thread.
-                    _ = AirQualityData.Instance.GetStationDataAsync(stationId, responce => OnResponceNotSafeGios(responce, playlistItem));
+                    _ = AirQualityData.Instance.GetStationDataAsync(stationId, response => OnResponseNotSafeGios(response, playlistItem));
                 }
                 else
                 {
-                    _ = OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, responce => OnResponceNotSafeOpenWeather(responce, playlistItem));
+                    _ = OpenWeatherApi.Instance.GetAirPollutionAsync(playlistItem.ExtraDataString, response => OnResponseNotSafeOpenWeather(response, playlistItem));
                 }
                 return true;
             }
@@ -112,17 +112,17 @@ namespace CalraRa.Surface
             return false;
         }
 
-        private void OnResponceNotSafeOpenWeather(OWAirPollution responce, PlaylistItem requestedItem)
+        private void OnResponseNotSafeOpenWeather(OWAirPollution response, PlaylistItem requestedItem)
         {
             // The callback may run off the UI thread, so all control updates are marshalled
             // through the Dispatcher; touching the text blocks directly would throw a cross-thread
             // exception. A response for an item that is no longer the open one is dropped.
-            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataOpenWeather(responce); });
+            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataOpenWeather(response); });
         }
 
-        private void OnResponceNotSafeGios(LocalStation responce, PlaylistItem requestedItem)
+        private void OnResponseNotSafeGios(LocalStation response, PlaylistItem requestedItem)
         {
-            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataGios(responce); });
+            Dispatcher.Invoke(() => { if (requestedItem == playlistItem) FillStationDataGios(response); });
         }
 
         private void FillStationDataOpenWeather(OWAirPollution owAirPollution)
@@ -185,9 +185,9 @@ namespace CalraRa.Surface
                 {
                     // Only the first value that is not null is shown for each sensor, then the
                     // loop breaks; null entries before it are skipped.
-                    foreach (MibeFen.GiosApi.Model.SensorDataValue measurment in localSensor.sensorData.values)
+                    foreach (MibeFen.GiosApi.Model.SensorDataValue measurement in localSensor.sensorData.values)
                     {
-                        if (measurment.value.HasValue)
+                        if (measurement.value.HasValue)
                         {
                             // If the date text does not match the exact format, the reading is
                             // still shown, stamped with the current local time.
@@ -196,10 +196,10 @@ namespace CalraRa.Surface
                             {
                                 // The parsed time has DateTimeKind Unspecified and is used as
                                 // given, with no time zone conversion.
-                                dt = DateTime.ParseExact(measurment.date, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                                dt = DateTime.ParseExact(measurement.date, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                             }
                             catch (Exception) { }
-                            sensorHelper.SetParamValue(localSensor.sensor.param.paramCode, measurment.value.Value, dt);
+                            sensorHelper.SetParamValue(localSensor.sensor.param.paramCode, measurement.value.Value, dt);
                             break;
                         }
                     }

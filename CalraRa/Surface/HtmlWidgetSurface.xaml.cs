@@ -484,7 +484,7 @@ namespace CalraRa.Surface
             for (int i = 0; i < maxIterations; i++)
             {
                 // metódus - end ellenőrzése
-                string checksScrollDoneScript = @"
+                string checkScrollDoneScript = @"
                     (function () {
                         let scrollTop = document.documentElement.scrollTop || document.body.scrollTop;
                         let scrollHeight = document.documentElement.scrollHeight || document.body.scrollHeight;
@@ -494,9 +494,9 @@ namespace CalraRa.Surface
                 ";
 
                 bool result = false;
-                var checsScrollDone = await ChromiumWebBrowser1.EvaluateScriptAsync(checksScrollDoneScript);
+                var checkScrollDone = await ChromiumWebBrowser1.EvaluateScriptAsync(checkScrollDoneScript);
 
-                if (checsScrollDone.Success && checsScrollDone.Result != null && bool.TryParse(checsScrollDone.Result.ToString(), out result) && result)
+                if (checkScrollDone.Success && checkScrollDone.Result != null && bool.TryParse(checkScrollDone.Result.ToString(), out result) && result)
                 {
                    return true;
                 }

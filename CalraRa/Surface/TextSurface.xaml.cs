@@ -176,7 +176,7 @@ namespace CalraRa.Surface
 
                         // For an RSS channel the local file path takes priority when found; otherwise
                         // (and always for educational channels) ExtraDataString is used as the source. The callback may arrive on another thread.
-                        RssReader.Instance.GetRssDataAsync(string.IsNullOrEmpty(rssDataFromFile) ? playlistItem.ExtraDataString : rssDataFromFile, responce => OnResponceNotSafeRssData(responce, playlistItem));
+                        RssReader.Instance.GetRssDataAsync(string.IsNullOrEmpty(rssDataFromFile) ? playlistItem.ExtraDataString : rssDataFromFile, response => OnResponseNotSafeRssData(response, playlistItem));
                         // Non-empty placeholders keep the description and footer rows from being
                         // empty while downloading.
                         origDesc = ".";
@@ -201,17 +201,17 @@ namespace CalraRa.Surface
             return false;
         }
 
-        void OnResponceNotSafeRssData(RssChannelData responce, PlaylistItem requestedItem)
+        void OnResponseNotSafeRssData(RssChannelData response, PlaylistItem requestedItem)
         {
             // Marshals the RSS response onto the UI thread, since it updates controls. A response
             // that arrives after another item was opened is dropped.
             this.Dispatcher.Invoke(() => {
                 if (requestedItem == curPlaylistItem)
-                    OnResponceRssData(responce);
+                    OnResponseRssData(response);
             });
         }
 
-        void OnResponceRssData(RssChannelData rssData)
+        void OnResponseRssData(RssChannelData rssData)
         {
             try {
                 if (rssData.Success)

@@ -92,7 +92,7 @@ namespace CalraRa.Surface
                 textDesc.Text = Translator.Instance.Translate("Downloading");
                 // This returns immediately. FillData runs later through the callback, so true
                 // means only that the request was sent.
-                OpenWeatherApi.Instance.GetForecastAsync(playlistItem.ExtraDataString, OnResponceNotSafe);
+                OpenWeatherApi.Instance.GetForecastAsync(playlistItem.ExtraDataString, OnResponseNotSafe);
                 return true;
             }
             catch (Exception ex)
@@ -102,7 +102,7 @@ namespace CalraRa.Surface
             return false;
         }
 
-        private void OnResponceNotSafe(CityForecastData forecast)
+        private void OnResponseNotSafe(CityForecastData forecast)
         {
             // The callback may arrive off the UI thread. Invoke blocks it until FillData has run
             // on the dispatcher.

@@ -121,9 +121,9 @@ namespace CalraRa.Surface
                 // "Warsaw,PL" gives "Warsaw".
                 textCity.Text = !string.IsNullOrEmpty(playlistItem.Title) ? playlistItem.Title : StringUtils.GetPart(playlistItem.ExtraDataString, 0, ',');
                 textTimeNow.Text = Translator.Instance.Translate("Downloading");
-                // The request returns at once. The result arrives later through OnResponceNotSafe,
+                // The request returns at once. The result arrives later through OnResponseNotSafe,
                 // so true here means only that the request was started.
-                OpenWeatherApi.Instance.GetForecastAsync(playlistItem.ExtraDataString, OnResponceNotSafe);
+                OpenWeatherApi.Instance.GetForecastAsync(playlistItem.ExtraDataString, OnResponseNotSafe);
                 return true;
             }
             catch (Exception ex)
@@ -133,7 +133,7 @@ namespace CalraRa.Surface
             return false;
         }
 
-        private void OnResponceNotSafe(CityForecastData forecast)
+        private void OnResponseNotSafe(CityForecastData forecast)
         {
             // The forecast callback can run on a worker thread. Invoke moves FillData onto the UI
             // thread, because the text blocks may only be touched there.
@@ -144,8 +144,8 @@ namespace CalraRa.Surface
         {
             FiveDaysForecastResult today = null;
             FiveDaysForecastResult todayNoon = null;
-            FiveDaysForecastResult tommorow = null;
-            FiveDaysForecastResult afterTommorow = null;
+            FiveDaysForecastResult tomorrow = null;
+            FiveDaysForecastResult afterTomorrow = null;
             if (forecast.Success)
             {
                 foreach (FiveDaysForecastResult result in forecast.Items)
@@ -159,9 +159,9 @@ namespace CalraRa.Surface
                     if (result.Date == Today12(DateTime.Now))
                         todayNoon = result;
                     if (result.Date == Tommorow12(DateTime.Now))
-                        tommorow = result;
+                        tomorrow = result;
                     if (result.Date == AftTommorow12(DateTime.Now))
-                        afterTommorow = result;
+                        afterTomorrow = result;
 
                 }
 
@@ -192,13 +192,13 @@ namespace CalraRa.Surface
                 {
                     textTodayTemp.Text = string.Format("{0:N0}°C", todayNoon.Temp);
                 }
-                if (tommorow != null)
+                if (tomorrow != null)
                 {
-                    textNextTemp.Text = string.Format("{0:N0}°C", tommorow.Temp);
+                    textNextTemp.Text = string.Format("{0:N0}°C", tomorrow.Temp);
                 }
-                if (afterTommorow != null)
+                if (afterTomorrow != null)
                 {
-                    textNextNextTemp.Text = string.Format("{0:N0}°C", afterTommorow.Temp);
+                    textNextNextTemp.Text = string.Format("{0:N0}°C", afterTomorrow.Temp);
                 }
             }
             else

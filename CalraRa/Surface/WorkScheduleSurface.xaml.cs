@@ -201,7 +201,7 @@ namespace CalraRa.Surface
 
 					// Spans count separators too: a cell merged over 3 columns covers 3 cells plus
 					// the 2 separators between them, so 3 * 2 - 1 = 5 grid columns.
-					SetBordersGrid(RowToDataGridRolIdx(row), ColToDataGridColIdx(col), rowCount * 2 - 1, colCount * 2 - 1, new CellBorders(colText), divColor);
+					SetBordersGrid(RowToDataGridRowIdx(row), ColToDataGridColIdx(col), rowCount * 2 - 1, colCount * 2 - 1, new CellBorders(colText), divColor);
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace CalraRa.Surface
 			return col * 2 + 1;
 		}
 
-		private int RowToDataGridRolIdx(int row)
+		private int RowToDataGridRowIdx(int row)
 		{
 			// Cell rows sit on odd grid rows because a 2-pixel separator row precedes every data
 			// row; cell row 3 maps to grid row 7.

@@ -19,7 +19,7 @@ namespace CalraRa.Surface.Helpers
     /// </summary>
     public class SurfaceWithTextHelper
     {
-        private static double BORDER_SEMI_TRANPARENT = 0.4;
+        private static double BORDER_SEMI_TRANSPARENT = 0.4;
 
         /// <summary>
         /// Panel whose visual tree is searched for borders, separators and text blocks; it also
@@ -161,7 +161,7 @@ namespace CalraRa.Surface.Helpers
         /// Fills texts, moves the title and description borders to grid cells for the image
         /// position, then styles with the alignment that position implies.
         /// </summary>
-        public void Prepare(TextSurfaceLayoutData layoutData, ParamImage paramImage, string title, string desciption, Panel controlToSetBackground = null)
+        public void Prepare(TextSurfaceLayoutData layoutData, ParamImage paramImage, string title, string description, Panel controlToSetBackground = null)
         {
             foreach (TextBlock e in titleTextBoxes)
             {
@@ -169,7 +169,7 @@ namespace CalraRa.Surface.Helpers
             }
             foreach (TextBlock e in descTextBoxes)
             {
-                e.Text = paramImage == ParamImage.NoTitleAndDesc ? "" : desciption;
+                e.Text = paramImage == ParamImage.NoTitleAndDesc ? "" : description;
             }
 
             // border and text align position
