@@ -307,9 +307,7 @@ namespace CalraRa.Surface
                 {
                     // Reloads the Browser item with "watch?v=" turned into "embed/", without
                     // autoplay. This happens before currentPlaylistItem is cleared.
-                    string t = currentPlaylistItem.ExtraDataString.Replace("watch?v=", "embed/");
-
-                    ChromiumWebBrowser1.Load(t);
+                    ChromiumWebBrowser1.Load(currentPlaylistItem.ExtraDataString.Replace("watch?v=", "embed/"));
                 }
 
                 // Clearing the item makes the next Open always reload. This only happens when the
@@ -384,7 +382,7 @@ namespace CalraRa.Surface
                 Dispatcher.Invoke(() =>
                 {
                     if (currentPlaylistItem != null)
-                        ChromiumWebBrowser1.ZoomLevel = (double)currentPlaylistItem.Zoom / 2d;
+                        ChromiumWebBrowser1.ZoomLevel = currentPlaylistItem.Zoom / 2d;
                 });
 
                 // csak akkor jelezzük, ha scrollozni kell

@@ -127,8 +127,7 @@ namespace CalraRa.Surface
 
             try
             {
-                string filename = System.IO.Path.Combine(filesPath, playlistItem.FileName);
-                this.fileName = filename;
+                this.fileName = System.IO.Path.Combine(filesPath, playlistItem.FileName);
 
                 this.pdfViewer.LoadDocument(this.fileName);
                 this.pdfViewer.Visible = true;
@@ -152,8 +151,7 @@ namespace CalraRa.Surface
                 if (time < 2)
                     time = 2;
 
-                int ST = time * 1000;
-                this.sleepTime = ST;
+                this.sleepTime = time * 1000;
                 return true;
             }
             catch (Exception ex)

@@ -182,8 +182,7 @@ namespace CalraRa.Surface
                 // Display time per page is at least 2 seconds; for example, 0 on the item with a
                 // default of 1 gives 2000 ms.
                 if (defTime < 2) { defTime = 2; };
-                int sleepT = defTime * 1000;
-                sleepTime = sleepT;
+                sleepTime = defTime * 1000;
 
 
                 return true;

@@ -146,10 +146,7 @@ namespace CalraRa.Surface
         {
           staticTime = 2;
         }
-        int staticMiliseconds = staticTime * 1000;
-
-        
-        sleepTime = staticMiliseconds;
+        sleepTime = staticTime * 1000;
 
         return true;
       }

@@ -340,7 +340,7 @@ namespace CalraRa.Surface
             sourceProvider.MediaPlayer.Video.Adjustments.Enabled = playlistItem.Adjustments;
             if (playlistItem.Adjustments)
             {
-                sourceProvider.MediaPlayer.Video.Adjustments.Hue = (float)playlistItem.Hue;
+                sourceProvider.MediaPlayer.Video.Adjustments.Hue = playlistItem.Hue;
                 sourceProvider.MediaPlayer.Video.Adjustments.Brightness = (playlistItem.Brightness + 100) / 100.0f;
                 sourceProvider.MediaPlayer.Video.Adjustments.Contrast = (playlistItem.Contrast + 100) / 100.0f;
                 sourceProvider.MediaPlayer.Video.Adjustments.Saturation = (playlistItem.Saturation + 100) / 100.0f;

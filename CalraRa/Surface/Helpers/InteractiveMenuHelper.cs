@@ -801,7 +801,7 @@ namespace CalraRa.Surface.Helpers
         private void ClickAnimation(Border border)
         {
             ColorAnimation animation = new ColorAnimation();
-            animation.From = (Color?)MibeFen.Utils.GraphicUtils.ColorFromString(layoutData.DivColor, Colors.GreenYellow);
+            animation.From = MibeFen.Utils.GraphicUtils.ColorFromString(layoutData.DivColor, Colors.GreenYellow);
             animation.To = Colors.Transparent;
             //Prepare animation timing
             animation.Duration = new Duration(TimeSpan.FromMilliseconds(600));

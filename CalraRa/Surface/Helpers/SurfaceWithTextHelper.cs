@@ -504,7 +504,7 @@ namespace CalraRa.Surface.Helpers
         {
             border.CornerRadius = new CornerRadius(cornerRadius);
             border.Background = GraphicUtils.BrushFromColor(color);
-            border.Background.Opacity = (double)opacity0to100 / 100;
+            border.Background.Opacity = opacity0to100 / 100;
         }
 
         /// <summary>
