@@ -60,7 +60,7 @@ namespace CalraRa.Surface
     {
 		// Only the variant with PlaylistItemTypeParam 1 belongs to this horizontal layout, for
 		// either data source.
-		if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) && playlistItem.PlaylistItemTypeParam == 1)
+		if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) && playlistItem.PlaylistItemTypeParam == (int)ParamAirQuality.HorizontalLayout)
         return true;
 		
 

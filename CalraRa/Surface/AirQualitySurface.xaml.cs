@@ -63,7 +63,7 @@ namespace CalraRa.Surface
 			// parameter values are left for other surfaces.
 			if ((playlistItem.PlaylistItemType == PlaylistItemType.AirQualityGios || 
 				playlistItem.PlaylistItemType == PlaylistItemType.AirQuality) &&
-				playlistItem.PlaylistItemTypeParam == 0)
+				playlistItem.PlaylistItemTypeParam == (int)ParamAirQuality.TableLayout)
 			{
 				return true;
 			}

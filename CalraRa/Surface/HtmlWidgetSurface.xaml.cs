@@ -103,7 +103,7 @@ namespace CalraRa.Surface
 
         PlaylistItem currentPlaylistItem = null;
 
-        HashSet<int> param2WithDuration = new HashSet<int>(new int[] { 1, 2, 3 });
+        HashSet<int> param2WithDuration = new HashSet<int>(new int[] { (int)ParamHtmlScroll.ScrollToSiteEndSpeed1, (int)ParamHtmlScroll.ScrollToSiteEndSpeed2, (int)ParamHtmlScroll.ScrollToSiteEndSpeed3 });
 
 
         public HtmlWidgetSurface()
@@ -287,7 +287,7 @@ namespace CalraRa.Surface
                 {
                     // PlaylistItemTypeParam 1 opens the on-screen keyboard. The flag remembers
                     // this so Stop closes only a keyboard that was opened here.
-                    if (currentPlaylistItem.PlaylistItemTypeParam == 1)
+                    if (currentPlaylistItem.PlaylistItemTypeParam == (int)ParamHtml.ShowKeyboard)
                     {
                         WPFTabTip.TabTip.Open();
                         isOpenTabTip = true;
@@ -344,18 +344,18 @@ namespace CalraRa.Surface
             // 4–6 loop. Any other value keeps the previous speed.
             switch (currentPlaylistItem.PlaylistItemTypeParam2)
             {
-                case 1:
-                case 4:
+                case (int)ParamHtmlScroll.ScrollToSiteEndSpeed1:
+                case (int)ParamHtmlScroll.ScrollToTimeEndSpeed1:
                     ScrollStepY = 1;
                     ScrollMSecY = 50;
                     break;
-                case 2:
-                case 5:
+                case (int)ParamHtmlScroll.ScrollToSiteEndSpeed2:
+                case (int)ParamHtmlScroll.ScrollToTimeEndSpeed2:
                     ScrollStepY = 2;
                     ScrollMSecY = 45;
                     break;
-                case 3:
-                case 6:
+                case (int)ParamHtmlScroll.ScrollToSiteEndSpeed3:
+                case (int)ParamHtmlScroll.ScrollToTimeEndSpeed3:
                     ScrollStepY = 2;
                     ScrollMSecY = 30;
                     break;

@@ -60,9 +60,9 @@ namespace CalraRa.Surface
             {
                 case PlaylistItemType.InteractiveMenu:
                     {
-                        // Only parameter values below 7 are accepted as an InteractiveMenu layout;
+                        // Only parameter values below Carousel are accepted as an InteractiveMenu layout;
                         // anything else goes to another surface.
-                        if (playlistItem.PlaylistItemTypeParam < 7)
+                        if (playlistItem.PlaylistItemTypeParam < (int)ParamInteractiveMenu.Carousel)
                             return true;
                         return false;
                     }

@@ -61,7 +61,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             return (playlistItem.PlaylistItemType == PlaylistItemType.ImageAndTitle &&
-                (playlistItem.PlaylistItemTypeParam == 2 || playlistItem.PlaylistItemTypeParam == 1));
+                (playlistItem.PlaylistItemTypeParam == (int)ParamImageAndTitle.ImageRight || playlistItem.PlaylistItemTypeParam == (int)ParamImageAndTitle.ImageLeft));
             
         }
 
@@ -83,7 +83,7 @@ namespace CalraRa.Surface
 
             // Param 1 swaps the sides: the image goes to column 0 and the wider column moves to
             // the right. The descriptive text then goes to column 1, apart from the title.
-            if (playlistItem.PlaylistItemTypeParam == 1)
+            if (playlistItem.PlaylistItemTypeParam == (int)ParamImageAndTitle.ImageLeft)
             {
 
                 Grid.SetColumn(viewTitle, 0);

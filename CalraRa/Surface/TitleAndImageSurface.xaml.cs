@@ -55,7 +55,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             return (playlistItem.PlaylistItemType == PlaylistItemType.ImageAndTitle &&
-                playlistItem.PlaylistItemTypeParam == 0);
+                playlistItem.PlaylistItemTypeParam == (int)ParamImageAndTitle.ImageCenter);
         }
 
         public string[] SupportedExtensions()

@@ -45,7 +45,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             PlaylistItemType type = playlistItem.PlaylistItemType;
-            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == 1))
+            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == (int)ParamWeather.SimpleCurent))
                 return true;
             return false;
         }

@@ -48,7 +48,7 @@ namespace CalraRa.Surface
         public bool IsSupported(PlaylistItem playlistItem)
         {
             PlaylistItemType type = playlistItem.PlaylistItemType;
-            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == 0))
+            if (type == PlaylistItemType.WeatherForecast && (playlistItem.PlaylistItemTypeParam == (int)ParamWeather.Default))
                 return true;
             return false;
         }

@@ -64,10 +64,10 @@ namespace CalraRa.Surface.Helpers
 
             if (backPlaylistItem == null) return null;
 
-            // Parameters 7 and 8 are the two carousel kinds; IsLastCarousel checks the same pair.
+            // Carousel and CarouselLoop are the two carousel kinds; IsLastCarousel checks the same pair.
             if (backPlaylistItem.PlaylistItemType == PlaylistItemType.InteractiveMenu)
                 {
-                if (backPlaylistItem.PlaylistItemTypeParam == 7 || backPlaylistItem.PlaylistItemTypeParam == 8)
+                if (backPlaylistItem.PlaylistItemTypeParam == (int)ParamInteractiveMenu.Carousel || backPlaylistItem.PlaylistItemTypeParam == (int)ParamInteractiveMenu.CarouselLoop)
                     {
                     // Needs more than one button in total, though fewer than two MENU_BUTTON buttons may
                     // still be left after filtering.
@@ -84,9 +84,9 @@ namespace CalraRa.Surface.Helpers
                             }
                         else
                             {
-                            // At the end of the list, kind 7 stops and returns null, while kind 8
-                            // wraps back to the first MENU_BUTTON.
-                            if (backPlaylistItem.PlaylistItemTypeParam == 7) return null;
+                            // At the end of the list, Carousel stops and returns null, while
+                            // CarouselLoop wraps back to the first MENU_BUTTON.
+                            if (backPlaylistItem.PlaylistItemTypeParam == (int)ParamInteractiveMenu.Carousel) return null;
 
                             idx = 0;
                             }
@@ -107,7 +107,7 @@ namespace CalraRa.Surface.Helpers
                 {
                 if (backPlaylistItem.PlaylistItemType == PlaylistItemType.InteractiveMenu)
                     {
-                    if (backPlaylistItem.PlaylistItemTypeParam == 7 || backPlaylistItem.PlaylistItemTypeParam == 8)
+                    if (backPlaylistItem.PlaylistItemTypeParam == (int)ParamInteractiveMenu.Carousel || backPlaylistItem.PlaylistItemTypeParam == (int)ParamInteractiveMenu.CarouselLoop)
                         {
                         return true;
                         }
