@@ -206,15 +206,15 @@ namespace CalraRa.Surface
 				// dt is seconds since the Unix epoch in UTC. It is converted to local time so the
 				// footer shows the screen's own clock, for example dt 3600 gives 01:00 UTC shifted
 				// by the local offset.
-				DateTime date1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				date1970 = date1970.AddSeconds(owAirPollution.Data.list[0].dt).ToLocalTime();
+				DateTime measTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+				measTime = measTime.AddSeconds(owAirPollution.Data.list[0].dt).ToLocalTime();
 
-				sensorHelper.SetParamValue("PM10", owAirPollution.Data.list[0].components.pm10, date1970);
-				sensorHelper.SetParamValue("PM2.5", owAirPollution.Data.list[0].components.pm2_5, date1970);
-				sensorHelper.SetParamValue("SO2", owAirPollution.Data.list[0].components.so2, date1970);
-				sensorHelper.SetParamValue("NO2", owAirPollution.Data.list[0].components.no2, date1970);
-				sensorHelper.SetParamValue("CO", owAirPollution.Data.list[0].components.co, date1970);
-				sensorHelper.SetParamValue("O3", owAirPollution.Data.list[0].components.o3, date1970);
+				sensorHelper.SetParamValue("PM10", owAirPollution.Data.list[0].components.pm10, measTime);
+				sensorHelper.SetParamValue("PM2.5", owAirPollution.Data.list[0].components.pm2_5, measTime);
+				sensorHelper.SetParamValue("SO2", owAirPollution.Data.list[0].components.so2, measTime);
+				sensorHelper.SetParamValue("NO2", owAirPollution.Data.list[0].components.no2, measTime);
+				sensorHelper.SetParamValue("CO", owAirPollution.Data.list[0].components.co, measTime);
+				sensorHelper.SetParamValue("O3", owAirPollution.Data.list[0].components.o3, measTime);
 
 				sensorHelper.CommitData(textFooterTime, null, textFooterSource);
 			}

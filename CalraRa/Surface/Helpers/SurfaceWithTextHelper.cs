@@ -396,11 +396,11 @@ namespace CalraRa.Surface.Helpers
         {
             if (titleHeight <= 0)
                 titleHeight = 30;
-            bool nonZeroWidth = TitleHasText() || SubTitleHasText();
+            bool hasTitleText = TitleHasText() || SubTitleHasText();
             if (titleRows.Count > 0)
-                titleRows[0].Item1.Height = nonZeroWidth ? new GridLength(titleHeight, GridUnitType.Star) : new GridLength(0);
+                titleRows[0].Item1.Height = hasTitleText ? new GridLength(titleHeight, GridUnitType.Star) : new GridLength(0);
             foreach (Tuple<RowDefinition, GridLength> tuple in descRows)
-                tuple.Item1.Height = nonZeroWidth ? new GridLength(100 - titleHeight, GridUnitType.Star) : new GridLength(100, GridUnitType.Star);
+                tuple.Item1.Height = hasTitleText ? new GridLength(100 - titleHeight, GridUnitType.Star) : new GridLength(100, GridUnitType.Star);
         }
 
         private void SetTextList(List<TextBlock> textboxes, FontData fontData, bool capitalsSmallCaps, TextAlignment textAlignment)
