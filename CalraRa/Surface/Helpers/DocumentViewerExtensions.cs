@@ -73,9 +73,7 @@ namespace CalraRa.Surface.Helpers
 
             // Counts pages across all referenced documents. GetDocument(false) is the non-forcing
             // load, and its result is used without a null check.
-            int pageCount = fixedSequence.References.Sum(r => r.GetDocument(false).Pages.Count);
-
-            return pageCount;
+            return fixedSequence.References.Sum(r => r.GetDocument(false).Pages.Count);
             }
 
         public static void HideScrollBars(this DocumentViewer viewer)
