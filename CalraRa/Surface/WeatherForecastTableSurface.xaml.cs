@@ -74,13 +74,13 @@ namespace CalraRa.Surface
             return new DateTime(date.Year, date.Month, date.Day, 12, 0, 0);
         }
 
-        public static DateTime Tommorow12(DateTime date)
+        public static DateTime Tomorrow12(DateTime date)
         {
             // AddDays handles month and year ends: 31 Dec gives 1 Jan 12:00.
             return new DateTime(date.Year, date.Month, date.Day, 12, 0, 0).AddDays(1);
         }
 
-        public static DateTime AftTommorow12(DateTime date)
+        public static DateTime AfterTomorrow12(DateTime date)
         {
             return new DateTime(date.Year, date.Month, date.Day, 12, 0, 0).AddDays(2);
         }
@@ -158,9 +158,9 @@ namespace CalraRa.Surface
                     // service's own clock matches.
                     if (result.Date == Today12(DateTime.Now))
                         todayNoon = result;
-                    if (result.Date == Tommorow12(DateTime.Now))
+                    if (result.Date == Tomorrow12(DateTime.Now))
                         tomorrow = result;
-                    if (result.Date == AftTommorow12(DateTime.Now))
+                    if (result.Date == AfterTomorrow12(DateTime.Now))
                         afterTomorrow = result;
 
                 }
